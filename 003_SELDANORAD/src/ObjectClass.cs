@@ -1,0 +1,9 @@
+namespace SELDANOR.AD
+{
+    public enum ObjectClass
+    {
+        User,
+        Group,
+        Computer
+    }
+}

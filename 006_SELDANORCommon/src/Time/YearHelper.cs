@@ -1,0 +1,36 @@
+/*
+ * Gives a year's first and last date at midnight, and numbers weeks by the culture's own week rule
+ * and first day of the week.
+ */
+using System;
+using System.Globalization;
+using System.Threading;
+
+namespace SELDANOR.Common.Time
+{
+    public class YearHelper
+    {
+        public static DateTime GetFirstDateOfYear(int year)
+        {
+            return new DateTime(year, 1, 1);
+        }
+
+        public static DateTime GetLastDateOfYear(int year)
+        {
+            return MonthHelper.GetLastDateOfMonth(year, 12);
+        }
+
+        public static int GetWeekOfYear(DateTime date, CultureInfo culture = null)
+        {
+            culture = culture ?? Thread.CurrentThread.CurrentCulture;
+            return culture.Calendar.GetWeekOfYear(date, culture.DateTimeFormat.CalendarWeekRule, culture.DateTimeFormat.FirstDayOfWeek);
+        }
+
+        public static int GetWeeksInYear(int year, CultureInfo culture = null)
+        {
+            // Equals the week number that Calendar.GetWeekOfYear gives the year's last day under
+            // those rules.
+            return GetWeekOfYear(GetLastDateOfYear(year), culture);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace SELDANOR.CSharp.Attributes
+{
+    /// <summary>
+    /// Enum EditorTypes. Informs about editor type.
+    /// </summary>
+    public enum EditorTypes
+    {
+        /// <summary>
+        /// The none
+        /// </summary>
+        None,
+        /// <summary>
+        /// The text
+        /// </summary>
+        Text,
+        /// <summary>
+        /// The text area
+        /// </summary>
+        TextArea,
+        /// <summary>
+        /// The password type
+        /// </summary>
+        Password
+    }
+}

@@ -1,0 +1,47 @@
+namespace SELDANOR.Deploy.Soldavik.DL
+{
+    using System;
+    using System.Collections.Generic;
+    
+    public partial class Application
+    {
+        public Application()
+        {
+            this.Applications1 = new HashSet<Application>();
+            this.CompanyApplications = new HashSet<CompanyApplication>();
+            this.Users = new HashSet<User>();
+            this.Videos = new HashSet<Video>();
+        }
+    
+        public System.Guid Id { get; set; }
+        public string Name { get; set; }
+        public bool IsDeleted { get; set; }
+        public System.DateTime DateCreated { get; set; }
+        public Nullable<System.Guid> UserId { get; set; }
+        public string WebServiceUrl { get; set; }
+        public string Url { get; set; }
+        public bool IsActive { get; set; }
+        public Nullable<System.Guid> MasterApplicationId { get; set; }
+        public string SecretKey { get; set; }
+        public bool HasRoles { get; set; }
+        public bool HasCustomAccessData { get; set; }
+        public string DefaultDocumentRelativePath { get; set; }
+        public Nullable<System.Guid> PictureId { get; set; }
+        public string Code { get; set; }
+        public int Order { get; set; }
+        public bool UseDBManagementSystem { get; set; }
+        public string LogoutRelativePath { get; set; }
+        public bool UseSubdomains { get; set; }
+        public Nullable<System.Guid> DefaultThemeId { get; set; }
+        public string FullName { get; set; }
+        public string ToolsRelativePath { get; set; }
+        public string Color { get; set; }
+    
+        public virtual ICollection<Application> Applications1 { get; set; }
+        public virtual Application Application1 { get; set; }
+        public virtual ICollection<CompanyApplication> CompanyApplications { get; set; }
+        public virtual User User { get; set; }
+        public virtual ICollection<User> Users { get; set; }
+        public virtual ICollection<Video> Videos { get; set; }
+    }
+}

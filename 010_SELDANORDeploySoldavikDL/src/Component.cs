@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace SELDANOR.Deploy.Soldavik.DL
+{
+    public class Component
+    {
+        public Component()
+        {
+            this.AgentComponents = new HashSet<AgentComponent>();
+            this.InstallationComponents = new HashSet<InstallationComponent>();
+            this.ComponentSettings = new HashSet<ComponentSetting>();
+            this.InstalledApplicationComponents = new HashSet<InstalledApplicationComponent>();
+        }
+
+        public System.Guid Id { get; set; }
+        public string Name { get; set; }
+        public short Type { get; set; }
+        public string DeployName { get; set; }
+        public string DeployRelativePath { get; set; }
+        public bool IsActive { get; set; }
+
+        public virtual ICollection<AgentComponent> AgentComponents { get; set; }
+        public virtual ICollection<InstallationComponent> InstallationComponents { get; set; }
+        public virtual ICollection<ComponentSetting> ComponentSettings { get; set; }
+        public virtual ICollection<InstalledApplicationComponent> InstalledApplicationComponents { get; set; }
+    }
+}

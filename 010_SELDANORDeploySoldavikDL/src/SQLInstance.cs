@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Data.Entity.Spatial;
+
+namespace SELDANOR.Deploy.Soldavik.DL
+{
+    public partial class SQLInstance
+    {
+        public SQLInstance()
+        {
+            this.EnvironmentInstances = new HashSet<EnvironmentInstance>();
+        }
+    
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public int AuthenticationType { get; set; }
+    
+        public virtual ICollection<EnvironmentInstance> EnvironmentInstances { get; set; }
+    }
+}

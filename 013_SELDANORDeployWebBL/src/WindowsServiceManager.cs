@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.ServiceProcess;
+
+namespace SELDANOR.Deploy.Web.BL
+{
+    public class WindowsServiceManager
+    {
+        public void UpdateConfigFile(string serviceName, string configFileName, string nodeName, string elementName, string attributeName, string value)
+        {
+            var configPath = GetConfigFilePath(serviceName, configFileName);
+            new XmlFileManager().UpdateXmlAttribute(configPath, nodeName, elementName, attributeName, value);
+        }
+
+        public void UpdateConfigAppSettingFile(string serviceName, string configFileName, string key, string value)
+        {
+            var configPath = GetConfigFilePath(serviceName, configFileName);
+            new XmlFileManager().UpdateConfigSetting(key, value, configPath);
+        }
+
+        public bool IsServiceInstalled(string serviceName)
+        {
+            var service = ServiceController.GetServices().FirstOrDefault(el => el.ServiceName == serviceName);
+            if(service == null)
+                return false;
+            return true;
+        }
+
+        public string GetConfigFilePath(string serviceName, string configFileName)
+        {
+            var configPath = string.Empty;
+            var escapedServiceName = (serviceName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
+            using (var managementObjectSearcher = new System.Management.ManagementObjectSearcher(string.Format("SELECT PathName FROM Win32_Service WHERE Name = '{0}'", escapedServiceName)))
+            {
+                foreach (var managementObject in managementObjectSearcher.Get())
+                {
+                    configPath = managementObject["PathName"].ToString().TrimStart('"').TrimEnd('"');
+                }
+            }
+
+            if (string.IsNullOrWhiteSpace(configPath))
+            {
+                return null;
+            }
+
+            return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(configPath), configFileName);
+        }
+
+        public void StartService(string serviceName)
+        {
+            using (var sc = new ServiceController(serviceName))
+            {
+                if (sc.Status == ServiceControllerStatus.Stopped)
+                {
+                    sc.Start();
+                    sc.WaitForStatus(ServiceControllerStatus.Running);
+                }
+            }
+        }
+
+        public void StopService(string serviceName)
+        {
+            using (var sc = new ServiceController(serviceName))
+            {
+                if (sc.Status == ServiceControllerStatus.Running)
+                {
+                    sc.Stop();
+                    sc.WaitForStatus(ServiceControllerStatus.Stopped);
+                }
+            }
+        }
+
+        public void RestartService(string serviceName)
+        {
+            StopService(serviceName);
+            StartService(serviceName);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace SELDANOR.Deploy.Web.DAL
+{
+    using System;
+    using System.Collections.Generic;
+    
+    public class CompanyApplication
+    {
+        public CompanyApplication()
+        {
+            this.CompanyDatabases = new HashSet<CompanyDatabas>();
+        }
+    
+        public System.Guid Id { get; set; }
+        public System.Guid CompanyId { get; set; }
+        public System.Guid ApplicationId { get; set; }
+    
+        public virtual Company Company { get; set; }
+        public virtual ICollection<CompanyDatabas> CompanyDatabases { get; set; }
+        public virtual Application Application { get; set; }
+    }
+}

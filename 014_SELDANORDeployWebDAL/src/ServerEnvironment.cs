@@ -1,0 +1,16 @@
+using System;
+
+
+namespace SELDANOR.Deploy.Web.DAL
+{
+    public class ServerEnvironment
+    {
+        public int Id { get; set; }
+        public int ServerId { get; set; }
+        public System.Guid EnvironmentId { get; set; }
+        public System.DateTime DateAdded { get; set; }
+    
+        public virtual Server Server { get; set; }
+        public virtual Environment Environment { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace SELDANOR.Deploy.Web.DomainModel {
+    public class ConnectedUser {
+        public int Id { get; set; }
+        public String UserName { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SELDANOR.Deploy.Web.DomainModel {
+    public enum InstallationStatus {
+        Queued = 0,
+        Installing = 1,
+        Failed = 2,
+        Success = 3,
+        PartialSuccess = 4,
+        None = 5,
+        Skipped = 6,
+        Scheduled = 7
+    }
+}

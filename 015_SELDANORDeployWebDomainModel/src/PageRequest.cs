@@ -1,0 +1,5 @@
+namespace SELDANOR.Deploy.Web.DomainModel {
+    public class PageRequest {
+        public string Name { get; set; }
+    }
+}

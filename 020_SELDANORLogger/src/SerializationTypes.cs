@@ -1,0 +1,11 @@
+namespace SELDANOR.Logger
+{
+    /// <summary>
+    /// Format used to serialize the Data dictionary into one log property.
+    /// </summary>
+    public enum SerializationTypes
+    {
+        Json,
+        Xml
+    }
+}

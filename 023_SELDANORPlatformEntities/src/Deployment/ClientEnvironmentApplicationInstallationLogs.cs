@@ -1,0 +1,15 @@
+using System;
+
+namespace SELDANOR.Platform.Entities.Deployment
+{
+    public class ClientEnvironmentApplicationInstallationLogs
+    {
+        public long Id { get; set; }
+        public Guid ClientEnvironmentApplicationInstallationId { get; set; }
+        public DateTime? Date { get; set; }
+        public string Message { get; set; }
+        public int Type { get; set; }
+        public Guid ComponentVersionId { get; set; }
+        public DateTime? InstallationEndDate { get; set; }
+    }
+}

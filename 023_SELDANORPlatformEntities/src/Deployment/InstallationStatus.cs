@@ -1,0 +1,13 @@
+namespace SELDANOR.Platform.Entities.Deployment
+{
+    public enum InstallationStatus
+    {
+        Queued,
+        Installing,
+        Failed,
+        Success,
+        PartialSuccess,
+        None,
+        Skipped
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SELDANOR.Platform.Entities.Deployment.Requests
+{
+    public class UninstallRequest : AgentRequest
+    {
+        public Guid ComponentId { get; set; }
+    }
+}

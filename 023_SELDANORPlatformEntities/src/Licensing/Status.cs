@@ -1,0 +1,9 @@
+namespace SELDANOR.Platform.Entities.Licensing
+{
+    public enum Status
+    {
+        Active,
+        Inactive,
+        Draft
+    }
+}

@@ -1,0 +1,11 @@
+namespace SELDANOR.ProjectBuilder.Entities
+{
+    public enum BuildLogTypes
+    {
+        None,
+        Info,
+        Success,
+        Error,
+        Warning
+    }
+}

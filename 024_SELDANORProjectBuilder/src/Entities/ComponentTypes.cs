@@ -1,0 +1,11 @@
+namespace SELDANOR.ProjectBuilder.Entities
+{
+    public enum ComponentTypes
+    {
+        None,
+        WebApplication,
+        WebService,
+        WindowsService,
+        Database
+    }
+}

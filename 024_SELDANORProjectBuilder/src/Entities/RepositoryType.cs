@@ -1,0 +1,10 @@
+namespace SELDANOR.ProjectBuilder.Entities
+{
+    public enum RepositoryType
+    {
+        None,
+        Git,
+        TFS,
+        SVN
+    }
+}

@@ -1,0 +1,9 @@
+namespace SELDANOR.ProjectBuilder.UnitTests
+{
+
+    public enum Outcome
+    {
+        Passed,
+        Failed
+    }
+}

@@ -1,0 +1,8 @@
+namespace SELDANOR.Projects.DM
+{
+    public class Project
+    {
+        public System.Guid Id { get; set; }
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SELDANOR.Tasks.Entities
+{
+    public class OutputPowerShellParam
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+}

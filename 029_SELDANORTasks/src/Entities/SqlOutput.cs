@@ -1,0 +1,8 @@
+namespace SELDANOR.Tasks.Entities
+{
+    public class SqlOutput
+    {
+        public string OutputConnectionString { get; set; }
+        public string OutputStoredProcedure { get; set; }
+    }
+}

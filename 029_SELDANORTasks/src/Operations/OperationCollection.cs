@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace SELDANOR.Tasks.Operations
+{
+    public class OperationCollection : List<BaseOperation>
+    {
+
+    }
+}

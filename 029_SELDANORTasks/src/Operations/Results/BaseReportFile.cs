@@ -1,0 +1,8 @@
+namespace SELDANOR.Tasks.Operations.Results
+{
+    public class BaseReportFile
+    {
+        public string FilePath { get; set; }
+        public string FileName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SELDANOR.Tasks.Operations.Results
+{
+    public class EmailOperationResult : OperationResult<string>
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Tasks.Operations.Results
+{
+    public class HttpCallOperationResult : OperationResult<string>
+    {
+    }
+}
