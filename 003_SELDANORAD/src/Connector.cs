@@ -211,13 +211,13 @@ namespace SELDANOR.AD
                         return false;
                     }
 
-                    var membersOf = prop.Value as object[];
+                    var membersOf = prop.Value as object[] ?? new object[] { prop.Value };
                     if (membersOf == null || !membersOf.Any())
                     {
                         return false;
                     }
 
-                    return membersOf.Any(el => el.ToString().Contains("CN=" + groupName));   
+                    return membersOf.Any(el => el.ToString().Contains("CN=" + groupName + ","));   
                 }
             }
 
@@ -285,7 +285,7 @@ namespace SELDANOR.AD
             List<User> users = null;
             foreach (var r in results)
             {
-                var entry = ((SearchResult)r).GetDirectoryEntry();
+                var entry = GetEntry(((SearchResult)r).Path);
 
                 var user = new User
                 {
@@ -369,10 +369,10 @@ namespace SELDANOR.AD
                             objSearcher.Filter = "(&(objectClass=user)(|(cn=" + escapedName + ")(sAMAccountName=" + escapedName + ")))";
                             break;
                         case ObjectClass.Group:
-                            objSearcher.Filter = "(&(objectClass=group)(|(cn=" + escapedName + ")(dn=" + escapedName + ")))";
+                            objSearcher.Filter = "(&(objectClass=group)(|(cn=" + escapedName + ")(distinguishedName=" + escapedName + ")))";
                             break;
                         case ObjectClass.Computer:
-                            objSearcher.Filter = "(&(objectClass=computer)(|(cn=" + escapedName + ")(dn=" + escapedName + ")))";
+                            objSearcher.Filter = "(&(objectClass=computer)(|(cn=" + escapedName + ")(distinguishedName=" + escapedName + ")))";
                             break;
                     }
 
@@ -391,7 +391,7 @@ namespace SELDANOR.AD
                     }
 
 
-                    objectEntry = searchResults.GetDirectoryEntry();
+                    objectEntry = GetEntry(searchResults.Path);
                 }
             }
             finally

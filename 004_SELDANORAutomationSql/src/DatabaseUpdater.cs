@@ -11,9 +11,11 @@ namespace SELDANOR.Automation.Sql
 {
     public enum DatabaseDeploymentStrategy
     {
+        None = 0,
         DacPac = 1,
         Dbp = 2,
         BackupRestore = 3,
+        Erase = 4,
     }
 
     public class DatabaseUpdater

@@ -48,14 +48,15 @@ namespace SELDANOR.Caching.Caches
 				}
 			}
 			database = redis.GetDatabase();
-			server = redis.GetServer(CacheConfiguration.Current.RedisCache.ServerIp, DataConverter.ToInt32(CacheConfiguration.Current.RedisCache.ServerPort));
+			server = redis.GetServer(redis.GetEndPoints()[0]);
 			var bs = CacheConfiguration.Current.RedisCache.BatchSize;
 			if (bs >= 0)
 				batchSize = bs;
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => FlushBulk();
 		}
 
 		protected override void SetInternal(string key, object value) {
-			if (hitsCounterEnabled) {
+			if (hitsCounterEnabled) lock (DictHits) {
 				RedisHits rh;
 				if (!DictHits.TryGetValue(key, out rh)) {
 					rh = new RedisHits();
@@ -98,34 +99,35 @@ namespace SELDANOR.Caching.Caches
 
 		private void SetBulk(string key, string value) {
 			dictBulk[key] = value;
-			if (dictBulk.Count >= batchSize) {
-				database.StringSet(dictBulk.ToArray(), flags: CommandFlags.None);
-				dictBulk.Clear();
-			}
+			if (dictBulk.Count >= batchSize)
+				FlushBulk();
 		}
 
 		public void FlushBulk() {
 			lock (_lockObject)  //we are not flushing multiple times, if multiple threads try to access we lock it, so only one time it will happen
 			{
 				if (dictBulk.Count > 0) {
-					database.StringSet(dictBulk.ToArray(), flags: CommandFlags.None);
-					dictBulk.Clear();
+					var items = dictBulk.ToArray();
+					database.StringSet(items, flags: CommandFlags.None);
+					foreach (var item in items) ((ICollection<KeyValuePair<RedisKey, RedisValue>>)dictBulk).Remove(item);
 				}
 			}
 		}
 
 		protected override void SetInternal(string key, object value, TimeSpan lifespan) {
 			var valueAsJson = JsonConvert.SerializeObject(value, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, PreserveReferencesHandling = PreserveReferencesHandling.All, TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Full });
+			dictBulk.TryRemove(key, out _);
 			database.StringSet(key, valueAsJson, expiry: lifespan);
 		}
 
 		protected override void SetInternal(string key, object value, DateTime expiresAt) {
-			var span = expiresAt - DateTime.Now;
+			var span = expiresAt.ToUniversalTime() - DateTime.UtcNow;
+			if (span <= TimeSpan.Zero) { RemoveInternal(key); return; }
 			SetInternal(key, value, span);
 		}
 
 		protected override object GetInternal(string key) {
-			if (hitsCounterEnabled) {
+			if (hitsCounterEnabled) lock (DictHits) {
 				RedisHits rh;
 				if (!DictHits.TryGetValue(key, out rh)) {
 					rh = new RedisHits();
@@ -142,7 +144,7 @@ namespace SELDANOR.Caching.Caches
 		}
 
 		protected override bool ExistsInternal(string key) {
-			if (hitsCounterEnabled) {
+			if (hitsCounterEnabled) lock (DictHits) {
 				RedisHits rh;
 				if (!DictHits.TryGetValue(key, out rh)) {
 					rh = new RedisHits();
@@ -154,20 +156,23 @@ namespace SELDANOR.Caching.Caches
 		}
 
 		protected override void RemoveInternal(string key) {
+			dictBulk.TryRemove(key, out _);
 			if (Exists(key))
 				database.KeyDelete(key);
 		}
 
 		protected override void RemoveBulkInternal(IEnumerable<string> keys) {
+			foreach (var k in keys) if (k != null) dictBulk.TryRemove(k, out _);
 			database.KeyDelete(keys.Where(k => !string.IsNullOrEmpty(k)).Select(k => (RedisKey)k).ToArray());
 		}
 
 		public override void RemoveAll() {
+			dictBulk.Clear();
 			server.FlushDatabase();
 		}
 
 		protected override long GetCacheSizeInternal() {
-			int memory = 0;
+			long memory = 0;
 
 			foreach (var key in server.Keys()) {
 				var mem = database.DebugObject(key);
@@ -188,13 +193,13 @@ namespace SELDANOR.Caching.Caches
 			var keys_in_s = new List<string>();
 			//Modificado para paginación real con matches
 			if (pageSize > batchSizeForKeysRegardingPageSize) {
-				var pageOffsetIni = pageOffset * pageSize % batchSizeForKeysRegardingPageSize;
+				var pageOffsetIni = (long)pageOffset * pageSize;
 				var pageOffsetModBatSiz = (((pageOffset * pageSize) - pageOffsetIni) / batchSizeForKeysRegardingPageSize);
 				var matched_keys = 0;
 				var len_iReturned = batchSizeForKeysRegardingPageSize;
 				while (len_iReturned >= batchSizeForKeysRegardingPageSize) {
 					len_iReturned = 0;
-					foreach (var s in server.Keys(database.Database, pattern: pattern, pageSize: batchSizeForKeysRegardingPageSize, cursor: 0, pageOffset: pageOffsetModBatSiz).Select(k => k.ToString())) {
+					foreach (var s in server.Keys(database.Database, pattern: pattern, pageSize: batchSizeForKeysRegardingPageSize, cursor: 0).Select(k => k.ToString())) {
 						len_iReturned++;
 						if (len_iReturned <= pageOffsetIni) continue;
 						if (matched_keys >= pageSize) break;
@@ -202,16 +207,16 @@ namespace SELDANOR.Caching.Caches
 						matched_keys++;
 					}
 					if (matched_keys >= pageSize) break;
-					if (len_iReturned > batchSizeForKeysRegardingPageSize)
-						return keys_in_s.Skip(pageOffset * pageSize).Take(pageSize);
+					if (len_iReturned >= batchSizeForKeysRegardingPageSize)
+						return keys_in_s;
 					pageOffsetIni = 0;
 					pageOffsetModBatSiz++;
 				}
 				return keys_in_s;
 			}
 			else {
-				keys_in_s = server.Keys(database.Database, pattern: pattern, pageSize: pageSize, cursor: 0, pageOffset: pageOffset).Select(k => k.ToString()).ToList();
-				if (keys_in_s.Count > pageSize)
+				keys_in_s = server.Keys(database.Database, pattern: pattern, pageSize: pageSize, cursor: 0).Select(k => k.ToString()).ToList();
+				if (keys_in_s.Count > pageSize || pageOffset > 0)
 					return keys_in_s.Skip(pageOffset * pageSize).Take(pageSize);
 			}
 			return keys_in_s;
@@ -252,7 +257,6 @@ namespace SELDANOR.Caching.Caches
 				foreach (var dynKey in val.Keys) {
 					hashFields.Add(new KeyValuePair<object, object>(dynKey, val[dynKey]));
 				}
-				dicst_deserializado = hashFields;
 			}
 			var valueAsJson = JsonConvert.SerializeObject(dicst_deserializado ?? value, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Serialize, PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Full });
 			try {
@@ -273,7 +277,7 @@ namespace SELDANOR.Caching.Caches
 		public override IEnumerable<object> MGet(IEnumerable<string> keys) {
 			var redisKeys = keys.Select(key => (RedisKey)key).ToArray();
 
-			return database.StringGet(redisKeys).Select(val => val.HasValue ? JsonConvert.DeserializeObject((string)val, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Full }) : null);
+			return database.StringGet(redisKeys).Select((val, i) => dictBulk.TryGetValue(redisKeys[i], out var buffered) ? buffered : val).Select(val => val.HasValue ? JsonConvert.DeserializeObject((string)val, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore, PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Full }) : null);
 		}
 	}
 }

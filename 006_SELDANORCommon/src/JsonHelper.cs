@@ -10,9 +10,9 @@ namespace SELDANOR.Common
     /// <summary>
     /// http://stackoverflow.com/questions/4580397/json-formatter-in-c
     /// </summary>
-    public class JsonHelper
+    public static class JsonHelper
     {
-        public static string PrettyPrintJson(string json)
+        public static string PrettyPrintJson(this string json)
         {
             if (json.IsNullOrWhiteSpace())
             {

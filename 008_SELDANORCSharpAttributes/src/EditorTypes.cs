@@ -20,6 +20,18 @@ namespace SELDANOR.CSharp.Attributes
         /// <summary>
         /// The password type
         /// </summary>
-        Password
+        Password,
+        /// <summary>
+        /// XML text (e.g. a query or a columns configuration)
+        /// </summary>
+        Xml,
+        /// <summary>
+        /// A code editor for templates and expressions
+        /// </summary>
+        CodeEditor,
+        /// <summary>
+        /// An XML editor
+        /// </summary>
+        XmlEditor
     }
 }

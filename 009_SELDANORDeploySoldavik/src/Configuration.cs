@@ -318,7 +318,7 @@ namespace SELDANOR.Deploy.Soldavik
             data = null;
         }
 
-        public static void UpdateAdminConnectionData(Guid? environmentId, string sqlServerIp)
+        public static void UpdateAdminConnectionData(Guid? environmentId, string sqlServerIp = null)
         {
             var fileFullName = Path.Combine(GetCurrentDirectoryPath(), configurationFileName);
 
@@ -329,10 +329,10 @@ namespace SELDANOR.Deploy.Soldavik
                 Sync = Data.Sync,
                 ClientId = Data.ClientId,
                 ClientName = Data.ClientName,
-                EnvironmentId = environmentId ?? Guid.Empty,
+                EnvironmentId = environmentId ?? Data.EnvironmentId,
                 HasPlatform = true,
                 SSSIntervalMinutes = 30,
-                SQLServerIP = sqlServerIp ?? "localhost"
+                SQLServerIP = sqlServerIp ?? Data.SQLServerIP ?? "localhost"
             });
             File.WriteAllText(fileFullName, configData.PrettyPrintJson());
 

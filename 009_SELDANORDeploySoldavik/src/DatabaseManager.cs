@@ -457,7 +457,7 @@ namespace SELDANOR.Deploy.Soldavik
                 // RegisterSqlInstance returns an id and also fills the generated instance id and
                 // connection id through its ref arguments. The admin values feed the release
                 // environment and the SAASDatabaseInstanceId setting.
-                int adminSqlInstanceId = icar.RegisterSqlInstance(connectionData, sqlServerIp, machineName, ref generatedAdminSQLInstanceId, ref generatedAdminConnectionId);
+                int adminSqlInstanceId = icar.RegisterSqlInstance(connectionData, sqlServerIp, machineName, out generatedAdminSQLInstanceId, out generatedAdminConnectionId);
                 // By default, the log database is treated as living on the admin instance and
                 // reuses the admin ids.
                 int logSqlInstanceId = adminSqlInstanceId;
@@ -470,7 +470,7 @@ namespace SELDANOR.Deploy.Soldavik
                     // machineName is overwritten with the log server's name. Nothing reads it
                     // after this point.
                     var logSqlServerIp = GetSqlServerIp(Configuration.Data.LogConnectionData, out machineName);
-                    logSqlInstanceId = icar.RegisterSqlInstance(Configuration.Data.LogConnectionData, logSqlServerIp, machineName, ref generatedLogSQLInstanceId, ref generatedLogConnectionId);
+                    logSqlInstanceId = icar.RegisterSqlInstance(Configuration.Data.LogConnectionData, logSqlServerIp, machineName, out generatedLogSQLInstanceId, out generatedLogConnectionId);
                 }
 
                 // This is checked only after the server and SQL instances have been registered.
@@ -489,7 +489,7 @@ namespace SELDANOR.Deploy.Soldavik
                 // DEPLOY:EnvironmentId.
                 Guid applicationContainerId = icar.RegisterReleaseEnvironment(Configuration.Data.ClientName + "-" + initialData.MasterStage.Name, connectionData.Database, Configuration.Data.LogConnectionData.Database,
                                                                      initialData.MasterStage.Id, initialData.MasterStage.Name, adminSqlInstanceId, generatedAdminSQLInstanceId,
-                                                                     logSqlInstanceId, generatedLogSQLInstanceId, serverId, Configuration.Data.Sync, ref generatedApplId, ref generatedLocalAgent, ref generatedLogDatabaseComp);
+                                                                     logSqlInstanceId, generatedLogSQLInstanceId, serverId, Configuration.Data.Sync, out generatedApplId, out generatedLocalAgent, out generatedLogDatabaseComp);
 
                 var compRepo = new ComponentsRepository(connectionString);
 

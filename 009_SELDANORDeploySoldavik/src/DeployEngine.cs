@@ -118,6 +118,14 @@ namespace SELDANOR.Deploy.Soldavik
                 InitializeLogging();
                 FileHelper.InitializeFolders();
 
+                // -U/--uninstall webs;weba;wins;db: uninstall the components of these types from every agent.
+                if (!string.IsNullOrWhiteSpace(options?.Uninstall))
+                {
+                    var uninstallTypes = new Dictionary<string, ComponentTypes> { { "webs", ComponentTypes.WebService }, { "weba", ComponentTypes.WebApplication }, { "wins", ComponentTypes.WindowsService }, { "db", ComponentTypes.Database } };
+                    foreach (var type in options.Uninstall.Split(';').Where(el => uninstallTypes.ContainsKey(el.Trim().ToLower())))
+                        new ComponentsUninstaller().UninstallComponents(uninstallTypes[type.Trim().ToLower()]);
+                }
+
                 #region Initialize install request if defined in the config
 
                 // A config switch queues one install of the default application when the service
@@ -720,7 +728,7 @@ namespace SELDANOR.Deploy.Soldavik
 
                             //Get the agents
                             var agentsRepository = new AgentsRepository(connectionString);
-                            var agents = agentsRepository.GetAgents(withStatus: false, includeAgentComponents: false);
+                            var agents = agentsRepository.GetAgents(includeComponents: false, includeAgentInstallations: false);
 
                             // The call is refused unless at least one agent is active. Once it
                             // passes, every agent returned, active or not, is sent the command.
@@ -1113,7 +1121,7 @@ namespace SELDANOR.Deploy.Soldavik
                             var componentInstallationItemId = installationsRepository.AddComponentInstallationItem(InstallationStatus.InProgress, companyDatabases[j].Id.ToString(), companyDatabases[j].Version, dbComponentsToInstall[i].Id, lastCompletedInstallation);
                             // Each new item is also pushed to the realtime hub at once, so clients
                             // see the database as in progress before the install starts.
-                            Realtime.ComponentInstallationItemHub.Instance.SendMessage(componentInstallationItemId, InstallationStatus.InProgress, companyDatabases[j].Id.ToString(), companyDatabases[j].Version);
+                            Realtime.ComponentInstallationItemHub.Instance.SendMessage(componentInstallationItemId, (int)InstallationStatus.InProgress, companyDatabases[j].Id.ToString(), companyDatabases[j].Version);
                             dbComponentsToInstall[i].DatabasesToRun.Add(new DatabasesToRun
                             {
                                 CompanyDatabaseId = companyDatabases[j].Id,
@@ -1225,7 +1233,7 @@ namespace SELDANOR.Deploy.Soldavik
 
                     // The id is stored on the request and kept for the return value. An empty id
                     // from the repository means nothing was enqueued.
-                    installRequestId = applicationInstallRequest.InstallationId = installationsRepository.EnqueueInstallation(applicationInstallRequest.ApplicationId, applicationInstallRequest.ApplicationVersionId.Value, deployVersion.Name, applicationInstallRequest.UserName);
+                    installRequestId = (Guid)(applicationInstallRequest.InstallationId = installationsRepository.EnqueueInstallation(applicationInstallRequest.ApplicationId, applicationInstallRequest.ApplicationVersionId.Value, deployVersion.Name, applicationInstallRequest.UserName));
 
                     if (installRequestId == Guid.Empty) { throw new HandledException("Cannot enqueue update!"); }
 

@@ -3,7 +3,7 @@ using SELDANOR.Deploy.Soldavik.APM.Service;
 using SELDANOR.Deploy.Soldavik.DatabaseServiceReference;
 using SELDANOR.Deploy.Soldavik.Services;
 using SELDANOR.Logger;
-using RS.WindowsServices;
+using SELDANOR.WindowsServices;
 using System;
 using System.ServiceModel;
 

@@ -1,7 +1,7 @@
 using SELDANOR.Deploy.Soldavik.DeployServiceReference;
 using SELDANOR.Platform.Entities.Deployment;
 using SELDANOR.Platform.Entities.Deployment.Requests;
-using RS.Web;
+using SELDANOR.Web;
 using System;
 using System.Collections.Generic;
 using System.Linq;

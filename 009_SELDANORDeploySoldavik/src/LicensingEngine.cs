@@ -177,7 +177,7 @@ namespace SELDANOR.Deploy.Soldavik
             {
                 var envGuid = new Guid(environment);
                 ConnectionData adminConData =
-                    new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(envGuid, reportError: true);
+                    new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(envGuid);
                 if (adminConData == null)
                 {
                     throw new HandledException("Unable to get environment connection string to administration database.");

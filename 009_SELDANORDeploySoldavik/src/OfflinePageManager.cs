@@ -99,7 +99,7 @@ namespace SELDANOR.Deploy.Soldavik
 
                 UsingServiceClient.Do(AgentCommunicator.BuildAgentServiceConsumer(agent.IP), (DeploySlaveServiceClient client) =>
                 {
-                    client.SetOfflineSiteAsync(ConnectionData, applicationInstallRequest.InstallationId.Value, componentsToSetOffline, support: false);
+                    client.SetOfflineSiteAsync(ConnectionData, applicationInstallRequest.InstallationId.Value, componentsToSetOffline, toDelete: false);
                 });
             }
         }
@@ -117,7 +117,7 @@ namespace SELDANOR.Deploy.Soldavik
 
                 UsingServiceClient.Do(AgentCommunicator.BuildAgentServiceConsumer(agent.IP), (DeploySlaveServiceClient client) =>
                 {
-                    client.SetOfflineSiteAsync(ConnectionData, applicationInstallRequest.InstallationId.Value, null, support: true);
+                    client.SetOfflineSiteAsync(ConnectionData, applicationInstallRequest.InstallationId.Value, null, toDelete: true);
                 });
             }
         }

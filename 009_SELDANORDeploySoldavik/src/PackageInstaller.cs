@@ -110,7 +110,7 @@ namespace SELDANOR.Deploy.Soldavik
                 this.agents.Add(localAgent);
             }
             else
-                this.agents = new AgentsRepository(connectionString).GetAgents(onlyActive: true);
+                this.agents = new AgentsRepository(connectionString).GetAgents(includeComponents: true);
 
             this.agentsToAgentInstallComponent = new Dictionary<Guid, Agent>();
             this.currentComponentIndex = -1;
@@ -164,7 +164,7 @@ namespace SELDANOR.Deploy.Soldavik
                         InstallLogTypes.Info,
                         applicationInstallRequest.ComponentId.ToString());
 
-                    PackageDownloader.Instance.DownloadPackage(applicationInstallRequest, DeployPackage, onlyDatabases: onlyDatabases);
+                    PackageDownloader.Instance.DownloadPackage(applicationInstallRequest, DeployPackage);
 
                     InstallLogger.Instance.AddInstallationLog(applicationInstallRequest, "Successfully downloaded package.",
                       InstallLogTypes.Info,

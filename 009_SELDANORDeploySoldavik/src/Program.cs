@@ -23,7 +23,8 @@ namespace SELDANOR.Deploy.Soldavik
              SecurityProtocolType.Tls11 |
              SecurityProtocolType.Tls12;
 
-            if (System.Environment.UserInteractive)
+            // Mono reports UserInteractive false always; there only mono-service means a service start.
+            if (System.Environment.UserInteractive || (Type.GetType("Mono.Runtime") != null && !System.Environment.GetCommandLineArgs()[0].EndsWith("mono-service.exe")))
             {
                 var options = new Options();
                 CommandLine.Parser.Default.ParseArguments(args, options);
@@ -70,7 +71,7 @@ namespace SELDANOR.Deploy.Soldavik
 
         private static void Test()
         {
-            SELDANOR.Licensing.LicensingEngine.Instance.SendEmail();
+            LicensingEngine.Instance.SendEmail();
         }
     }
 }

@@ -140,7 +140,7 @@ namespace SELDANOR.Deploy.Soldavik
                 Guid operationId = DeployEngine.Instance.QueueApplicationInstall(installRequest as ApplicationInstallRequest);
 
                 //set installation inside platform database
-                InstallationsRepository repo = new InstallationsRepository(Configuration.GetConnectionString(installRequest.ConnectionData, reportError: true));
+                InstallationsRepository repo = new InstallationsRepository(Configuration.GetConnectionString(installRequest.ConnectionData));
                 repo.StartScheduledInstallation(operationId, scheduledInstallation.Id);
             }
             catch (Exception ex)
@@ -148,7 +148,7 @@ namespace SELDANOR.Deploy.Soldavik
                 Log.Error(ex);
 
                 //set installation expired
-                InstallationsRepository repo = new InstallationsRepository(Configuration.GetConnectionString(installRequest.ConnectionData, reportError: true));
+                InstallationsRepository repo = new InstallationsRepository(Configuration.GetConnectionString(installRequest.ConnectionData));
                 // The catch opens its own repository because the one in the try may never have
                 // been created.
                 repo.SetScheduledInstallationExpired(scheduledInstallation.Id);
@@ -170,7 +170,7 @@ namespace SELDANOR.Deploy.Soldavik
                 try
                 {
                     //get all schedules installations
-                    InstallationsRepository installRepo = new InstallationsRepository(Configuration.GetConnectionString(envRepo.GetEnvironmentConnectionData(env.Id, reportError: true), reportError: true));
+                    InstallationsRepository installRepo = new InstallationsRepository(Configuration.GetConnectionString(envRepo.GetEnvironmentConnectionData(env.Id)));
                     var scheduledInstallations = installRepo.GetEnvironmentScheduledInstallations();
 
                     lock (installRequests)

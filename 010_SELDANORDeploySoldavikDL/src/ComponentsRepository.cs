@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using SELDANOR.Common;
 using SELDANOR.Platform.Entities.Deployment;
-using SELDANOR.Platform.Entities.Deployment.Actions;
 using SELDANOR.Platform.Entities.Deployment.Initialization;
 using Component = SELDANOR.Platform.Entities.Deployment.Initialization.Component;
 
@@ -76,7 +75,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			return keyvalue.Value;
 		}
 
-		public void RegisterComponents(List<Component> components)
+		public void RegisterComponents(List<Platform.Entities.Deployment.Initialization.Component> components)
 		{
 			if(components == null || !components.Any())
 			{
@@ -87,7 +86,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 				var comp = this.DataContext.Components.FirstOrDefault(el => el.Id == component.Id);
 				if(comp == null)
 				{
-					comp = new SELDANOR.Platform.Entities.Deployment.Component()
+					comp = new Component()
 					{
 						Id = component.Id
 					};
@@ -117,7 +116,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 				return;
 			}
 			DataContext.InstalledApplicationComponents.Add(
-				new SELDANOR.Platform.Entities.Deployment.InstalledApplicationComponent()
+				new InstalledApplicationComponent()
 				{
 					Id = Guid.NewGuid(),
 					ComponentId = componentId,
@@ -127,7 +126,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			DataContext.SaveChanges();
 		}
 
-		public void RegisterComponentToAgent(Guid agentId, Component component)
+		public void RegisterComponentToAgent(Guid agentId, Platform.Entities.Deployment.Initialization.Component component)
 		{
 			if(component==null)
 			{
@@ -159,7 +158,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 
 		}
 
-		public List<Platform.Entities.Deployment.Component> GetComponentsOfType(ComponentTypes type)
+		public List<Component> GetComponentsOfType(ComponentTypes type)
 		{
 			return DataContext.Components.Where(c => (ComponentTypes)c.Type == type && c.IsActive).ToList();
 		}

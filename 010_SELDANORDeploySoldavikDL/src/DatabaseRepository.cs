@@ -101,6 +101,30 @@ namespace SELDANOR.Deploy.Soldavik.DL
             return version.ToString();
         }
 
+        public List<CompanyDatabase> GetDatabasesToAutomaticallyUpdate(Guid applicationId)
+        {
+            var databases = DataContext.CompanyDatabases.Where(cd => cd.CompanyApplication.ApplicationId == applicationId).Select(cd => new CompanyDatabase()
+            {
+                Id = cd.Id,
+                Database = cd.DatabaseName,
+                Instance = cd.Instance.Name,
+                Username = cd.Instance.Username,
+                Password = cd.Instance.Password,
+                CompanyId = cd.CompanyApplication.CompanyId
+            }).ToList();
+
+            foreach (var db in databases.ToList())
+            {
+                db.Password = Decode(db.Password);
+                var version = GetDatabaseVersion(db);
+                if (string.IsNullOrWhiteSpace(version))
+                    databases.Remove(db);
+                else db.Version = version;
+            }
+
+            return databases;
+        }
+
         public List<CompanyDatabase> GetDatabasesToAutomaticallyUpdateByIds(List<Guid> companyDatabaseIds)
         {
             if (companyDatabaseIds == null || !companyDatabaseIds.Any()) return null;

@@ -74,7 +74,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
         /// <param name="isPrimary">if set to <c>true</c> [is primary].</param>
         public SQLInstance GetSQLInstance(Guid environmentId, bool isPrimary = true)
         {
-            return DataContext.EnvironmentInstances.Where(el => el.EnvironmentId == environmentId && el.SQLInstance != null).Select(el => el.SQLInstance).FirstOrDefault();
+            return DataContext.EnvironmentInstances.Where(el => el.EnvironmentId == environmentId && el.IsPrimary == isPrimary && el.SQLInstance != null).Select(el => el.SQLInstance).FirstOrDefault();
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			var server = DataContext.Servers.FirstOrDefault(el => el.IP == ip);
 			if (server == null)
 			{
-				server = new SELDANOR.Platform.Entities.Deployment.Server()
+				server = new Server()
 				{
 					IP = ip,
 					Name = name
@@ -124,7 +124,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			var deployServer = DataContext.Servers.FirstOrDefault(el => el.IP == ip);
 			if (deployServer == null)
 			{
-				deployServer = new Platform.Entities.Deployment.Server() { IP = ip };
+				deployServer = new Server() { IP = ip };
 				DataContext.Servers.Add(deployServer);
 			}
 			deployServer.Name = machineName;
@@ -155,7 +155,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 		{
 			RegisterMasterStage(stageId, stageName);
 
-			var env = new SELDANOR.Platform.Entities.Deployment.Environment()
+			var env = new Environment()
 				{
 					Id = Guid.NewGuid(),
 					Name = name,
@@ -168,7 +168,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			
 			if(env.EnvironmentInstances == null || !env.EnvironmentInstances.Any(el => el.SQLInstance.Id == sqlInstanceId))
 			{
-				this.DataContext.EnvironmentInstances.Add(new SELDANOR.Platform.Entities.Deployment.EnvironmentInstance()
+				this.DataContext.EnvironmentInstances.Add(new EnvironmentInstance()
 				{
 					Id = Guid.NewGuid(),
 					EnvironmentId = env.Id,
@@ -180,7 +180,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			{
 				if(sqlInstanceId != logSqlInstanceId)
 				{
-					this.DataContext.EnvironmentInstances.Add(new SELDANOR.Platform.Entities.Deployment.EnvironmentInstance()
+					this.DataContext.EnvironmentInstances.Add(new EnvironmentInstance()
 					{
 						Id = Guid.NewGuid(),
 						EnvironmentId = env.Id,
@@ -192,7 +192,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			
 			if (!env.ServerEnvironments.Any(el => el.ServerId == serverId))
 			{
-				env.ServerEnvironments.Add(new SELDANOR.Platform.Entities.Deployment.ServerEnvironment()
+				env.ServerEnvironments.Add(new ServerEnvironment()
 				{
 					DateAdded = DateTime.Now,
 					ServerId = serverId
@@ -200,7 +200,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			}
 			if (!env.ServerEnvironments.Any(el => el.ServerId == deploySqlServerId))
 			{
-				env.ServerEnvironments.Add(new SELDANOR.Platform.Entities.Deployment.ServerEnvironment()
+				env.ServerEnvironments.Add(new ServerEnvironment()
 				{
 					DateAdded = DateTime.Now,
 					ServerId = deploySqlServerId
@@ -208,7 +208,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 			}
 			if (!env.ServerEnvironments.Any(el => el.ServerId == deployLogSqlServerId))
 			{
-				env.ServerEnvironments.Add(new SELDANOR.Platform.Entities.Deployment.ServerEnvironment()
+				env.ServerEnvironments.Add(new ServerEnvironment()
 				{
 					DateAdded = DateTime.Now,
 					ServerId = deployLogSqlServerId

@@ -1,7 +1,5 @@
 namespace SELDANOR.Deploy.Soldavik.DL
 {
-    using Platform.Entities.Deployment.Composition;
-    using Platform.Entities.Enumerations.Deployment;
     using System;
     using System.Collections.Generic;
     using System.Data.Entity;

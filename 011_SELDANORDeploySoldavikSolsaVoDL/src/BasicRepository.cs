@@ -1,7 +1,7 @@
 namespace SELDANOR.Deploy.Soldavik.SolsaVo.DL
 {
     using SELDANOR.Common.Extensions;
-    using RS.Data;
+    using SELDANOR.Data;
     using System.Data.Entity.Infrastructure;
     using System.Data.Entity.Validation;
     using System.Linq.Expressions;

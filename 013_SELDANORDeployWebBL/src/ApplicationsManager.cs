@@ -20,6 +20,8 @@ namespace SELDANOR.Deploy.Web.BL
     using SELDANOR.Platform.Entities.Deployment;
     using Application = Web.DomainModel.Application;
     using Component = DAL.Component;
+    using InstallationFile = Web.DomainModel.InstallationFile;
+    using ApplicationVersion = SELDANOR.Platform.Entities.Build.ApplicationVersion;
 
     public class ApplicationsManager : BaseManager
     {
@@ -89,7 +91,8 @@ namespace SELDANOR.Deploy.Web.BL
                             DeployRelativePath = el.DeployRelativePath,
                             Id = el.Id,
                             IsActive = el.IsActive,
-                            Name = el.Name
+                            Name = el.Name,
+                            Type = (short)el.Type
                         }).ToList()
                 : null;
 

@@ -13,6 +13,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
+using InstallationLog = SELDANOR.Deploy.Web.DomainModel.InstallationLog;
+using InstallationComponentItem = SELDANOR.Deploy.Web.DomainModel.InstallationComponentItem;
 
 namespace SELDANOR.Deploy.Web.BL
 {

@@ -15,9 +15,10 @@ using System.Linq;
 namespace SELDANOR.Deploy.Web.BL
 {
     using SELDANOR.Common;
-    using SELDANOR.Platform.Entities;
     using SELDANOR.Platform.Entities.Deployment;
     using Component = Web.DomainModel.Component;
+    using ApplicationVersion = Web.DomainModel.ApplicationVersion;
+    using Server = Web.DomainModel.Server;
 
     public class ComponentsManager : BaseManager
     {

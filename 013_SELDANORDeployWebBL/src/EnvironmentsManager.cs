@@ -13,11 +13,11 @@ using System;
 using System.Collections.Generic;
 using DALServerEnvironment = SELDANOR.Deploy.Web.DAL.ServerEnvironment;
 using Environment = SELDANOR.Deploy.Web.DomainModel.Environment;
+using Server = SELDANOR.Deploy.Web.DomainModel.Server;
+using ServerEnvironment = SELDANOR.Deploy.Web.DomainModel.ServerEnvironment;
 
 namespace SELDANOR.Deploy.Web.BL
 {
-    using SELDANOR.Platform.Entities;
-
     public class EnvironmentsManager : BaseManager
     {
         #region Constructor

@@ -10,6 +10,8 @@ using SELDANOR.Deploy.Web.DomainModel;
 using SELDANOR.Web;
 using System;
 using System.Collections.Generic;
+using Server = SELDANOR.Deploy.Web.DomainModel.Server;
+using ServerEnvironment = SELDANOR.Deploy.Web.DomainModel.ServerEnvironment;
 
 namespace SELDANOR.Deploy.Web.BL
 {

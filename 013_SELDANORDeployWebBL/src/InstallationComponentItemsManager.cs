@@ -7,6 +7,7 @@ using SELDANOR.Deploy.Web.DAL;
 using SELDANOR.Deploy.Web.DomainModel;
 using System;
 using System.Collections.Generic;
+using InstallationLog = SELDANOR.Deploy.Web.DomainModel.InstallationLog;
 
 namespace SELDANOR.Deploy.Web.BL
 {

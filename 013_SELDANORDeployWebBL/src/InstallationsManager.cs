@@ -14,6 +14,8 @@ using System.Collections.Generic;
 namespace SELDANOR.Deploy.Web.BL
 {
     using SELDANOR.Platform.Entities.Deployment;
+    using Installation = Web.DomainModel.Installation;
+    using InstallationLog = Web.DomainModel.InstallationLog;
 
     public class InstallationsManager : BaseManager
     {

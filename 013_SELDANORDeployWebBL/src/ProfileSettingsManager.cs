@@ -85,6 +85,7 @@ namespace SELDANOR.Deploy.Web.BL
                                    {
                                        Id = el.Id,
                                        Name = el.Name,
+                                       IsDefault = el.IsDefault,
                                        MasterProfileId = el.MasterProfileId,
                                        Profiles = GetChildren(allProfiles, el.Id)
                                    }).ToList();
@@ -100,6 +101,7 @@ namespace SELDANOR.Deploy.Web.BL
                                    {
                                        Id = el.Id,
                                        Name = el.Name,
+                                       IsDefault = el.IsDefault,
                                        MasterProfileId = el.MasterProfileId,
                                        Parent = el.Parent,
                                        Profiles = GetChildren(profiles, el.Id)

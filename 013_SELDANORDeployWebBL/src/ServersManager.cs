@@ -3,6 +3,7 @@ using SELDANOR.Deploy.Web.DAL;
 using SELDANOR.Deploy.Web.DomainModel;
 using System;
 using System.Collections.Generic;
+using Server = SELDANOR.Deploy.Web.DomainModel.Server;
 
 namespace SELDANOR.Deploy.Web.BL
 {

@@ -3,6 +3,7 @@ using SELDANOR.Deploy.Web.DAL;
 using SELDANOR.Deploy.Web.DomainModel;
 using System;
 using System.Collections.Generic;
+using Stage = SELDANOR.Deploy.Web.DomainModel.Stage;
 
 namespace SELDANOR.Deploy.Web.BL
 {

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Environment = SELDANOR.Deploy.Web.DomainModel.Environment;
+using Version = System.Version;
 
 namespace SELDANOR.Deploy.Web.BL
 {
@@ -94,7 +95,7 @@ namespace SELDANOR.Deploy.Web.BL
                         result = false;
                     }
                 }
-                isRunning = !result;
+                isRunning = false;
                 return result;
             }
             else if (packageName == "soldavik")

@@ -50,7 +50,7 @@ namespace SELDANOR.Deploy.Web.DAL
                 app.Name = application.Name;
             }
             DataContext.SaveChanges();
-            return application.Id;
+            return app != null ? app.Id : application.Id;
         }
 
         public void SaveApplicationSourcePublicKey(Guid applicationId, byte[] sourcePublicKey)
@@ -82,18 +82,21 @@ namespace SELDANOR.Deploy.Web.DAL
             else
             {
                 application.Name = name;
-                if (application.Installation == null)
+            }
+
+            if (application.Installation == null)
+            {
+                application.Installation = new Installation()
                 {
-                    application.Installation = new Installation()
-                    {
-                        Id = Guid.NewGuid(),
-                        DateAdded = DateTime.Now,
-                        StartDate = DateTime.Now,
-                        EndDate = DateTime.Now,
-                        VersionName = versionName,
-                        ApplicationVersionId = applicationVersionId
-                    };
-                }
+                    Id = Guid.NewGuid(),
+                    ApplicationId = applicationId,
+                    Status = (int)InstallationStatus.Success,
+                    DateAdded = DateTime.Now,
+                    StartDate = DateTime.Now,
+                    EndDate = DateTime.Now,
+                    VersionName = versionName,
+                    ApplicationVersionId = applicationVersionId
+                };
             }
 
             SaveInstalledApplicationComponents(application, components);

@@ -50,6 +50,117 @@ namespace SELDANOR.Deploy.Web.DAL
         }
 
         /// <summary>
+        /// Returns the company databases of the given applications.
+        /// </summary>
+        /// <param name="componentApplications">Component id → application id</param>
+        public List<DomainModel.CompanyDatabase> GetCompanyDatabases(Dictionary<Guid, Guid> componentApplications)
+        {
+            var result = new List<DomainModel.CompanyDatabase>();
+            if (componentApplications == null)
+                return result;
+
+            foreach (var componentApplication in componentApplications)
+            {
+                var componentId = componentApplication.Key;
+                var applicationId = componentApplication.Value;
+
+                var databases = DataContext.CompanyDatabases.Where(cd => cd.CompanyApplication.ApplicationId == applicationId)
+                    .OrderBy(cd => cd.DatabaseName)
+                    .Select(cd => new DomainModel.CompanyDatabase()
+                    {
+                        CompanyDatabaseId = cd.Id,
+                        DatabaseName = cd.DatabaseName,
+                        DatabaseVersion = cd.Version,
+                        AutomaticUpdate = cd.CompanyApplication.Company.AutomaticUpdate,
+                        ComponentId = componentId,
+                        IsAdmin = cd.CompanyApplication.ApplicationId == AdminApplicationId,
+                        ConnectionData = new ConnectionData()
+                        {
+                            Instance = cd.Instance.Name,
+                            Database = cd.DatabaseName,
+                            Username = cd.Instance.Username,
+                            Password = cd.Instance.Password
+                        }
+                    }).ToList();
+
+                foreach (var database in databases)
+                    database.InstallationComponentItem = GetCompanyDatabaseInstallations(database.DatabaseName, 1).FirstOrDefault();
+
+                result.AddRange(databases);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Sets the automatic update flag of the company that owns the given database.
+        /// </summary>
+        public void SetDatabaseAutomaticUpdate(Guid companyDatabaseId, bool automaticUpdate)
+        {
+            var company = DataContext.CompanyDatabases.Where(cd => cd.Id == companyDatabaseId).Select(cd => cd.CompanyApplication.Company).FirstOrDefault();
+            if (company == null)
+                throw new HandledException("Company database not found!");
+
+            company.AutomaticUpdate = automaticUpdate;
+            DataContext.SaveChanges();
+        }
+
+        /// <summary>
+        /// Returns the log entries (installation and agent logs) of the given installation.
+        /// </summary>
+        public List<DomainModel.InstallationLog> GetCompanyDatabaseLogsByInstallationId(Guid installationId)
+        {
+            var logs = DataContext.InstallationLogs.Where(il => il.InstallationId == installationId)
+                        .Select(il => new DomainModel.InstallationLog()
+                        {
+                            Id = il.Id,
+                            InstallationId = il.InstallationId,
+                            Date = il.Date,
+                            Message = il.Message,
+                            Type = il.Type
+                        })
+                        .ToList();
+
+            var logsAgents = DataContext.AgentInstallationComponentsLogs.Where(aicl => aicl.AgentInstallationComponent.InstallationComponent.InstallationId == installationId)
+                        .Select(aicl => new DomainModel.InstallationLog()
+                        {
+                            Id = aicl.Id,
+                            InstallationId = installationId,
+                            Date = aicl.Date,
+                            Message = aicl.Message,
+                            Type = aicl.Type
+                        })
+                        .ToList();
+
+            return logs.Union(logsAgents).OrderBy(el => el.Date).ToList();
+        }
+
+        /// <summary>
+        /// Returns the HRP admin database: profile setting SAASDatabaseName of the model company.
+        /// </summary>
+        public DomainModel.CompanyDatabase GetHRPAdminCompanyDatabase()
+        {
+            var adminDatabaseName = DataContext.ProfileSettings.Where(el => el.Name == "SAASDatabaseName").Select(el => el.Value).FirstOrDefault();
+            var modelCompanyId = Guid.Parse("606E4709-B4A1-485C-A05A-C176A306B191");
+
+            return DataContext.CompanyDatabases.Where(cd => cd.DatabaseName == adminDatabaseName && cd.CompanyApplication.CompanyId == modelCompanyId)
+                .Select(cd => new DomainModel.CompanyDatabase()
+                {
+                    CompanyDatabaseId = cd.Id,
+                    DatabaseName = cd.DatabaseName,
+                    DatabaseVersion = cd.Version,
+                    IsAdmin = true,
+                    ConnectionData = new ConnectionData()
+                    {
+                        Instance = cd.Instance.Name,
+                        Database = cd.DatabaseName,
+                        Username = cd.Instance.Username,
+                        Password = cd.Instance.Password
+                    }
+                }).FirstOrDefault();
+        }
+
+        /// <summary>
         /// Returns the log entries of the latest installation for the company database with the given name.
         /// </summary>
         /// <param name="database">Database name</param>
@@ -137,7 +248,7 @@ namespace SELDANOR.Deploy.Web.DAL
 
                 providedDB.RunQuery("[Deploy].[GetDatabaseComponentsInfo]", (reader) =>
                 {
-                    version.Version = DataConverter.ToString(reader["Version"], "");
+                    version.Version = DataConverter.ToString(reader["Version"], null);
 
                     if (version.Version == null)
                         throw new HandledException("There is no successful installation on the current application!");

@@ -19,7 +19,7 @@ namespace SELDANOR.Deploy.Web.DAL
         {
         }
 
-        public List<Component> GetApplicationComponents(Guid applicationId, String ip)
+        public List<DomainModel.Component> GetApplicationComponents(Guid applicationId, String ip)
         {
             Guid installedApplicationId = DataContext.InstalledApplications.FirstOrDefault(el => el.ApplicationId == applicationId).Id;
             var components =
@@ -30,7 +30,7 @@ namespace SELDANOR.Deploy.Web.DAL
                                 item => item.InstalledApplicationId == installedApplicationId))
                     .Select(
                         el =>
-                            new Component
+                            new DomainModel.Component
                             {
                                 Id = el.Id,
                                 Name = el.Name,
@@ -38,7 +38,7 @@ namespace SELDANOR.Deploy.Web.DAL
                                     el.AgentComponents.Where(item => item.ComponentId == el.Id)
                                         .Select(
                                             item =>
-                                                new Server
+                                                new DomainModel.Server
                                                 {
                                                     Id = DataContext.Servers.FirstOrDefault(element => element.IP == item.Agent.IP).IP != null ? DataContext.Servers.FirstOrDefault(element => element.IP == item.Agent.IP).Id : 0, Name = DataContext.Servers.FirstOrDefault(element => element.IP == item.Agent.IP).IP != null ? DataContext.Servers.FirstOrDefault(element => element.IP == item.Agent.IP).Name : null, ComponentVersion = item.Version, AgentId = item.Agent.Id, AgentComponentId = item.Id, IsAgentActive = item.IsActive
                                                 })
@@ -50,12 +50,12 @@ namespace SELDANOR.Deploy.Web.DAL
             return components.OrderBy(el => el.Name).ToList();
         }
 
-        public List<Component> GetComponentsWithoutServer()
+        public List<DomainModel.Component> GetComponentsWithoutServer()
         {
-            List<Component> components =
+            List<DomainModel.Component> components =
                 DataContext.Components.Include(t => t.AgentComponents)
                     .Where(el => el.IsActive && el.AgentComponents.Count == 0)
-                    .Select(el => new Component { Name = el.Name })
+                    .Select(el => new DomainModel.Component { Name = el.Name })
                     .ToList();
 
             return components;
@@ -73,7 +73,7 @@ namespace SELDANOR.Deploy.Web.DAL
             DataContext.SaveChanges();
         }
 
-        public List<Server> GetServersWithoutSpecifiedComponent(Guid componentId, Guid environmentId)
+        public List<DomainModel.Server> GetServersWithoutSpecifiedComponent(Guid componentId, Guid environmentId)
         {
             List<Agent> allAgents = DataContext.Agents.ToList();
             List<Agent> enabledAgents =
@@ -89,14 +89,14 @@ namespace SELDANOR.Deploy.Web.DAL
 
             if (agents != null && servers != null)
             {
-                serversWithAgents = new List<Server>();
+                serversWithAgents = new List<DomainModel.Server>();
                 foreach (Agent agent in agents)
                 {
                     if (servers.Any(el => el.Server.IP == agent.IP))
                     {
                         var server = servers.FirstOrDefault(item => item.Server.IP == agent.IP).Server;
                         serversWithAgents.Add(
-                            new Server { Name = server.Name,
+                            new DomainModel.Server { Name = server.Name,
                                          IP = agent.IP,
                                          AgentId = agent.Id,
                                          Id = server.Id });
@@ -135,13 +135,13 @@ namespace SELDANOR.Deploy.Web.DAL
             return agentComponent.Id;
         }
 
-        public List<Component> GetActiveDatabaseComponents()
+        public List<DomainModel.Component> GetActiveDatabaseComponents()
         {
             var components =
                 DataContext.AgentComponents.Include(t => t.Component).Where(el => el.Component.Type == 4 && el.IsActive)
                     .Select(
                         el =>
-                            new Component
+                            new DomainModel.Component
                             {
                                 Id = el.Component.Id,
                                 DeployName = el.Component.DeployName,
@@ -155,7 +155,7 @@ namespace SELDANOR.Deploy.Web.DAL
             return components.ToList();
         }
 
-        public List<Component> GetComponents(Guid applicationId)
+        public List<DomainModel.Component> GetComponents(Guid applicationId)
         {
             var components =
                 DataContext.Components.Include(t => t.InstalledApplicationComponents).Include(t => t.AgentComponents).Where(
@@ -166,7 +166,7 @@ namespace SELDANOR.Deploy.Web.DAL
                         el.InstalledApplicationComponents.Any(iac => iac.InstalledApplication.ApplicationId == applicationId))
                     .Select(
                         el =>
-                            new Component
+                            new DomainModel.Component
                             {
                                 Name = el.Name,
                                 Type = (ComponentTypes)el.Type,
@@ -206,7 +206,7 @@ namespace SELDANOR.Deploy.Web.DAL
             return components.ToList();
         }
 
-        public List<Component> GetInstallationComponents(Guid installationId, Int32 serverId)
+        public List<DomainModel.Component> GetInstallationComponents(Guid installationId, Int32 serverId)
         {
             var agent = DataContext.Agents.Where(el => el.IP == DataContext.Servers.FirstOrDefault(s => s.Id == serverId).IP).Select(el => el.Id).FirstOrDefault();
 
@@ -214,7 +214,7 @@ namespace SELDANOR.Deploy.Web.DAL
 				el.AgentId == agent &&
 				el.InstallationComponent.InstallationId == installationId)
                 .Select(el =>
-                    new Component
+                    new DomainModel.Component
                     {
                         Id = el.InstallationComponent.ComponentId,
                         Name = el.InstallationComponent.Component.Name,

@@ -35,7 +35,7 @@ namespace SELDANOR.Deploy.Web.DAL
 								LogDatabase = el.EnvironmentInstances.Where(ei => el.EnvironmentInstances.Count == 1 || !ei.IsPrimary)
 									.Select(ei => new SELDANOR.Data.ConnectionData
 									{
-										Database = el.Database, 
+										Database = el.LogDatabase, 
 										Instance = ei.SQLInstance.Name, 
 										Username = ei.SQLInstance.Username, 
 										Password = ei.SQLInstance.Password
@@ -76,7 +76,7 @@ namespace SELDANOR.Deploy.Web.DAL
 				LogDatabase = environment.EnvironmentInstances.Where(ei => environment.EnvironmentInstances.Count == 1 || !ei.IsPrimary)
 									.Select(ei => new SELDANOR.Data.ConnectionData
 									{
-										Database = environment.Database, 
+										Database = environment.LogDatabase, 
 										Instance = ei.SQLInstance.Name, 
 										Username = ei.SQLInstance.Username, 
 										Password = ei.SQLInstance.Password
@@ -169,6 +169,8 @@ namespace SELDANOR.Deploy.Web.DAL
 			int adminSqlInstance = sqlInstancesRepository.AddOrUpdateInstance(environment.AdminDatabase);
 			int logSqlInstance = sqlInstancesRepository.AddOrUpdateInstance(environment.LogDatabase);
 
+			DataContext.EnvironmentInstances.RemoveRange(existingEnvironment.EnvironmentInstances.Where(el => el.SQLInstanceId != adminSqlInstance && el.SQLInstanceId != logSqlInstance).ToList());
+
 			if (!existingEnvironment.EnvironmentInstances.Any(el => el.SQLInstanceId == adminSqlInstance))
 			{
 				var instance = new EnvironmentInstance
@@ -211,7 +213,7 @@ namespace SELDANOR.Deploy.Web.DAL
 			}
 
 			DataContext.SaveChanges();
-			return serverEnvironment.Id;
+			return existingServerEnvironment != null ? existingServerEnvironment.Id : serverEnvironment.Id;
 		}
 
 		public List<DomainModel.Server> GetEnvironmentServers(DomainModel.Environment environment)
@@ -232,8 +234,8 @@ namespace SELDANOR.Deploy.Web.DAL
 					if (agent == null)
 						continue;
 
-					Version curCalraliaVersion = null;
-					Version.TryParse(agent.CalraliaVersion, out curCalraliaVersion);
+					System.Version curCalraliaVersion = null;
+					System.Version.TryParse(agent.CalraliaVersion, out curCalraliaVersion);
 					server.CalraliaVersion = curCalraliaVersion;					
 				}
 			}
@@ -275,7 +277,7 @@ namespace SELDANOR.Deploy.Web.DAL
 				LogDatabase = environment.EnvironmentInstances.Where(ei => environment.EnvironmentInstances.Count == 1 || !ei.IsPrimary)
 									.Select(ei => new SELDANOR.Data.ConnectionData
 									{
-										Database = environment.Database, 
+										Database = environment.LogDatabase, 
 										Instance = ei.SQLInstance.Name, 
 										Username = ei.SQLInstance.Username, 
 										Password = ei.SQLInstance.Password

@@ -38,7 +38,7 @@ namespace SELDANOR.Deploy.Web.DAL
 		{
 			var existingServer = DataContext.Servers.FirstOrDefault(el => el.Id == server.Id);
 			//get agent
-			var existingAgent = existingServer != null ? DataContext.Agents.FirstOrDefault(el => el.IP == existingServer.IP) : null;
+			var existingAgent = existingServer != null ? DataContext.Agents.FirstOrDefault(el => el.IP == existingServer.IP) : DataContext.Agents.FirstOrDefault(el => el.IP == server.IP);
 			if (existingServer == null)
 			{
 				existingServer = new Server();
@@ -53,14 +53,14 @@ namespace SELDANOR.Deploy.Web.DAL
 			{
 				existingAgent = new Agent
 				{
-					Id = Guid.NewGuid()
+					Id = Guid.NewGuid(),
+					DateCreated = DateTime.Now
 				};
 				DataContext.Agents.Add(existingAgent);
 			}
 
 			existingAgent.IP = server.IP;
 			existingAgent.Name = server.Name;
-			existingAgent.DateCreated = DateTime.Now;
 			existingAgent.IsActive = true;
 
 
@@ -93,6 +93,7 @@ namespace SELDANOR.Deploy.Web.DAL
 
 			if (server != null)
 			{
+				DataContext.ServerEnvironments.RemoveRange(server.ServerEnvironments);
 				DataContext.Servers.Remove(server);
 			}
 			

@@ -6,6 +6,8 @@ using System.Data.Entity;
 using System.Data.Entity.SqlServer;
 using System.Linq;
 using System.Linq.Expressions;
+using InstallationStatus = SELDANOR.Deploy.Web.DomainModel.InstallationStatus;
+using ComponentTypes = SELDANOR.Deploy.Web.DomainModel.ComponentTypes;
 
 namespace SELDANOR.Deploy.Web.DAL
 {
@@ -37,7 +39,7 @@ namespace SELDANOR.Deploy.Web.DAL
                              .OrderByDescending(el => el.DateAdded)
                              .ThenBy(el => el.EndDate)
                              .Where(el => el.ApplicationId == applicationId)
-                             .Where(el => el.InstallationComponents.Count == 0 || el.InstallationComponents.Any(ic => ic.Component.Type != ComponentTypes.Database))
+                             .Where(el => el.InstallationComponents.Count == 0 || el.InstallationComponents.Any(ic => ic.Component.Type != (short)ComponentTypes.Database))
                              .Select(el => new DomainModel.Installation()
                              {
                                  Id = el.Id,
@@ -91,11 +93,11 @@ namespace SELDANOR.Deploy.Web.DAL
             }
 
             var scheduledInstallations = DataContext.ScheduledInstallations
-                                        .Where(el => el.IsExpired == false && el.InstallationId == null)
+                                        .Where(el => el.IsExpired == false && el.InstallationId == null && el.InstalledApplication.ApplicationId == applicationId)
                                         .Select(el => new DomainModel.Installation()
                                         {
                                             Id = null,
-                                            ApplicationId = el.ApplicationId,
+                                            ApplicationId = el.InstalledApplication.ApplicationId,
                                             DateAdded = el.ScheduledDate,
                                             EndDate = null,
                                             StartDate = el.ScheduledDate,
@@ -149,9 +151,9 @@ namespace SELDANOR.Deploy.Web.DAL
                  .OrderByDescending(el => el.StartDate)
                  .Where(el => el.ApplicationId == applicationId
                         && ((isSuccessfull == false)
-                            || (isSuccessfull && (el.Status == (int)InstallationStatus.CompletedSuccessfull || el.Status == (int)InstallationStatus.CompletedUnsuccessfull)))
+                            || (isSuccessfull && (el.Status == (int)InstallationStatus.CompletedSuccessfull || el.Status == (int)InstallationStatus.PartialSuccess)))
                         && el.EndDate.HasValue
-                        && el.InstallationComponents.Any(ic => ic.Component.Type != ComponentTypes.Database))
+                        && el.InstallationComponents.Any(ic => ic.Component.Type != (short)ComponentTypes.Database))
                  .Select(el => new DomainModel.Installation()
                  {
                      Id = el.Id,
@@ -270,7 +272,7 @@ namespace SELDANOR.Deploy.Web.DAL
             }
 
             return DataContext.AgentInstallationComponentsLogs
-                    .Where(el => el.AgentInstallationComponent.InstallationComponentId == installationComponentId && el.Tags == tags)
+                    .Where(el => el.AgentInstallationComponent.InstallationComponentId == installationComponentId && el.Tags == tags && (filter == 0 || el.Type == filter))
                     .Count();
         }
         #endregion

@@ -47,7 +47,7 @@ namespace SELDANOR.Deploy.Web.DAL
         public void RegisterAgent(string name, string ip)
         {
             Server server = new Server { Name = name, IP = ip };
-            Agent agent = new Agent { Name = name, IP = ip };
+            Agent agent = new Agent { Id = System.Guid.NewGuid(), Name = name, IP = ip, DateCreated = System.DateTime.Now, IsActive = true };
             DataContext.Servers.Add(server);
             DataContext.Agents.Add(agent);
             DataContext.SaveChanges();

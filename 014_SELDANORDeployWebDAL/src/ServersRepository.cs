@@ -13,7 +13,7 @@ namespace SELDANOR.Deploy.Web.DAL
         public List<DxEntities.Server> GetServers(Guid environmentId)
         {
 
-            var existing = DataContext.ServerEnvironments.Select(el => el.Server).ToList();
+            var existing = DataContext.ServerEnvironments.Where(el => el.EnvironmentId == environmentId).Select(el => el.Server).ToList();
             var servers = DataContext.Servers.ToList().Except(existing).ToList();
 
             var result = servers.Select(el => new DxEntities.Server
@@ -28,7 +28,7 @@ namespace SELDANOR.Deploy.Web.DAL
         public void RegisterAgent(string name, string ip)
         {
             Server server = new Server { Name = name, IP = ip };
-            Agent agent = new Agent { Name = name, IP = ip };
+            Agent agent = new Agent { Id = Guid.NewGuid(), Name = name, IP = ip, DateCreated = System.DateTime.Now, IsActive = true };
             DataContext.Servers.Add(server);
             DataContext.Agents.Add(agent);
             DataContext.SaveChanges();

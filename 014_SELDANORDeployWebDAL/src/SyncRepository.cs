@@ -1,5 +1,4 @@
 using SELDANOR.Data;
-using SELDANOR.Deploy.Web.DomainModel.Services;
 using SELDANOR.Platform.Entities.Deployment;
 using System;
 using System.Collections.Generic;

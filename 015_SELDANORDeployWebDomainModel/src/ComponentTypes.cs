@@ -4,6 +4,8 @@ namespace SELDANOR.Deploy.Web.DomainModel {
         WebApplication = 1,
         WebService = 2,
         WindowsService = 3,
-        Database = 4
+        Database = 4,
+        // value unknown; 5 and 6 are left to Platform.Entities.Deployment.ComponentTypes (ApplicationSourceCode, HarmonizedApplicationVersion)
+        DNCAgent = 7
     }
 }

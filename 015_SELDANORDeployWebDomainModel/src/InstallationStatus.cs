@@ -7,6 +7,13 @@ namespace SELDANOR.Deploy.Web.DomainModel {
         PartialSuccess = 4,
         None = 5,
         Skipped = 6,
-        Scheduled = 7
+        Scheduled = 7,
+        // Names the DAL/BL use for the stored values (same numbering as Platform.Entities.Deployment.InstallationStatus)
+        Ordered = Queued,
+        Inprogress = Installing,
+        CompletedUnsuccessfull = Failed,
+        CompletedSuccessfull = Success,
+        Completed = Success,
+        Unknown = None
     }
 }

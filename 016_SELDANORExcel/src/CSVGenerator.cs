@@ -12,7 +12,7 @@ namespace SELDANOR.Excel
 
             for (var i = 0; i < sheet.Header.Length; i++)
             {
-                csvData += sheet.Header[i]?.Value ?? string.Empty;
+                csvData += Quote(sheet.Header[i]?.Value ?? string.Empty, separator);
                 if (i != sheet.Header.Length - 1)
                     csvData += separator;
             }
@@ -24,7 +24,7 @@ namespace SELDANOR.Excel
                 {
                     for (var j = 0; j < sheet.Rows[i].Length; j++)
                     {
-                        csvData += sheet.Rows[i][j]?.Value ?? string.Empty;
+                        csvData += Quote(sheet.Rows[i][j]?.Value ?? string.Empty, separator);
                         if (j != sheet.Rows[i].Length - 1)
                             csvData += separator;
                     }
@@ -35,6 +35,14 @@ namespace SELDANOR.Excel
             File.WriteAllText(filePath, csvData);
 
             return filePath;
+        }
+
+        // A field holding the separator, a quote or a line break is quoted, its quotes doubled (RFC 4180).
+        private static string Quote(string value, char separator)
+        {
+            if (value.IndexOf(separator) < 0 && value.IndexOfAny(new[] { '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }

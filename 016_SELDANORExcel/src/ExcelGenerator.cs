@@ -243,14 +243,14 @@ namespace SELDANOR.Excel
 						{
 							var headerCell = sheetDoc.Header[j];
 							var cellValue = headerCell.Value;
-							string largestCellValue = cellValue;
+							string largestCellValue = cellValue ?? string.Empty;
 
 							if ((sheetDoc.Rows != null && sheetDoc.Rows.Count > 0) && fixSize)
 							{
 								foreach (var row in sheetDoc.Rows)
 								{
 									if (row.Length > j && row[j] != null &&
-										row[j].Value.Length > largestCellValue.Length)
+										row[j].Value?.Length > largestCellValue.Length)
 									{
 										largestCellValue = row[j].Value;
 									}
@@ -345,7 +345,16 @@ namespace SELDANOR.Excel
 		{
 			using (var document = SpreadsheetDocument.Open(filePath, true))
 			{
-				var worksheetPart = document.WorkbookPart.WorksheetParts.First();
+				var destination = document.WorkbookPart.Workbook.Descendants<Sheet>().First(s => s.Name == destinationSheet.SheetName);
+				var worksheetPart = (WorksheetPart) document.WorkbookPart.GetPartById(destination.Id);
+				Formula1 formula1 = new Formula1();
+				int last = sourceSheet.Rows.FindLastIndex(e => e.Length > indexColumn && e[indexColumn] != null && !string.IsNullOrEmpty(e[indexColumn].Value)) + 2;
+
+				if (last == 1)
+				{
+					return;
+				}
+
 				var dataValidations = worksheetPart.Worksheet.GetFirstChild<DataValidations>();
 
 				if (dataValidations == null)
@@ -363,14 +372,6 @@ namespace SELDANOR.Excel
 						InnerText = destinationColumn + "1:" + destinationColumn + "1048576"
 					}
 				};
-
-				Formula1 formula1 = new Formula1();
-				int last = sourceSheet.Rows.Count(e => e[indexColumn] != null && !string.IsNullOrEmpty(e[indexColumn].Value)) + 1;
-
-				if (last == 1)
-				{
-					return;
-				}
 
 				formula1.Text = "'" + sourceSheet.SheetName + "'!$" + sourceColumn +
 					"$2" + ":$" + sourceColumn + "$" + last;
@@ -430,27 +431,27 @@ namespace SELDANOR.Excel
 					// Fonts index 0 - default
 					new Font(
 						new FontSize() { Val = 11 },
-						new Color() {Rgb = "000000"},
+						new Color() {Rgb = "FF000000"},
 						new FontName() {Val = "Calibri"}),
 
 					// Fonts index 1 - bold
 					new Font(
 						new Bold(),
 						new FontSize() { Val = 11 },
-						new Color() {Rgb = "000000"},
+						new Color() {Rgb = "FF000000"},
 						new FontName() {Val = "Calibri"}),
 
 					// Fonts index 2 - italic
 					new Font(
 						new Italic(),
 						new FontSize() { Val = 11 },
-						new Color() {Rgb  = "000000"},
+						new Color() {Rgb  = "FF000000"},
 						new FontName() {Val = "Calibri"}),
 
 					// Font index 3 - size 16, Times New Roman
 					new Font(
 						new FontSize() { Val = 16 },
-						new Color() {Rgb = "000000"},
+						new Color() {Rgb = "FF000000"},
 						new FontName() {Val = "Times New Roman"})
 				),
 
@@ -473,7 +474,7 @@ namespace SELDANOR.Excel
 					// Fills index 2 - solid ("light yellow")
 					new Fill(
 						new PatternFill(
-							new ForegroundColor { Rgb = "FFCC99" }
+							new ForegroundColor { Rgb = "FFFFCC99" }
 						)
 						{
 							PatternType = PatternValues.Solid
@@ -482,7 +483,7 @@ namespace SELDANOR.Excel
 					// Fills index 3 - solid ("tomato" red)
 					new Fill(
 						new PatternFill(
-							new ForegroundColor { Rgb = "ff6347" }
+							new ForegroundColor { Rgb = "FFFF6347" }
 						)
 						{
 							PatternType = PatternValues.Solid
@@ -491,7 +492,7 @@ namespace SELDANOR.Excel
 					// Fills index 4 - solid ("aquamarine" green)
 					new Fill(
 						new PatternFill(
-							new ForegroundColor { Rgb = "7fffd4" }
+							new ForegroundColor { Rgb = "FF7FFFD4" }
 						)
 						{
 							PatternType = PatternValues.Solid

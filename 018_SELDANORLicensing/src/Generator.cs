@@ -34,7 +34,17 @@ namespace SELDANOR.Licensing
             }
 
             ManagementObjectSearcher mbs = new ManagementObjectSearcher("SELECT * FROM Win32_BaseBoard");
-            ManagementObjectCollection moc = mbs.Get();
+            ManagementObjectCollection moc;
+            try
+            {
+                moc = mbs.Get();
+            }
+            catch (NotImplementedException)
+            {
+                // WMI is Windows-only (Mono throws here): this machine's hardware id cannot be
+                // read, so none is returned and no licence validates on it.
+                return null;
+            }
 
             string serialNo = string.Empty;
             foreach (ManagementObject mo in moc)

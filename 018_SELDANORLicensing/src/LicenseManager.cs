@@ -73,19 +73,19 @@ namespace SELDANOR.Licensing
 
             if (string.IsNullOrWhiteSpace(domainId))
             {
-                throw new ArgumentNullException(domainId);
+                throw new ArgumentNullException(nameof(domainId));
             }
             if (string.IsNullOrWhiteSpace(applicationId) && limitCode!="noOfCompanies")
             {
-                throw new ArgumentNullException(applicationId);
+                throw new ArgumentNullException(nameof(applicationId));
             }
             if (string.IsNullOrWhiteSpace(tenantId))
             {
-                throw new ArgumentNullException(tenantId);
+                throw new ArgumentNullException(nameof(tenantId));
             }
             if (string.IsNullOrWhiteSpace(limitCode))
             {
-                throw new ArgumentNullException(limitCode);
+                throw new ArgumentNullException(nameof(limitCode));
             }
 
             if (License == null)
@@ -431,9 +431,12 @@ namespace SELDANOR.Licensing
             domainId = domainId.ToLower();
             applicationId = (applicationId ?? "").ToLower();
 
+            if (License == null) throw new HandledException("License not initialized.");
+            License.Validate(generatedHardwareId);
+
             if (!License.IsValid)
             {
-                return 0;
+                throw new HandledException("Invalid license!", 123);
             }
 
             if (License.Domains.ContainsKey(domainId))
@@ -441,7 +444,7 @@ namespace SELDANOR.Licensing
                 Domain domain = License.Domains[domainId];
                 if (domain.Applications.ContainsKey(applicationId))
                 {
-                    Application app = domain.Applications[applicationId];
+                    DM.Application app = domain.Applications[applicationId];
                     if (app.Limits.ContainsKey(limitCode))
                     {
                         Limit limit = app.Limits[limitCode];
@@ -463,7 +466,6 @@ namespace SELDANOR.Licensing
             }
 
             License license = new License();
-            license.EnterWriteLock();
             
             var xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -484,6 +486,7 @@ namespace SELDANOR.Licensing
             string permissive = XmlHelper.GetInnerText(data, "IsPermissive");
 
             license = new License(clientId, productId, environmentId, hardwareId, name, DataConverter.ToBoolean(permissive), filePath);
+            license.EnterWriteLock();
 
             var cultureInfo = new System.Globalization.CultureInfo("en-US");
             DateTime parsedResult;
@@ -580,7 +583,7 @@ namespace SELDANOR.Licensing
             foreach (XmlNode limit in limits)
             {
                 string limitCode = XmlHelper.GetAttributeValue(limit, "Code");
-                foreach (XmlNode tenantNode in limit.FirstChild)
+                foreach (XmlNode tenantNode in limit.SelectNodes("Seats/Seat"))
                 {
                     string tenantId = XmlHelper.GetAttributeValue(tenantNode,"Id");
                     string lastLoginDate = XmlHelper.GetAttributeValue(tenantNode, "LastLoginDate");

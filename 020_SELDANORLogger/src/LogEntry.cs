@@ -22,12 +22,21 @@ namespace SELDANOR.Logger
     /// <summary>
     /// Success has no log4net level and is not used by Log.
     /// </summary>
+    /// <remarks>
+    /// Default, Normal, Information and HandledException are aliases used by the deploy programs;
+    /// the values cross WCF and SignalR and are mapped to InstallLogTypes by name, so aliases are
+    /// ordered to keep Enum.GetName/ToString on the original names.
+    /// </remarks>
     public enum LogEntryTypes
     {
-        None,
-        Info,
+        Default = 0,
+        None = 0,
+        Normal = 1,
+        Information = 1,
+        Info = 1,
         Warning,
         Error,
+        HandledException = Error,
         Success
     }
 }

@@ -5,15 +5,30 @@ namespace SELDANOR.Logger
     /// <summary>
     /// Severity of an entry passed to the BeforeAdd and AfterAdd hooks.
     /// </summary>
+    /// <remarks>
+    /// The upper-case and long names are aliases used by the task engine. Aliases sharing a value
+    /// are ordered so that Enum.GetName/ToString still give the original names (it binary-searches
+    /// the members sorted by value).
+    /// </remarks>
     public enum LogType
     {
         None,
-        Info,
+        INF = 1,
+        INFO = 1,
+        Info = 1,
+        Information = 1,
         Debug,
+        DBG = Debug,
+        DEBUG = Debug,
         Warn,
-        Error,
-        Success,
-        Custom
+        WAR = Warn,
+        ERR = 4,
+        ERROR = 4,
+        Error = 4,
+        SUCCESS = 5,
+        Success = 5,
+        Custom,
+        TITLE
     }
 
     /// <summary>

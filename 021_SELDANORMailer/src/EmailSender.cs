@@ -62,7 +62,7 @@ namespace SELDANOR.Mailer
 
             SmtpClient smtp = new SmtpClient();
 
-            if (this.Configuration.Port.HasValue)
+            if (this.Configuration.Port.HasValue && this.Configuration.Port.Value > 0)
             {
                 smtp.Port = this.Configuration.Port.Value;
             }
@@ -124,9 +124,9 @@ namespace SELDANOR.Mailer
             {
                 if (skipCallback != null && ServicePointManager.ServerCertificateValidationCallback == skipCallback)
                     ServicePointManager.ServerCertificateValidationCallback = previousCallback;
-            }
 
-            MailMsg.Dispose();
+                MailMsg.Dispose();
+            }
         }
 
         #endregion

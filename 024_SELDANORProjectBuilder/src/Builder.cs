@@ -178,7 +178,7 @@ namespace SELDANOR.ProjectBuilder
             {
                 logger.Log("Building solution...", BuildLogTypes.Info);
 
-                BuildSolution(Options.MSBuildPath,
+                var solutionExitCode = BuildSolution(Options.MSBuildPath,
                                 solutionFilePath,
                                 buildConfiguration,
                                 delegate(ShellOutput output)
@@ -197,7 +197,7 @@ namespace SELDANOR.ProjectBuilder
                                     }
                                 });
 
-                if (hasErrors)
+                if (hasErrors || solutionExitCode != 0)
                 {
                     logger.Log(nrErrors + " error(s) occured on solution build.", BuildLogTypes.Info);
 
@@ -284,6 +284,7 @@ namespace SELDANOR.ProjectBuilder
             if (exitCode != 0)
             {
                 logger.Log("Error at " + buildProjectCommand, BuildLogTypes.Error);
+                hasErrors = true;
             }
             if (hasErrors)
             {
@@ -304,11 +305,6 @@ namespace SELDANOR.ProjectBuilder
                 Directory.Delete(outputPath, true);
             }
 
-            if (!deleteAfter) // make sure we don't leave Build OK file if the build result folder was deleted by a previous flag
-            {
-                File.WriteAllText(buildOkPath, "OK");
-            }
-            
             buildResult.Succeeded = true;
 
             //Add symbols to symbols store
@@ -322,6 +318,11 @@ namespace SELDANOR.ProjectBuilder
             if (buildResult.Succeeded)
             {
                 new UnitTester().RunTestProject(buildResult, component, buildConfiguration, Options);
+            }
+
+            if (!deleteAfter) // make sure we don't leave Build OK file if the build result folder was deleted by a previous flag
+            {
+                File.WriteAllText(buildOkPath, "OK");
             }
 
 
@@ -346,7 +347,7 @@ namespace SELDANOR.ProjectBuilder
             return logType;
         }
 
-        private void BuildSolution(string msBuildPath, string solutionPath, string configuration, Action<ShellOutput> progress, string outputPath = null)
+        private int BuildSolution(string msBuildPath, string solutionPath, string configuration, Action<ShellOutput> progress, string outputPath = null)
         {
             var buildSolutionCommand = string.Format("\"{0}\" /t:Rebuild /restore /p:Configuration={1} /p:VisualStudioVersion={2}",
                                                      solutionPath,
@@ -358,7 +359,7 @@ namespace SELDANOR.ProjectBuilder
             }
             buildSolutionCommand += " /m /clp:ErrorsOnly";
 
-            Shell.ExecuteShellCommand(
+            return Shell.ExecuteShellCommand(
                     msBuildPath,
                     buildSolutionCommand,
                     progress);
@@ -403,12 +404,21 @@ namespace SELDANOR.ProjectBuilder
             var msBuildVersion = GetMSBuildVersion();
 
             var nugetCommand = $"restore \"{pathToSolutionFile}\" -source \"{Options.RestoreSources}\" -MSBuildVersion \"{msBuildVersion}\"";
-            var exitCode = Shell.ExecuteShellCommand("nuget",
+            int exitCode;
+            try
+            {
+                exitCode = Shell.ExecuteShellCommand("nuget",
                             nugetCommand,
                             delegate(ShellOutput output)
                             {
                                 logger.Log(output.Message, BuildLogTypes.Info);
                             });
+            }
+            catch (Exception exception) // Shell throws on any standard-error text
+            {
+                logger.Log(exception.Message, BuildLogTypes.Warning);
+                exitCode = -1;
+            }
 
             if (exitCode == 0)
             {
@@ -438,7 +448,7 @@ namespace SELDANOR.ProjectBuilder
             result.Logs = new List<string>();
             var buildlogs = new List<string>();
 
-            BuildSolution(Options.MSBuildPath,
+            var exitCode = BuildSolution(Options.MSBuildPath,
                 pathToSolutionFile,
                 DefaultBuildConfiguration,
                 delegate(ShellOutput output)
@@ -453,11 +463,11 @@ namespace SELDANOR.ProjectBuilder
                     buildlogs.Add(output.Message);
                 }, outputPath);
 
-            var nrOferrors = buildlogs[buildlogs.Count - 2].Replace("Error(s)", string.Empty).Trim();
+            var nrOferrors = buildlogs.Count < 2 ? string.Empty : buildlogs[buildlogs.Count - 2].Replace("Error(s)", string.Empty).Trim();
 
             int errors = 0;
             bool parsed = int.TryParse(nrOferrors, out errors);
-            if (parsed && errors > 0)
+            if ((parsed && errors > 0) || exitCode != 0) // /clp:ErrorsOnly leaves out the "Error(s)" summary
             {
                 Directory.Delete(outputPath, true);
                 foreach (var log in buildlogs) //Add outputs containing the error
@@ -489,7 +499,7 @@ namespace SELDANOR.ProjectBuilder
                 return result;
             }
             //Add default sources folder to arguments
-            arguments += " -source \"" + Options.RestoreSources + "\" -FileConflictAction overwrite -RepositoryPath \"" + solutionPath + "\\packages\"";
+            arguments += " -source \"" + Options.RestoreSources + "\" -FileConflictAction overwrite -RepositoryPath \"" + Path.Combine(solutionPath, "packages") + "\"";
 
             result.Logs.Add(arguments);
            

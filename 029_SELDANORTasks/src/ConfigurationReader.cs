@@ -1,6 +1,5 @@
 using SELDANOR.Common;
 using SELDANOR.Data;
-using SELDANOR.Data.Access.DAL;
 using SELDANOR.Tasks.Calls;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Operations;

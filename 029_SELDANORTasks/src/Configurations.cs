@@ -1,7 +1,5 @@
 using SELDANOR.Common;
 using SELDANOR.Data;
-using SELDANOR.Data.Access.DAL;
-using SELDANOR.Import;
 using SELDANOR.Logger;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Import;

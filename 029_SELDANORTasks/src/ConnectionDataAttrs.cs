@@ -20,6 +20,10 @@ namespace SELDANOR.Tasks
         {
         }
 
+        public ConnectionDataAttrs(string instance, string database, string username, string password) : base(instance, database, username, password)
+        {
+        }
+
         [ContainerProperty(DisplayName = "Instance", ResourceType = typeof(Resources.Resources))]
         public new string Instance
         {

@@ -1,4 +1,3 @@
-using SELDANOR.Data.Constants;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;

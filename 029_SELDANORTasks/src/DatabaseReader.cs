@@ -1,6 +1,5 @@
 using SELDANOR.Common;
 using SELDANOR.Data;
-using SELDANOR.Data.Access.DAL;
 using SELDANOR.Logger;
 using SELDANOR.Tasks.Entities;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using SELDANOR.Common;
 using SELDANOR.Common.Extensions;
-using RS.Data;
+using SELDANOR.Data;
 using SELDANOR.Logger;
 using SELDANOR.Messager;
 using SELDANOR.Tasks.Condition;
@@ -75,7 +75,7 @@ namespace SELDANOR.Tasks
                     if (operation.ExecuteCondition != null && !operation.ValidateOnly)
                         isOperationSkipped = CheckOperationExecuteCondition(operation.ExecuteCondition, operation);
 
-                    if (operation.Frequency != null)
+                    if (operation.Frequency != null && operation.Frequency.Repeat)
                     {
                         isOperationSkipped = true;
                         if (RecurrenceEngine.Instance.RecurrentOperations == null)

@@ -1,4 +1,4 @@
-using RS.Data;
+using SELDANOR.Data;
 using SELDANOR.Messager;
 using SELDANOR.Tasks.Entities;
 using System;

@@ -192,7 +192,7 @@ namespace SELDANOR.Tasks
             parentNode.AppendChild(settingsElem);
         }
 
-        public void CreateImport(XmlDocument xmlDoc, XmlNode parentNode, Import import)
+        public void CreateImport(XmlDocument xmlDoc, XmlNode parentNode, Model.Entities.Import import)
         {
             var sourceElem = xmlDoc.CreateElement("Source");
             sourceElem.SetAttribute("Type", import.SourceTypeName);
@@ -369,7 +369,7 @@ namespace SELDANOR.Tasks
         }
 
 
-        public void CreateExport(XmlDocument xmlDoc, XmlNode parentNode, Export export)
+        public void CreateExport(XmlDocument xmlDoc, XmlNode parentNode, Model.Entities.Export export)
         {
             // add database source
             var sourceElem = xmlDoc.CreateElement("Source");
@@ -594,7 +594,7 @@ namespace SELDANOR.Tasks
             }
         }
 
-        public void CreateDatabaseBackup(XmlDocument xmlDoc, XmlNode parentNode, DatabaseBackup databaseBackup)
+        public void CreateDatabaseBackup(XmlDocument xmlDoc, XmlNode parentNode, Model.Entities.DatabaseBackup databaseBackup)
         {
             if (databaseBackup.Provisioning != null)
             {

@@ -29,7 +29,7 @@ namespace SELDANOR.Automation.Sql.PackageGenerators
             try
             {
                 publisher.Message += Publisher_Message;
-                publisher.GeneratePackage(dacPacFilePath, null, version, dacPacOptions);
+                publisher.GeneratePackage(dacPacFilePath, null, version ?? options?.Version, dacPacOptions);
             }
             finally
             {

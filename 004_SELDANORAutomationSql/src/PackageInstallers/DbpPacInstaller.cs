@@ -1,6 +1,7 @@
 using SELDANOR.Automation.Sql.PackageGenerators;
 using SELDANOR.Compression;
 using SELDANOR.Data;
+using SELDANOR.DacPac;
 using System;
 using System.Data.SqlClient;
 using System.IO;
@@ -13,19 +14,12 @@ namespace SELDANOR.Automation.Sql.PackageInstallers
         { }
 
         /// <summary>
-        /// Extracts the archive into a folder named after the database under the current directory,
-        /// deploys the contained dacpac, then applies its DML scripts.
+        /// Extracts the archive into a new work folder under the temporary folder, deploys the
+        /// contained dacpac, then applies its DML scripts.
         /// </summary>
         public override void UpdateDatabase(string packageFilePath, ConnectionData connectionData, Boolean overwrite = false)
         {
-            var workingFolder = Path.Combine(Environment.CurrentDirectory, connectionData.Database);
-
-            // Any earlier extraction in the same folder is removed first so stale files are not
-            // applied.
-            if (Directory.Exists(workingFolder))
-                Directory.Delete(workingFolder, true);
-
-            Archiver.ExtractArchive(packageFilePath, workingFolder);
+            var workingFolder = ExtractPackage(packageFilePath);
 
             // The dacpac inside must be named after the target database, matching how
             // DacPacGenerator names it.
@@ -50,6 +44,20 @@ namespace SELDANOR.Automation.Sql.PackageInstallers
             
             if (progress != null)
                 progress(new Progress("Package deployed to database " + connectionData.Database));
+
+            Directory.Delete(workingFolder, true);
+        }
+
+        /// <summary>
+        /// Extracts the package into a new folder of its own (nothing existing is deleted) and returns it.
+        /// </summary>
+        public static string ExtractPackage(string packageFilePath)
+        {
+            var workingFolder = Path.Combine(Path.GetTempPath(), "dbp_" + Guid.NewGuid().ToString("N"));
+
+            Archiver.ExtractArchive(packageFilePath, workingFolder);
+
+            return workingFolder;
         }
     }
 }

@@ -7,8 +7,8 @@ namespace SELDANOR.Automation.Sql.PackageInstallers
     public static class Helper
     {
         /// <summary>
-        /// Creates the database through master when missing, then sets TRUSTWORTHY ON on it, even
-        /// when it already existed.
+        /// Creates the database through master when missing and sets TRUSTWORTHY ON on the new
+        /// database; an existing database is left as it is.
         /// </summary>
         public static void CreateDatabase(ConnectionData connectionData)
         {
@@ -28,7 +28,7 @@ namespace SELDANOR.Automation.Sql.PackageInstallers
                 var cmd = connection.CreateCommand();
                 // Closing brackets are doubled so a name containing "]" stays inside the bracketed
                 // identifier; the existence check matches the name with or without brackets.
-                cmd.CommandText = string.Format("IF (NOT EXISTS (SELECT * FROM master.dbo.sysdatabases WHERE ('[' + name + ']' = @name OR name = @name))) CREATE DATABASE [{0}]; ALTER DATABASE [{0}] SET TRUSTWORTHY ON", database.Replace("]", "]]"));
+                cmd.CommandText = string.Format("IF (NOT EXISTS (SELECT * FROM master.dbo.sysdatabases WHERE ('[' + name + ']' = @name OR name = @name))) BEGIN CREATE DATABASE [{0}]; ALTER DATABASE [{0}] SET TRUSTWORTHY ON END", database.Replace("]", "]]"));
                 cmd.Parameters.AddWithValue("@name", database);
                 cmd.ExecuteNonQuery();
             }

@@ -46,7 +46,6 @@ namespace SELDANOR.Deploy.Soldavik.ProcessorDatabaseServiceReference {
         }
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(ConfigurationName="ProcessorDatabaseServiceReference.DatabaseService")]
     public interface DatabaseService {
@@ -80,7 +79,6 @@ namespace SELDANOR.Deploy.Soldavik.ProcessorDatabaseServiceReference {
         System.Threading.Tasks.Task CancelActionAsync(int actionId);
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface DatabaseServiceChannel : SELDANOR.Deploy.Soldavik.ProcessorDatabaseServiceReference.DatabaseService, System.ServiceModel.IClientChannel {
     }

@@ -46,7 +46,6 @@ namespace SELDANOR.Deploy.Soldavik.ProcessorStreamServiceReference {
         }
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.ServiceModel.ServiceContractAttribute(ConfigurationName="ProcessorStreamServiceReference.IStreamService")]
     public interface IStreamService {
@@ -69,7 +68,6 @@ namespace SELDANOR.Deploy.Soldavik.ProcessorStreamServiceReference {
         System.Threading.Tasks.Task<System.IO.Stream> GetPackageStreamAsync(System.Guid packageCreationTaskId);
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface IStreamServiceChannel : SELDANOR.Deploy.Soldavik.ProcessorStreamServiceReference.IStreamService, System.ServiceModel.IClientChannel {
     }

@@ -31,7 +31,6 @@ using System.Threading;
 using SELDANOR.Common.Packages;
 using SELDANOR.Platform.Library;
 using SELDANOR.Deploy.Soldavik.ProcessorStreamServiceReference;
-using SELDANOR.Platform.Entities.Database;
 using System.ServiceModel;
 using SELDANOR.Deploy.Soldavik.SolsaVo.DL;
 using SELDANOR.Deploy.Soldavik.DL.Mapping;
@@ -39,7 +38,6 @@ using SELDANOR.Deploy.Soldavik.Installers;
 
 using SELDANOR.Platform.Entities.Authentication;
 using SELDANOR.FTP;
-using Configuration = SELDANOR.Deploy.Soldavik.Config.Configuration;
 using SELDANOR.Deploy.Soldavik.Services.Proxy;
 using SELDANOR.Deploy.Soldavik.Services.DL;
 using SELDANOR.Deploy.Soldavik.Services.DL.Managers;

@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 
-using SELDANOR.Deploy.Web.DAL;
 using SELDANOR.Data;
 namespace SELDANOR.Deploy.Web.BL.Caching
 {
@@ -57,7 +56,7 @@ namespace SELDANOR.Deploy.Web.BL.Caching
             get
             {
 
-                return Get<Dictionary<Guid, ConnectionData>>(Keys.ConnectionData);
+                return Get<Dictionary<Guid, ConnectionData>>(Keys.ConnectionData) ?? (EnvironmentsConnections = new Dictionary<Guid, ConnectionData>());
             }
             set
             {
@@ -69,7 +68,7 @@ namespace SELDANOR.Deploy.Web.BL.Caching
         {
             get
             {
-                return Get<Dictionary<Guid, DomainModel.ClientSettings>>(Keys.ClientSettings);
+                return Get<Dictionary<Guid, DomainModel.ClientSettings>>(Keys.ClientSettings) ?? (ClientSettings = new Dictionary<Guid, DomainModel.ClientSettings>());
             }
             set
             {

@@ -48,7 +48,7 @@ namespace SELDANOR.Deploy.Web.BL.Verification
                 {
                     sqlConn.Open();
                 }
-                catch (SqlException e)
+                catch (Exception e)
                 {
                     ProfileSettingsHubCommunicator.Instance.SendMessage(setting.Name, "Sql Connection failed.", LogEntryTypes.Error);
                     return false;
@@ -65,7 +65,7 @@ namespace SELDANOR.Deploy.Web.BL.Verification
                 if (string.IsNullOrEmpty(setting.ValidationExpression))
                 {
                     ProfileSettingsHubCommunicator.Instance.SendMessage(setting.Name, message, logEntryType);
-                    return false;
+                    return true;
                 }
                 var function = new NCalc.Expression(setting.ValidationExpression);
                 function.Parameters["X"] = DataConverter.ToInt32(setting.Value);
@@ -149,7 +149,7 @@ namespace SELDANOR.Deploy.Web.BL.Verification
             {
                 url = url.Substring(0, url.Length - 1);
             }
-            if (url.EndsWith("api"))
+            if (url.EndsWith("/api"))
             {
                 url = url.Substring(0, url.Length - 3);
             }

@@ -17,7 +17,7 @@ namespace SELDANOR.Platform.Entities.Build
 
         public ComponentBuild Build { get; set; }
 
-        public bool IsActiv { get; set; }
+        public bool IsActive { get; set; }
 
         public string DeployName { get; set; }
 

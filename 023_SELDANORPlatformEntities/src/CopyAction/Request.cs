@@ -1,4 +1,5 @@
 using SELDANOR.Platform.Entities.Deployment;
+using SELDANOR.Projects.DM;
 using System;
 using System.Collections.Generic;
 

@@ -1,3 +1,4 @@
+using SELDANOR.Projects.DM;
 using System.Collections.Generic;
 
 namespace SELDANOR.Platform.Entities.CopyAction

@@ -6,6 +6,8 @@ namespace SELDANOR.Platform.Entities.Deployment
         WebApplication = 1,
         WebService = 2,
         WindowsService = 3,
-        Database = 4
+        Database = 4,
+        ApplicationSourceCode = 5,
+        HarmonizedApplicationVersion = 6
     }
 }

@@ -6,6 +6,8 @@ namespace SELDANOR.Platform.Entities.Deployment
         Info = 1,
         Success = 2,
         Error = 3,
-        Warning = 4
+        Warning = 4,
+        Soldavik = 5,
+        Normal = Info
     }
 }

@@ -8,6 +8,11 @@ namespace SELDANOR.Platform.Entities.SettingsVerification
         Sql = 3,
         WindowsService = 4,
         SMTP = 5,
-        Numeric = 6
+        Numeric = 6,
+        ManualConfig = 7,
+        Netwrok = 8,
+        HttpCall = Http,
+        SqlStatement = Sql,
+        NumericVlaue = Numeric
     }
 }

@@ -42,7 +42,7 @@ namespace SELDANOR.ProjectBuilder
             //Build unit test project
             var buildProjectCommand = "\"" + testProjectFilePath + "\" /t:Build /p:Configuration=" + buildConfiguration + " /p:VisualStudioVersion=12.0 /p:OutputPath=\"" + outputPath + "\"";
 
-            Shell.ExecuteShellCommand(
+            var exitCode = Shell.ExecuteShellCommand(
                         options.MSBuildPath,
                         buildProjectCommand,
                         delegate(ShellOutput output)
@@ -54,6 +54,10 @@ namespace SELDANOR.ProjectBuilder
                             logger.Log(output.Message, logType);
                             buildResult.Logs.Add(output.Message);
                         });
+            if (exitCode != 0)
+            {
+                throw new HandledException("Unit test project build failed: " + testProjectFilePath);
+            }
 
             //Run tests
             //resultFilePath format: {yyyyMMdd}_{HHmm}.trx
@@ -85,7 +89,11 @@ namespace SELDANOR.ProjectBuilder
                    });
 
             var unitTestResults = GetUnitTestResults(resultFilePath, options);
-            if (unitTestResults != null)
+            if (unitTestResults == null)
+            {
+                throw new HandledException("No unit test results found. Result file path: " + resultFilePath);
+            }
+            else
             {
                 //If some test failed, throw exception: build will fail
                 if (unitTestResults.Any(el => el.Outcome == Outcome.Failed))

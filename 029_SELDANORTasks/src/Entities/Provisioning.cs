@@ -1,5 +1,4 @@
 using SELDANOR.CSharp.Attributes;
-using SELDANOR.Tasks.Schedule;
 using System.ComponentModel;
 
 namespace SELDANOR.Tasks.Entities

@@ -117,6 +117,10 @@ namespace SELDANOR.Tasks.Entities
         public bool ReplaceSpecialCharacters { get; set; }
 
 
+        public string RowProcessorDll { get; set; }
+
+        public string RowProcessorType { get; set; }
+
         public XmlSchema GetSchema()
         {
             throw new NotImplementedException();

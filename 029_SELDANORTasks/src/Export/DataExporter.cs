@@ -7,7 +7,6 @@ using SELDANOR.Messager;
 using SELDANOR.Security;
 using SELDANOR.Tasks.DAL;
 using SELDANOR.Tasks.Entities;
-using SELDANOR.Tasks.Entities.Extensions;
 using SELDANOR.Tasks.Export.Exporters;
 using SELDANOR.Tasks.Ftp;
 using SELDANOR.Tasks.Model.Entities;

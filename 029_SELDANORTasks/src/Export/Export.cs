@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using SELDANOR.CSharp.Attributes;
 using SELDANOR.Tasks.Calls;
-using SELDANOR.Tasks.Common;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Ftp;
 using SELDANOR.Tasks.Resources;

@@ -1,5 +1,4 @@
 using SELDANOR.CSharp.Attributes;
-using SELDANOR.CSharp.Attributes.PropertyEditors;
 using SELDANOR.Tasks.Calls;
 using System;
 using System.Xml;

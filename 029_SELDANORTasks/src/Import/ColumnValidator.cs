@@ -1,5 +1,4 @@
 using SELDANOR.CSharp.Attributes;
-using SELDANOR.CSharp.Attributes.PropertyEditors;
 using SELDANOR.Common.Extensions;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Properties;

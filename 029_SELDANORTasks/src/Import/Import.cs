@@ -1,9 +1,6 @@
 using SELDANOR.Tasks.Calls;
-using SELDANOR.Tasks.Common;
-using SELDANOR.Tasks.Context;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Ftp;
-using SELDANOR.Tasks.Tasks;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -177,7 +177,7 @@ namespace SELDANOR.Tasks.Operations
 
             if (string.IsNullOrWhiteSpace(baseAssemblyNamespace))
             {
-                baseAssemblyNamespace = "RS.Tasks";
+                baseAssemblyNamespace = "SELDANOR.Tasks";
             }
 
             var operationTypeName = baseAssemblyNamespace + ".Operations." + operationTypeE.Value + "Operation";
@@ -549,7 +549,7 @@ namespace SELDANOR.Tasks.Operations
         {
             if (string.IsNullOrWhiteSpace(dllSearchPattern))
             {
-                dllSearchPattern = "RS*.dll";
+                dllSearchPattern = "SELDANOR*.dll";
             }
 
             var files = Directory.GetFiles(AssemblyHelpers.AssemblyDirectory, dllSearchPattern, SearchOption.AllDirectories);
@@ -557,7 +557,7 @@ namespace SELDANOR.Tasks.Operations
             {
                 foreach (var fileName in files)
                 {
-                    var type = Assembly.LoadFrom(fileName).GetTypes().FirstOrDefault(t => t.IsClass && t.Name == operationTypeName && t.BaseType != null && t.BaseType == typeof(BaseOperation));
+                    var type = Assembly.LoadFrom(fileName).GetTypes().FirstOrDefault(t => t.IsClass && t.Name == operationTypeName && t.IsSubclassOf(typeof(BaseOperation)));
 
                     if (type != null)
                     {

@@ -135,7 +135,7 @@ namespace SELDANOR.Tasks.Operations
 
             var columnsDoc = new XmlDocument();
             columnsDoc.LoadXml(columns.OuterXml);
-            ConvertFile.Columns = Configurations.GetColumns(ConvertFile.SourceFiles[0], columnsDoc);
+            ConvertFile.Columns = Configurations.GetColumns(ConvertFile.SourceFiles[0], columnsDoc, null);
             ConvertFile.ColumnsConfiguration = columns.OuterXml;
 
 

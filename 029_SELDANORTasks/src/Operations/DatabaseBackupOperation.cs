@@ -10,13 +10,11 @@ using SELDANOR.CSharp.Attributes;
 using SELDANOR.Logger;
 using SELDANOR.Tasks.DatabaseBackup;
 using SELDANOR.Tasks.Calls;
-using SELDANOR.Tasks.Common;
-using SELDANOR.Tasks.Common.Helpers;
 using SELDANOR.Tasks.Database;
 using System.Linq;
 using SELDANOR.Common.Extensions;
-using SELDANOR.Compression.Zip;
 using SELDANOR.Tasks.Operations.Results;
+using DataSet = System.Data.DataSet;
 
 namespace SELDANOR.Tasks.Operations
 {

@@ -15,6 +15,7 @@ using SELDANOR.Tasks.Database;
 using SELDANOR.Tasks.Entities;
 using SELDANOR.Tasks.Operations.Results;
 using SELDANOR.Tasks.RunOperation;
+using DataSet = System.Data.DataSet;
 
 namespace SELDANOR.Tasks.Operations
 {

@@ -21,6 +21,7 @@ using SELDANOR.Common;
 using System.Configuration;
 using SELDANOR.Tasks.Properties;
 using SELDANOR.Common.Extensions;
+using File = System.IO.File;
 
 namespace SELDANOR.Tasks.Operations
 {
@@ -48,7 +49,7 @@ namespace SELDANOR.Tasks.Operations
         /// </summary>
         private bool SendAll = true;
 
-        public EmailOperation(XmlNode configuration, SELDANOR.Tasks.Model.Entities.Task task) : base(configuration, task)
+        public EmailOperation(XmlNode configuration, Task task) : base(configuration, task)
         {
         }
 

@@ -12,11 +12,11 @@ using SELDANOR.CSharp.Attributes;
 using SELDANOR.Logger;
 using SELDANOR.Tasks.Calls;
 using SELDANOR.Tasks.Entities;
-using SELDANOR.Tasks.Exceptions;
 using SELDANOR.Tasks.Export;
 using SELDANOR.Tasks.Ftp;
 using SELDANOR.Tasks.Operations.Results;
 using SELDANOR.Tasks.RunOperation;
+using File = System.IO.File;
 
 namespace SELDANOR.Tasks.Operations
 {

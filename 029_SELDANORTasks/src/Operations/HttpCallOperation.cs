@@ -18,8 +18,8 @@ using SELDANOR.Tasks.Calls;
 using SELDANOR.Tasks.HttpCallEntities;
 using SELDANOR.Tasks.Operations.Results;
 using SELDANOR.Tasks.RunOperation;
-using RS.Web;
-using RS.Web.Extensions;
+using SELDANOR.Web;
+using SELDANOR.Web.Extensions;
 
 namespace SELDANOR.Tasks.Operations
 {

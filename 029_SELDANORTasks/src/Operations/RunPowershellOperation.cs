@@ -7,7 +7,6 @@ using System.Management.Automation.Runspaces;
 using System.Xml;
 using SELDANOR.Common;
 using SELDANOR.Logger;
-using SELDANOR.Tasks.LoggerLib;
 using SELDANOR.Tasks.Operations.Results;
 using SELDANOR.Tasks.PowerShell;
 

@@ -31,7 +31,7 @@ namespace SELDANOR.Tasks.Operations
                 call.Query = new Query();
                 call.Query.Type = CommandType.Text;
                 call.Query.Content = CreateSaveQuery();
-                call.Provider = Providers.Microsoft.ToString();
+                call.Provider = Constants.Providers.MICROSOFT;
                 DatabaseCaller databaseCaller = new DatabaseCaller();
                 databaseCaller.Call(call);
             }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml;
 using SELDANOR.Common;
 using SELDANOR.Logger;
-using SELDANOR.Tasks.LoggerLib;
 using SELDANOR.Tasks.Operations.Results;
 
 namespace SELDANOR.Tasks.Operations

@@ -3,7 +3,6 @@ using System.Text;
 using System.Xml;
 using SELDANOR.Common;
 using SELDANOR.Logger;
-using SELDANOR.Tasks.LoggerLib;
 using SELDANOR.Tasks.Operations.Results;
 using SELDANOR.Tasks.RunOperation;
 using SELDANOR.Tasks.Tester.BL;

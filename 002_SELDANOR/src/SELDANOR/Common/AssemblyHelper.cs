@@ -77,7 +77,7 @@ namespace SELDANOR.Common
 			// FullName is the simple name followed by comma-separated version, culture and key
 			// parts, so everything before the first comma is the simple name.
 			var idx = assembly.FullName.IndexOf(',');	// assembly.FullName: "SELDANOR.SSMS.2017.Extension.SampleApp, Version=2.0.0.0, Culture=invariant language (Invariant Country), PublicKeyToken=null"
-			return assembly.FullName.Substring(0, idx);
+			return idx < 0 ? assembly.FullName : assembly.FullName.Substring(0, idx);
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace SELDANOR.Common
     using System.Text;
     using Extensions;
 
-    public class DataConverter
+    public static class DataConverter
     {
         public static string DecimalToString(decimal? number)
         {
@@ -28,7 +28,7 @@ namespace SELDANOR.Common
             return time;
         }
 
-        public static bool ToBoolean(object data, bool nullValue = false)
+        public static bool ToBoolean(this object data, bool nullValue = false)
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {
@@ -166,7 +166,7 @@ namespace SELDANOR.Common
             return (T)Enum.Parse(typeof(T), ToString(value, ""));
         }
 
-        public static float ToFloat(object data, int nullValue = 0, CultureInfo culture = null)
+        public static float ToFloat(this object data, int nullValue = 0, CultureInfo culture = null)
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {
@@ -185,7 +185,7 @@ namespace SELDANOR.Common
             return (float)nullValue;
         }
 
-        public static Guid ToGuid(object data, Guid nullValue)
+        public static Guid ToGuid(this object data, Guid nullValue)
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {
@@ -207,12 +207,12 @@ namespace SELDANOR.Common
             }
         }
 
-        public static Guid ToGuid(object data)
+        public static Guid ToGuid(this object data)
         {
             return ToGuid(data, Guid.Empty);
         }
 
-        public static int ToInt32(object data, int nullValue = 0)
+        public static int ToInt32(this object data, int nullValue = 0)
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {
@@ -306,7 +306,7 @@ namespace SELDANOR.Common
             return null;
         }
 
-        public static Guid? ToNullableGuid(object data)
+        public static Guid? ToNullableGuid(this object data)
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {
@@ -343,7 +343,7 @@ namespace SELDANOR.Common
             return null;
         }
 
-        public static string ToString(object data, string nullValue = "")
+        public static string ToString(this object data, string nullValue = "")
         {
             if ((data == null) || (data == (object)DBNull.Value))
             {

@@ -8,10 +8,10 @@ namespace SELDANOR.Common
     {
         public static void MoveDirectory(string source, string target, bool overwriteExistingFiles = false)
         {
-            // Trailing backslashes are trimmed so that the Replace below matches the folder prefix
-            // in both paths.
-            var sourcePath = source.TrimEnd('\\', ' ');
-            var targetPath = target.TrimEnd('\\', ' ');
+            // Trailing separators are trimmed so that the folder prefix below matches in both paths.
+            var sourcePath = source.TrimEnd('\\', '/', ' ');
+            var targetPath = target.TrimEnd('\\', '/', ' ');
+            var skipped = false;
 
             // Only files are enumerated, so empty subfolders are not recreated in the target.
             var files = Directory.EnumerateFiles(sourcePath, "*", SearchOption.AllDirectories)
@@ -21,8 +21,7 @@ namespace SELDANOR.Common
             foreach (var folder in files)
             {
                 // Create directory
-                var targetFolder = folder.Key.Replace(sourcePath, targetPath);
-                // Replace swaps every occurrence of the source text, not just the prefix.
+                var targetFolder = targetPath + folder.Key.Substring(sourcePath.Length);
                 Directory.CreateDirectory(targetFolder);
 
                 // Move all files
@@ -31,8 +30,8 @@ namespace SELDANOR.Common
                     var targetFile = Path.Combine(targetFolder, Path.GetFileName(file));
                     var exists = File.Exists(targetFile);
 
-                    // When the target exists and overwriting is off, the file stays in the source
-                    // and is lost by the recursive delete at the end.
+                    // When the target exists and overwriting is off, the file stays in the source,
+                    // and the source is then kept.
                     if (exists && overwriteExistingFiles)
                     {
                         File.Delete(targetFile);
@@ -42,11 +41,16 @@ namespace SELDANOR.Common
                     {
                         File.Move(file, targetFile);
                     }
+                    else
+                    {
+                        skipped = true;
+                    }
                 }
             }
 
             // Delete old dir
-            Directory.Delete(source, true);
+            if (!skipped)
+                Directory.Delete(source, true);
         }
 
         public static bool DeleteDirectory(string basePath, string path, List<string> exceptions = null, bool onlyContent = true)
@@ -59,7 +63,7 @@ namespace SELDANOR.Common
 
             if (!string.IsNullOrWhiteSpace(relativePath))
             {
-                if (relativePath.StartsWith(@"\"))
+                if (relativePath.StartsWith(@"\") || relativePath.StartsWith("/"))
                 {
                     relativePath = relativePath.Substring(1);
                 }

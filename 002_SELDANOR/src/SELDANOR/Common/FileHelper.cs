@@ -611,10 +611,6 @@ namespace SELDANOR.Common
         {
             // Get the subdirectories for the specified directory.
             var dir = new DirectoryInfo(sourceDirName);
-            // The list of child folders is read once, up front, and the recursion later walks only
-            // this list.
-            var dirs = dir.GetDirectories();
-
             // Missing sources are reported with the path in the message so the failing folder can
             // be identified from the exception text alone.
             if (!dir.Exists)
@@ -623,6 +619,10 @@ namespace SELDANOR.Common
                     "Source directory does not exist or could not be found: "
                     + sourceDirName);
             }
+
+            // The list of child folders is read once, up front, and the recursion later walks only
+            // this list.
+            var dirs = dir.GetDirectories();
 
             // If the destination directory doesn't exist, create it. 
             if (!Directory.Exists(destDirName))

@@ -10,7 +10,7 @@ namespace SELDANOR.FTP
             if (ftpConnection == null)
                 throw new ArgumentNullException(nameof(ftpConnection));
 
-            if (ftpConnection.Host.StartsWith("sftp"))
+            if (ftpConnection.Host.StartsWith("sftp", StringComparison.OrdinalIgnoreCase))
                 return new SftpConnection(ftpConnection);
             else
                 return new FTPClient(ftpConnection);

@@ -31,9 +31,5 @@ namespace SELDANOR.FTP
 
             return resultList;
         }
-        public static bool IsNullOrWhiteSpace(this string value)
-        {
-            return value == null || value.Trim() == String.Empty;
-        }
     }
 }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
+using SELDANOR.Common.Extensions;
 
 namespace SELDANOR.FTP
 {
@@ -211,8 +212,8 @@ namespace SELDANOR.FTP
                 while (readCount > 0)
                 {
                     fileStream.Write(buffer, 0, readCount);
-                    readCount = ftpStream.Read(buffer, 0, BufferSize);
                     readTotalCount += readCount;
+                    readCount = ftpStream.Read(buffer, 0, BufferSize);
                     if (progress != null)
                     {
                         double percent = 100d * (double)readTotalCount / (double)totalBytes;
@@ -277,7 +278,7 @@ namespace SELDANOR.FTP
         {
             relativePath = relativePath?.TrimStart(new[] { '/' });
 
-            var request = (FtpWebRequest)WebRequest.Create(Path.Combine(ConnectionInfo.Host, Path.Combine(ConnectionInfo.WorkingDirectory, relativePath ?? string.Empty)).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            var request = (FtpWebRequest)WebRequest.Create(Path.Combine(ConnectionInfo.Host, Path.Combine(ConnectionInfo.WorkingDirectory.TrimStart('/'), relativePath ?? string.Empty)).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
             if (networkCredentials != null)
                 request.Credentials = networkCredentials;
@@ -328,17 +329,18 @@ namespace SELDANOR.FTP
             var request = CreateFTPRequest(fileRelativeFilePath, WebRequestMethods.Ftp.GetDateTimestamp);
             try
             {
-                request.GetResponse();
+                request.GetResponse().Close();
             }
             catch (WebException ex)
             {
                 FtpWebResponse response = (FtpWebResponse)ex.Response;
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailableOrBusy ||
-                    response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response != null && (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailableOrBusy ||
+                    response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable))
                 {
                     //does not exist
                     return false;
                 }
+                throw;
             }
 
             return true;

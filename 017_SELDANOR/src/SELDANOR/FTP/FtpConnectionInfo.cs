@@ -5,15 +5,21 @@ namespace SELDANOR.FTP
     [System.Runtime.InteropServices.ComVisible(true)]
     public class FtpConnectionInfo
     {
-        public string Host { get; private set; }
-        public string Username { get; private set; }
-        public string Password { get; private set; }
-        public bool EnableSsl { get; private set; }
-        public bool? ValidateCertificate { get; private set; }
-        public string PrivateKeyPath { get; private set; }
-        public string PrivateKeyPassPhrase { get; private set; }
-        public string WorkingDirectory { get; private set; }
+        public string Host { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public bool EnableSsl { get; set; }
+        public bool? ValidateCertificate { get; set; }
+        public string PrivateKeyPath { get; set; }
+        public string PrivateKeyPassPhrase { get; set; }
+        public string WorkingDirectory { get; set; }
 
+        public FtpConnectionInfo()
+        {
+            this.WorkingDirectory = string.Empty;
+        }
+
+        [JsonConstructor]
         public FtpConnectionInfo(string host, string username = null, string password = null, string workingDirectory = null, bool enableSSL = false, string privateKeyPath = null, string privateKeyPassPhrase = null)
         {
             this.Host = host;

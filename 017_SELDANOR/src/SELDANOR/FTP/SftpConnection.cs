@@ -2,6 +2,7 @@ using Renci.SshNet;
 using Renci.SshNet.Common;
 using Renci.SshNet.Sftp;
 using SELDANOR.Common;
+using SELDANOR.Common.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,7 +34,7 @@ namespace SELDANOR.FTP
             if (ftpConnection == null)
                 throw new ArgumentNullException(nameof(ftpConnection));
 
-            string host = ftpConnection.Host.Replace("sftp://", "");
+            string host = Regex.Replace(ftpConnection.Host, "^sftp://", "", RegexOptions.IgnoreCase);
             int port = defaultPort;
             if (host.Contains(":"))
             {
@@ -204,9 +205,8 @@ namespace SELDANOR.FTP
 
             this.Connect();
             if (!Path.IsPathRooted(path))
-                this.SetWorkingDirectory("/");
-            else
-                this.SetWorkingDirectory();
+                path = "/" + path;
+            this.SetWorkingDirectory();
 
             var files = this.client.ListDirectory(path).Select(el => new FTPFile(el.Name, el.FullName, el.IsRegularFile, el.LastWriteTime))
                 .Where(el => searchPredicate?.Invoke(el) ?? true).ToArray();
@@ -220,10 +220,10 @@ namespace SELDANOR.FTP
             {
                 this.Connect();
                 this.SetWorkingDirectory();
-                Predicate<FTPFile> predicate = null;
+                Predicate<FTPFile> predicate = (el) => el.IsFile;
                 if (!string.IsNullOrEmpty(fileExtension))
                 {
-                    predicate = (el) => el.IsFile && (el.Extension?.Equals(fileExtension, StringComparison.OrdinalIgnoreCase) ?? true);
+                    predicate = (el) => el.IsFile && (el.Extension?.Equals("." + fileExtension.TrimStart('.'), StringComparison.OrdinalIgnoreCase) ?? true);
                 }
                 var files = this.Listfiles(directoryPath, predicate, false).ToArray();
                 if (exceptions != null && exceptions.Any())

@@ -9,6 +9,8 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using DataRow = System.Data.DataRow;
+using File = System.IO.File;
 
 namespace SELDANOR.Tasks.Export.Exporters
 {

@@ -9,6 +9,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Xml;
+using DataRow = System.Data.DataRow;
 
 namespace SELDANOR.Tasks.Export.Exporters
 {
@@ -49,8 +50,8 @@ namespace SELDANOR.Tasks.Export.Exporters
             {
                 foreach (var column in fileOutput.Columns)
                 {
-                    IRow row = worksheet.GetRow(rowNumber);
-                    ICell cell = row.GetCell(colNumber);
+                    IRow row = worksheet.GetRow(rowNumber) ?? worksheet.CreateRow(rowNumber);
+                    ICell cell = row.GetCell(colNumber) ?? row.CreateCell(colNumber);
                     cell.SetCellValue(column.Name);
                     colNumber++;
                 }
@@ -60,8 +61,8 @@ namespace SELDANOR.Tasks.Export.Exporters
                 
                 foreach (DataColumn column in dataTable.Columns)
                 {
-                    IRow row = worksheet.GetRow(rowNumber);
-                    ICell cell = row.GetCell(colNumber);
+                    IRow row = worksheet.GetRow(rowNumber) ?? worksheet.CreateRow(rowNumber);
+                    ICell cell = row.GetCell(colNumber) ?? row.CreateCell(colNumber);
                     cell.SetCellValue(column.ColumnName);
                     colNumber++;
                 }
@@ -73,14 +74,14 @@ namespace SELDANOR.Tasks.Export.Exporters
                 rowNumber++;
                 foreach (DataColumn column in dataTable.Columns)
                 {
-                    IRow row = worksheet.GetRow(rowNumber);
-                    ICell cell = row.GetCell(colNumber);
+                    IRow row = worksheet.GetRow(rowNumber) ?? worksheet.CreateRow(rowNumber);
+                    ICell cell = row.GetCell(colNumber) ?? row.CreateCell(colNumber);
                     cell.SetCellValue(dr[column].ToString());
                     colNumber++;
                 }
             }
 
-            using (FileStream fs = new FileStream(fileOutput.FilePath, FileMode.Open, FileAccess.Write))
+            using (FileStream fs = new FileStream(fileOutput.FilePath, FileMode.Create, FileAccess.Write))
             {
                 workbook.Write(fs);
             }

@@ -1,10 +1,7 @@
 using EnvDTE;
-using EnvDTE80;
 using Microsoft.SqlServer.Management.UI.VSIntegration.ObjectExplorer;
 using Microsoft.SqlServer.Management.SqlStudio.Explorer;
-using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
-using Microsoft.VisualStudio.Shell.Interop;
 using SELDANOR.Common.Extensions;
 using SELDANOR.SSMS.Extension.Commands;
 using SELDANOR.SSMS.Extension.Managers;
@@ -124,15 +121,15 @@ namespace SELDANOR.SSMS.Extension
         #region MenuFuncitons
 
         /// <summary>
-        /// A blank or whitespace registry value counts as unset, so the default folder is used and
-        /// written back.
+        /// A blank or whitespace registry value, or a folder that no longer exists, counts as unset,
+        /// so the default folder is used and written back.
         /// </summary>
         public void SetScriptsFolder()
         {
             ScriptsFolder = RegistryManager.GetScripsFolderPath(this);
 
-            //if folder is not set in the registry , then use default instead 
-            if (string.IsNullOrWhiteSpace(ScriptsFolder))
+            //if folder is not set in the registry (or is gone), then use default instead 
+            if (string.IsNullOrWhiteSpace(ScriptsFolder) || !Directory.Exists(ScriptsFolder))
             {
                 ScriptsFolder = DefaultFolder;
                 //save default back into registry

@@ -28,9 +28,9 @@ namespace SELDANOR.SSMS.Extension.Commands
             var doc = (EnvDTE.TextDocument)ServiceCache.ExtensibilityModel.Application.ActiveDocument.Object(null);
 
             // For example, database Sales with the text "select 1" becomes "use [Sales]", "go", a
-            // blank line, then "select 1". Text that already starts with lowercase "use" is left
-            // unchanged.
-            if (!string.IsNullOrWhiteSpace(selectedDatabase) && !content.StartsWith("use"))
+            // blank line, then "select 1". Text that already starts with a "use" statement, in any
+            // case, is left unchanged.
+            if (!string.IsNullOrWhiteSpace(selectedDatabase) && !content.StartsWith("use ", StringComparison.OrdinalIgnoreCase))
             {
                 content = $"use [{selectedDatabase}]\ngo\n\n{content}";
             }

@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.APM
+{
+    public class ServerMetrics
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.ActivityTracker
+{
+    public class InstalledProgram
+    {
+    }
+}

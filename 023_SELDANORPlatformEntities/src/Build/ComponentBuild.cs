@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.Build
+{
+    public class ComponentBuild
+    {
+    }
+}

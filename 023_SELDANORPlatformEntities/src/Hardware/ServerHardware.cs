@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.Hardware
+{
+    public class ServerHardware
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.IIS
+{
+    public class ApplicationPool
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace SELDANOR.Platform.Entities.Infrastructure
+{
+    public class Agent
+    {
+        public string IP { get; set; }
+        public Guid IdentificationCode { get; set; }
+    }
+}

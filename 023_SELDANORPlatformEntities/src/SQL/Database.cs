@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.SQL
+{
+    public class Database
+    {
+    }
+}

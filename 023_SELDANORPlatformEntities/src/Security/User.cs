@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.Security
+{
+    public class User
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using SELDANOR.Logger;
+
+namespace SELDANOR.Platform.Entities.SettingsVerification
+{
+    public class VerificationMessage
+    {
+        public string Message { get; set; }
+        public LogEntryTypes Type { get; set; }
+    }
+}

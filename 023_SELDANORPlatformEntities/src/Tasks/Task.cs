@@ -1,0 +1,6 @@
+namespace SELDANOR.Platform.Entities.Tasks
+{
+    public abstract class Task
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SELDANOR.Security
+{
+    public enum CryptoServiceProviderEnum
+    {
+        AesCryptoServiceProvider,
+        RSACryptoServiceProvider,
+        TripleDES
+    }
+}

@@ -1,0 +1,7 @@
+namespace SELDANOR.Security
+{
+    public enum HashServiceProviderEnum
+    {
+        SHA256
+    }
+}
