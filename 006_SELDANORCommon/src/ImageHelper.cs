@@ -256,6 +256,7 @@ namespace SELDANOR.Common
             g.DrawImage(bmpOut, 0, 0, owid, ohei);
 
             //Free up resources
+            g.Dispose();
             bmpOut.Dispose();
 
             return thumbnail;

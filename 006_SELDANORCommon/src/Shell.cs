@@ -58,6 +58,9 @@ namespace SELDANOR.Common
 
             if (!useShellExecute)
             {
+                // Standard error is drained in the background, so a child filling that pipe
+                // cannot block while standard output is read.
+                var errorText = process.StandardError.ReadToEndAsync();
                 while (!process.StandardOutput.EndOfStream)
                 {
                     var pOut = process.StandardOutput.ReadLine();
@@ -70,7 +73,7 @@ namespace SELDANOR.Common
 
                 using (StreamReader reader = process.StandardError)
                 {
-                    string result = reader.ReadToEnd();
+                    string result = errorText.Result;
 
                     if (!string.IsNullOrEmpty(result))
                     {

@@ -24,6 +24,10 @@ namespace SELDANOR.Compression
                     archive.Password = password;
                 }
 
+                // A relative folder or one with a trailing separator would not match the full
+                // DirectoryName of its files below.
+                folderPath = Path.GetFullPath(folderPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+
                 foreach (var filePath in Directory.GetFiles(folderPath, searchPattern, SearchOption.AllDirectories))
                 {
                     var FI = new FileInfo(filePath);
@@ -39,10 +43,10 @@ namespace SELDANOR.Compression
 
                     // Ignore keys look like "sub\file.txt", or just "file.txt" at the root, and
                     // are compared without regard to case.
-                    var entryToSearchFor = (folderName.IsNullOrWhiteSpace() ? string.Empty : folderName + "\\") + FI.Name;
+                    var entryToSearchFor = (folderName.IsNullOrWhiteSpace() ? string.Empty : folderName.Replace('/', '\\') + "\\") + FI.Name;
 
                     //Ignore this entry on compression 
-                    if (entriesToIgnore == null || !(entriesToIgnore.Any(el => el.Equals(entryToSearchFor, System.StringComparison.InvariantCultureIgnoreCase))))
+                    if (entriesToIgnore == null || !(entriesToIgnore.Any(el => el.Replace('/', '\\').Equals(entryToSearchFor, System.StringComparison.InvariantCultureIgnoreCase))))
                     {
                         archive.AddFile(filePath, folderName);
                     }
@@ -88,7 +92,7 @@ namespace SELDANOR.Compression
 
                 // Extraction runs only after every entry has passed the path check, so a single
                 // bad entry means nothing gets written.
-                archive.ExtractAll(extractPath);
+                archive.ExtractAll(extractPath, ExtractExistingFileAction.OverwriteSilently);
             }
             return extractPath;
         }

@@ -7,7 +7,6 @@ using SELDANOR.Deploy.Soldavik.PlatformServicesServiceReference;
 using SELDANOR.Deploy.Soldavik.SolsaVo.DL;
 using SELDANOR.Logger;
 using SELDANOR.Platform.Entities.Deployment;
-using SELDANOR.Platform.Entities.PM;
 using SELDANOR.Web;
 using System;
 using System.Configuration;

@@ -1,6 +1,5 @@
 using CommandLine;
 using SELDANOR.Deploy.Soldavik.APM.Service;
-using SELDANOR.Deploy.Soldavik.DatabaseServiceReference;
 using SELDANOR.Deploy.Soldavik.Services;
 using SELDANOR.Logger;
 using SELDANOR.WindowsServices;

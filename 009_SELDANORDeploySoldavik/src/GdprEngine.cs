@@ -12,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Platform.Entities.CopyAction;
-using SELDANOR.Core;
 using Newtonsoft.Json;
 using SELDANOR.Deploy.Soldavik.PlatformServicesServiceReference;
 using SELDANOR.Web;

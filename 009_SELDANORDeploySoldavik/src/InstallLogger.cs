@@ -11,7 +11,6 @@ using SELDANOR.Platform.Entities.Deployment;
 using SELDANOR.Platform.Entities.Deployment.Requests;
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Deploy.Soldavik.Realtime;
-using SELDANOR.Deploy.Soldavik.RealtimeInstallationItemService;
 using System;
 
 namespace SELDANOR.Deploy.Soldavik

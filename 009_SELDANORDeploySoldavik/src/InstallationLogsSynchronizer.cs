@@ -8,7 +8,6 @@ using System;
 using SELDANOR.Data;
 using SELDANOR.Logger;
 using SELDANOR.Deploy.Soldavik.DL;
-using SELDANOR.Deploy.Soldavik.RealtimeInstallationItemService;
 using SELDANOR.Deploy.Soldavik.PlatformServicesServiceReference;
 using SELDANOR.Platform.Entities.Deployment;
 using SELDANOR.Web;

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using SELDANOR.Common;
 using SELDANOR.Logger;
 using SELDANOR.WindowsServices;
-using SELDANOR.WindowsServices.Config;
 using System;
 
 namespace SELDANOR.Deploy.Soldavik

@@ -6,7 +6,6 @@
  * hands due requests to DeployEngine. RemoveInstallationFromList lets other code drop an entry,
  * and Stop clears the flag both loops test, so they end after their current wait.
  */
-using SELDANOR.Common.Collections;
 using SELDANOR.Platform.Entities.Deployment.Requests;
 using ScheduledInstallation = SELDANOR.Platform.Entities.Deployment.ScheduledInstallation;
 using SELDANOR.Logger;
@@ -17,7 +16,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SELDANOR.Data;
-using common = SELDANOR.Common.Data;
 using SELDANOR.Deploy.Soldavik.DL;
 using System.Configuration;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
-using SELDANOR.Deploy.Soldavik.DeploySlaveServiceCallbackImpl;
 using SELDANOR.Deploy.Soldavik.DeploySlaveServiceReference;
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.WindowsServices;
@@ -13,7 +12,6 @@ using SELDANOR.Web;
 using SELDANOR.Logger;
 using SELDANOR.Platform.Entities.Licensing;
 using SELDANOR.Platform.Entities.Deployment.Requests;
-using SELDANOR.Platform.Entities.Deployment.Responses;
 using SELDANOR.Platform.Entities.Deployment;
 using SELDANOR.Platform.Entities.SettingsVerification;
 

@@ -6,18 +6,13 @@ using System.Web.UI;
 using System.Web.Caching;
 using SELDANOR.Logger;
 using SELDANOR.Web;
-using SELDANOR.Web.Client;
-using SELDANOR.Web.HttpHandlers;
 using SELDANOR.Data;
 using SELDANOR.Excel;
-using SELDANOR.Projects.DM.Entities;
 using SELDANOR.Projects.DM;
 using SELDANOR.Common;
 using SELDANOR.Security;
 using SELDANOR.Licensing;
 using SELDANOR.WindowsServices;
-using SELDANOR.Projects.DM.Metadata;
-using SELDANOR.Platform.Entities.Project;
 
 namespace SELDANOR.Deploy.Soldavik
 {

@@ -91,9 +91,7 @@ namespace SELDANOR.Logger
             }
             else
             {
-                // Encoding.Default is the system ANSI code page, so characters outside that page
-                // are lost before parsing.
-                using (MemoryStream ms = new MemoryStream(Encoding.Default.GetBytes(xml ?? String.Empty)))
+                using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(xml ?? String.Empty)))
                 {
                     XmlConfigurator.Configure(ms);
                 }
@@ -262,7 +260,7 @@ namespace SELDANOR.Logger
         }
 
         /// <summary>
-        /// Arguments are replaced in place by their JSON text, so the caller's array is changed.
+        /// Arguments are written as their JSON text.
         /// </summary>
         public static void DebugSerialized(String message, params Object[] args)
         {
@@ -272,14 +270,8 @@ namespace SELDANOR.Logger
             }
             
             SetColor(LogType.Debug);
-            // This call applies BeforeAdd, AfterAdd and the console write itself.
+            // This call applies BeforeAdd, AfterAdd and the console write.
             Debug(message, SerializeArguments(args));
-            if (OutputToConsole)
-            {
-                // The array has already been serialized, so serializing it again nests the JSON in
-                // quotes; the line is also written twice when OutputToConsole is set.
-                Console.WriteLine(message, SerializeArguments(args));
-            }
 
             Console.ResetColor();
         }
@@ -404,10 +396,6 @@ namespace SELDANOR.Logger
 
             SetColor(LogType.Error);
             Error(message, SerializeArguments(args));
-            if (OutputToConsole)
-            {
-                Console.WriteLine(message, SerializeArguments(args));
-            }
 
             Console.ResetColor();
         }
@@ -505,10 +493,6 @@ namespace SELDANOR.Logger
 
             SetColor(LogType.Info);
             Info(message, SerializeArguments(args));
-            if (OutputToConsole)
-            {
-                Console.WriteLine(message, SerializeArguments(args));
-            }
 
             Console.ResetColor();
         }
@@ -606,10 +590,6 @@ namespace SELDANOR.Logger
 
             SetColor(LogType.Warn);
             Warn(message, SerializeArguments(args));
-            if (OutputToConsole)
-            {
-                Console.WriteLine(message, SerializeArguments(args));
-            }
 
             Console.ResetColor();
         }
@@ -838,6 +818,8 @@ namespace SELDANOR.Logger
                 return args;
             }
 
+            // A copy is serialized, so the caller's array stays as it was.
+            args = (Object[])args.Clone();
             Int32 count = args.Count();
             for (Int32 i = 0; i < count; i++)
             {

@@ -17,6 +17,8 @@ namespace SELDANOR.Serialization
         public static ISerializer GetCurrent(SerializationFormats format)
         {
             ISerializer serializer = null;
+            lock (serializers)
+            {
             foreach (ISerializer item in serializers)
             {
                 if (item.Format == format)
@@ -43,6 +45,7 @@ namespace SELDANOR.Serialization
                 // one entry per known format.
                 if (serializer != null)
                     serializers.Add(serializer);
+            }
             }
             return serializer;
         }

@@ -32,37 +32,37 @@ namespace SELDANOR.Tasks
             task.Verbose = IsVerboseEnabled(xmlDocument);
 
             // set parameter TaskId if defined in parameters
-            if (task.Parameters.ContainsKey("TaskId") && task.Parameters["TaskId"] == null)
+            if (task.Parameters.ContainsKey("TaskId") && task.Parameters["TaskId"].Value == DBNull.Value)
             {
                 task.Parameters["TaskId"] = new SqlParameter("@TaskId", task.Id);
             }
 
             // read ScheduledTaskId
             task.ExternalId = GetGuidValueFromXmlElementAttribute(xmlDocument.DocumentElement, "ExternalId");
-            if (task.Parameters.ContainsKey("ScheduledTaskId") && task.Parameters["ScheduledTaskId"] == null)
+            if (task.Parameters.ContainsKey("ScheduledTaskId") && task.Parameters["ScheduledTaskId"].Value == DBNull.Value)
             {
                 task.Parameters["ScheduledTaskId"] = new SqlParameter("@ScheduledTaskId", task.ExternalId);
             }
 
             // read UserId
             task.UserId = GetGuidValueFromXmlElementAttribute(xmlDocument.DocumentElement, "UserId");
-            if (task.Parameters.ContainsKey("UserId") && task.Parameters["UserId"] == null)
+            if (task.Parameters.ContainsKey("UserId") && task.Parameters["UserId"].Value == DBNull.Value)
             {
                 task.Parameters["UserId"] = new SqlParameter("@UserId", task.UserId);
             }
 
             // read CompanyId
             task.CompanyId = GetGuidValueFromXmlElementAttribute(xmlDocument.DocumentElement, "CompanyId");
-            if (task.Parameters.ContainsKey("CompanyId") && task.Parameters["CompanyId"] == null)
+            if (task.Parameters.ContainsKey("CompanyId") && task.Parameters["CompanyId"].Value == DBNull.Value)
             {
                 task.Parameters["CompanyId"] = new SqlParameter("@CompanyId", task.CompanyId);
             }
 
             // read ApplicationId
             task.ApplicationId = GetGuidValueFromXmlElementAttribute(xmlDocument.DocumentElement, "ApplicationId");
-            if (task.Parameters.ContainsKey("ApplicationId") && task.Parameters["ApplicationId"] == null)
+            if (task.Parameters.ContainsKey("ApplicationId") && task.Parameters["ApplicationId"].Value == DBNull.Value)
             {
-                task.Parameters["ApplicationId"] = new SqlParameter("@ApplicationId", task.CompanyId);
+                task.Parameters["ApplicationId"] = new SqlParameter("@ApplicationId", task.ApplicationId);
             }
 
             // find all operations to set

@@ -91,6 +91,7 @@ namespace SELDANOR.Tasks
                     result = operation.Execute(fileStreams);
                     if(result != null)
                     {
+                        operation.Result = result;
                         result.StartDate = startDate;
                         result.EndDate = DateTime.Now;
                     }
@@ -235,13 +236,13 @@ namespace SELDANOR.Tasks
                         switch (item.ConditionOperator)
                         {
                             case "IsNull":
-                                if (parameter.Value == null)
+                                if (parameter.Value.Value == null || parameter.Value.Value == DBNull.Value)
                                     shouldSkipIteration = true;
                                 else
                                     isConditionEvaluated = true;
                                 break;
                             case "IsNotNull":
-                                if (parameter.Value == null)
+                                if (parameter.Value.Value == null || parameter.Value.Value == DBNull.Value)
                                     isConditionEvaluated = true;
                                 else
                                     shouldSkipIteration = true;

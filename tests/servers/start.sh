@@ -1,3 +1,13 @@
 #!/usr/bin/env bash
-# Installs and starts, on 127.0.0.1 only, the servers the tests talk to. Used by .ci/run and the README.
+# Installs and starts, on this machine only, what the tests talk to. Used by .ci/run and the README.
+# Afterwards: export DISPLAY=:99 MONO_IOMAP=all
 set -euo pipefail
+export DEBIAN_FRONTEND=noninteractive
+apt-get install -y -qq xvfb xauth matchbox-window-manager >/dev/null
+
+# A display with a window manager for the Windows Forms parts (keys reach only the active window).
+if ! pgrep -x Xvfb >/dev/null; then
+  (Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &)
+  sleep 2
+  (DISPLAY=:99 matchbox-window-manager -use_titlebar no >/dev/null 2>&1 &)
+fi

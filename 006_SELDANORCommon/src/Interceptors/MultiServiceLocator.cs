@@ -61,7 +61,8 @@ namespace SELDANOR.Common.Interceptors
                         }
                         else
                         {
-                            p = new FileInfo(Assembly.GetEntryAssembly().Location).Directory.FullName;
+                            // Without an entry assembly (e.g. under a test runner) the base directory is used.
+                            p = Assembly.GetEntryAssembly() != null ? new FileInfo(Assembly.GetEntryAssembly().Location).Directory.FullName : AppDomain.CurrentDomain.BaseDirectory;
                         }
 
                         files = Directory.GetFiles(p, filterMask, SearchOption.TopDirectoryOnly);

@@ -381,13 +381,13 @@ namespace SELDANOR.Tasks.Operations
                 {
                     var paramCondition = new ParameterCondition();
 
-                    var nameNode = pn.SelectSingleNode("//Name");
+                    var nameNode = pn.SelectSingleNode("Name");
                     paramCondition.Name = nameNode != null && !string.IsNullOrWhiteSpace(nameNode.InnerText) ? nameNode.InnerText : null;
 
-                    var operatorNode = pn.SelectSingleNode("//Operator");
+                    var operatorNode = pn.SelectSingleNode("Operator");
                     paramCondition.ConditionOperator = operatorNode != null && !string.IsNullOrWhiteSpace(operatorNode.InnerText) ? operatorNode.InnerText : null;
 
-                    var valueNode = pn.SelectSingleNode("//Value");
+                    var valueNode = pn.SelectSingleNode("Value");
                     paramCondition.Value = valueNode != null && !string.IsNullOrWhiteSpace(valueNode.InnerText) ? valueNode.InnerText : null;
 
 

@@ -263,11 +263,11 @@ namespace SELDANOR.Tasks.Operations
 
             // Format
             XmlNode formatNode = Configuration.SelectSingleNode(".//Settings/Setting[@Name='Format']");
-            DatabaseBackup.Settings.Format = DataConverter.ToBoolean(formatNode.InnerText, false);
+            DatabaseBackup.Settings.Format = DataConverter.ToBoolean(formatNode?.InnerText, false);
 
             // Compress
             XmlNode compressNode = Configuration.SelectSingleNode(".//Settings/Setting[@Name='Compress']");
-            DatabaseBackup.Settings.Compress = DataConverter.ToBoolean(compressNode.InnerText, false);
+            DatabaseBackup.Settings.Compress = DataConverter.ToBoolean(compressNode?.InnerText, false);
             XmlNode databaseNamePatternNode = Configuration.SelectSingleNode(".//Settings/Setting[@Name='DatabaseNamePattern']");
 
             if (databaseNamePatternNode != null && !string.IsNullOrWhiteSpace(databaseNamePatternNode.InnerText))

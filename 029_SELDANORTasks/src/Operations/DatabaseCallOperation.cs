@@ -79,7 +79,7 @@ namespace SELDANOR.Tasks.Operations
                     }
                     foreach (var parameter in DatabaseCall.Parameters.Where(p => p != "UserId"))
                     {
-                        if (!dbParameters.Any(p => p.ParameterName.Equals(parameter)))
+                        if (!dbParameters.Any(p => p.ParameterName.TrimStart('@').Equals(parameter)))
                         {
                             dbParameters.Add(new OleDbParameter(parameter, this.Task.Parameters[parameter]?.Value));
                         }

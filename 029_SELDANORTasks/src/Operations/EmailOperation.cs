@@ -745,7 +745,7 @@ namespace SELDANOR.Tasks.Operations
             this.Email.Smtp.Username = xmlUsername.InnerText;
 
             XmlNode xmlPassword = this.Configuration.SelectSingleNode(".//Settings/Password");
-            if (xmlPassword == null || string.IsNullOrWhiteSpace(xmlUsername.InnerText))
+            if (xmlPassword == null || string.IsNullOrWhiteSpace(xmlPassword.InnerText))
             {
                 throw new ArgumentNullException(".//Settings/Password");
             }

@@ -51,7 +51,7 @@ namespace SELDANOR.Tasks.Operations
                         catch (Exception ex)
                         {
                             Log.Error(ex);
-                            outputDate = DateTime.Now.ToString("yyyyMMddhhmmss");
+                            outputDate = DateTime.Now.ToString("yyyyMMddHHmmss");
                         }
                     }
 
@@ -691,7 +691,7 @@ namespace SELDANOR.Tasks.Operations
                 Export.Settings.AppendCurrentDateTimeToFileName = appendCurrentDateTimeToFileName.InnerText.ToBoolean(false);
             }
 
-            var appendCurrentDateTimeToFileNameFormatDefault = "yyyyMMddhhmmss";
+            var appendCurrentDateTimeToFileNameFormatDefault = "yyyyMMddHHmmss";
 
             // setting is optional
             var appendCurrentDateTimeToFileNameFormat = Configuration.SelectSingleNode("//Settings/Setting[@Name='AppendCurrentDateTimeToFileNameFormat']");

@@ -225,11 +225,11 @@ namespace SELDANOR.Tasks.Operations
                     var type = XmlHelper.GetAttributeValue(node, "Type");
                     if (type.Equals("xpath", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        var xpathNode = node.SelectSingleNode("//XPath");
+                        var xpathNode = node.SelectSingleNode("XPath");
                         var xpath = xpathNode != null ? xpathNode.InnerText : null;
                         var xpathParameter = new XPathOutputParameter(name, type, xpath);
 
-                        var modifierNodes = node.SelectNodes("//Modifiers/Modifier");
+                        var modifierNodes = node.SelectNodes("Modifiers/Modifier");
                         if (modifierNodes != null)
                         {
                             foreach (XmlNode modifierNode in modifierNodes)

@@ -38,7 +38,7 @@ namespace SELDANOR.Tasks.Operations
             {
                 Command command = new Command(pSFile);
                 //looping thru our arguments to be passed to PS script.
-                foreach (Args arg in PowerShellInfo.Params)
+                foreach (Args arg in PowerShellInfo.Params ?? new List<Args>())
                 {
                     //Command to pass to powershell
                     CommandParameter commandParameter = new CommandParameter("-"+arg.Name, arg.Value);

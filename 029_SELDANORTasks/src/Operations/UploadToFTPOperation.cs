@@ -94,20 +94,20 @@ namespace SELDANOR.Tasks.Operations
                 throw new Exception("No files to upload!");
             }
 
-            if (this.Task.Parameters.Any() && this.Task.Parameters["FTPHost"] != null)
+            if (this.Task.Parameters.ContainsKey("FTPHost"))
             {
                 host = host.Replace("[FTPHost]", this.Task.Parameters["FTPHost"].Value.ToString());
             }
-            if (this.Task.Parameters.Any() && this.Task.Parameters["FTPUser"] != null)
+            if (this.Task.Parameters.ContainsKey("FTPUser"))
             {
                 username = username.Replace("[FTPUser]", this.Task.Parameters["FTPUser"].Value.ToString());
             }
-            if (this.Task.Parameters.Any() && this.Task.Parameters["FTPPassword"] != null)
+            if (this.Task.Parameters.ContainsKey("FTPPassword"))
             {
                 password = password.Replace("[FTPPassword]", this.Task.Parameters["FTPPassword"].Value.ToString());
             }
 
-            var param = this.Task.Parameters.Any() ? this.Task.Parameters["WorkingDirectory"] : null;
+            var param = this.Task.Parameters.ContainsKey("WorkingDirectory") ? this.Task.Parameters["WorkingDirectory"] : null;
             
             if (UploadToFTP.Files == null)
             {
@@ -123,7 +123,7 @@ namespace SELDANOR.Tasks.Operations
                 foreach (var file in files)
                 {
                     //match name of file (without path)
-                    if (reg.IsMatch(file.Split('\\').Last()))
+                    if (reg.IsMatch(Path.GetFileName(file)))
                     {
                         UploadToFTP.Files.Add(file);
                     }

@@ -70,7 +70,7 @@ namespace SELDANOR.Common
 
                 // Exceptions match relative folder paths case-insensitively, and a matching folder
                 // is kept whole.
-                if (exceptions != null && exceptions.Any(el => el.ToLower() == relativePath.ToLower()))
+                if (exceptions != null && exceptions.Any(el => el.Replace('\\', '/').ToLower() == relativePath.Replace('\\', '/').ToLower()))
                 {
                     return true;
                 }

@@ -35,7 +35,7 @@ namespace SELDANOR.Tasks.Export.Exporters
             }
             else
             {
-                databaseFilePath = Path.Combine(Path.GetDirectoryName(fileOutput.FilePath), "RESULTS.DBF");
+                databaseFilePath = Path.Combine(Path.GetDirectoryName(fileOutput.FilePath), "Results.dbf");
                 if (File.Exists(databaseFilePath))
                 {
                     File.Delete(databaseFilePath);
