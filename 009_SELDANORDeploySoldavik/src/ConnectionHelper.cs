@@ -1,5 +1,6 @@
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Platform.Entities.SQL;
+using Instance = SELDANOR.Platform.Entities.SQL.Instance;
 
 namespace SELDANOR.Deploy.Soldavik
 {

@@ -436,7 +436,7 @@ namespace SELDANOR.Deploy.Soldavik
                 InfrastructureRepository icar = new InfrastructureRepository(connectionString);
                 // Registers this machine by name and IP. The returned id links the release
                 // environment to this server.
-                int serverId = icar.RegisterServer(Environment.MachineName, localIPAddress);
+                int serverId = icar.RegisterServer(System.Environment.MachineName, localIPAddress);
 
 
                 DatabaseValidationHub.Instance.SendMessage("Registered Soldavik server with IP " + localIPAddress, LogEntryTypes.Info);

@@ -32,6 +32,7 @@ namespace SELDANOR.Deploy.Soldavik
     using SELDANOR.Platform.Entities.Deployment.Requests;
     using SELDANOR.Security;
     using SELDANOR.Web;
+    using Component = SELDANOR.Platform.Entities.Deployment.Component;
     #endregion
 
     /// <summary>
@@ -39,7 +40,7 @@ namespace SELDANOR.Deploy.Soldavik
     /// progress counters are lost on restart. Only the database records written through the
     /// repositories outlive the process.
     /// </summary>
-    public class DeployEngine : Application
+    public class DeployEngine : SELDANOR.Common.Application
     {
         /// <summary>
         /// Built on the first read of Instance. The constructor is private, so Instance is the only
@@ -953,7 +954,7 @@ namespace SELDANOR.Deploy.Soldavik
             // application's name. The hook returns true for every entry.
             Log.BeforeAdd = (item) =>
             {
-                Log.SetProperty("server", Environment.MachineName);
+                Log.SetProperty("server", System.Environment.MachineName);
                 Log.SetProperty("application", this.GetName());
                 return true;
             };

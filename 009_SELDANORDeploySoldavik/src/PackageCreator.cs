@@ -4,6 +4,7 @@ namespace SELDANOR.Deploy.Soldavik
     using System.IO;
     using Newtonsoft.Json;
     using Platform.Entities.Build;
+    using ApplicationVersion = SELDANOR.Platform.Entities.Build.ApplicationVersion;
     using Platform.Entities.Deployment;
     using Platform.Entities.Deployment.Requests;
     using Common;

@@ -451,7 +451,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
         /// </summary>
         /// <param name="installationId">Unique identifier of an installation</param>
         /// <returns>List of logs</returns>
-        public List<ClientEnvironmentApplicationInstallationLogs> GetAllInstallationLogs(Guid? installationId, int count, int take, bool excludeInfo = false)
+        public List<ClientEnvironmentApplicationInstallationLogs> GetAllInstallationLogs(Guid? installationId, int count = 0, int take = int.MaxValue, bool excludeInfo = false)
         {
             if (installationId == null)
                 return null;

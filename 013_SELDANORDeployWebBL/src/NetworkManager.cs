@@ -23,7 +23,7 @@ namespace SELDANOR.Deploy.Web.BL
                         {
                             foreach (UnicastIPAddressInformation ip in item.GetIPProperties().UnicastAddresses)
                             {
-                                if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
+                                if (ip.Address.AddressFamily == (v4 ? AddressFamily.InterNetwork : AddressFamily.InterNetworkV6))
                                 {
                                     return ip.Address.ToString();
                                 }

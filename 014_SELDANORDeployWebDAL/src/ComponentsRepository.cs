@@ -21,7 +21,7 @@ namespace SELDANOR.Deploy.Web.DAL
 
         public List<DomainModel.Component> GetApplicationComponents(Guid applicationId, String ip)
         {
-            Guid installedApplicationId = DataContext.InstalledApplications.FirstOrDefault(el => el.ApplicationId == applicationId).Id;
+            Guid installedApplicationId = DataContext.InstalledApplications.Where(el => el.ApplicationId == applicationId).Select(el => el.Id).FirstOrDefault();
             var components =
                 DataContext.Components.Include(t => t.AgentComponents)
                     .Where(

@@ -74,7 +74,8 @@ namespace SELDANOR.Mailer
             smtp.EnableSsl = Configuration.UseSsl;
             if (String.IsNullOrEmpty(Configuration.Username))
             {
-                smtp.UseDefaultCredentials = true;
+                // Mono has no default (Windows) credentials and throws; the mail then goes unauthenticated.
+                try { smtp.UseDefaultCredentials = true; } catch (NotImplementedException) { }
             } else
             {
                 smtp.UseDefaultCredentials = false;

@@ -317,7 +317,7 @@ namespace SELDANOR.ProjectBuilder
             #region Run unit tests
             if (buildResult.Succeeded)
             {
-                new UnitTester().RunTestProject(buildResult, component, buildConfiguration, Options);
+                new UnitTester().RunTestProject(buildResult, component, buildConfiguration, Options, logger.Output);
             }
 
             if (!deleteAfter) // make sure we don't leave Build OK file if the build result folder was deleted by a previous flag

@@ -221,7 +221,7 @@ namespace SELDANOR.Tasks
             {
                 var currentOperation = Operations.FirstOrDefault(el => el.Name == operation.ExecuteCondition.OperationCondition.Source);
                 if (currentOperation != null && operation.ExecuteCondition.OperationCondition.ConditionType == OperationConditionType.IsNull)
-                    if (currentOperation.Result.Report.DataSetResponse == null)
+                    if (currentOperation.Result?.Report?.DataSetResponse == null)
                         shouldSkipIteration = true;
             }
 
@@ -248,7 +248,8 @@ namespace SELDANOR.Tasks
                                     shouldSkipIteration = true;
                                 break;
                             default:
-                                var e = new NCalc.Expression((parameter.Value.Value != null ? parameter.Value.Value.ToString() : null) + item.ConditionOperator + item.Value);
+                                var left = parameter.Value.Value != null ? parameter.Value.Value.ToString() : null;
+                                var e = new NCalc.Expression((decimal.TryParse(left, out var number) ? left : "'" + left + "'") + item.ConditionOperator + item.Value);
                                 if (DataConverter.ToBoolean(e.Evaluate(), false))
                                     shouldSkipIteration = true;
                                 else

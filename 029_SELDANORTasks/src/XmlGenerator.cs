@@ -276,7 +276,7 @@ namespace SELDANOR.Tasks
                                     columnElem.SetAttribute("Required", column.Required.ToString());
 
                                 if (!string.IsNullOrEmpty(column.ValidateCnp.ToString()))
-                                    columnElem.SetAttribute("ValidateCnp", column.ValidateCnp.ToString());
+                                    columnElem.SetAttribute("ValidateCNP", column.ValidateCnp.ToString());
 
                                 columnsElem.AppendChild(columnElem);
                             }
@@ -357,7 +357,7 @@ namespace SELDANOR.Tasks
                         columnElem.SetAttribute("Required", column.Required.ToString());
 
                     if (!string.IsNullOrEmpty(column.ValidateCnp.ToString()))
-                        columnElem.SetAttribute("ValidateCnp", column.ValidateCnp.ToString());
+                        columnElem.SetAttribute("ValidateCNP", column.ValidateCnp.ToString());
 
                     columnsElem.AppendChild(columnElem);
                 }
@@ -437,14 +437,14 @@ namespace SELDANOR.Tasks
                         targetColumnElem.SetAttribute("ColumnType", column.TypeName);
                     }
 
-                    if (!string.IsNullOrEmpty(column.Scale.ToString()))
-                    {
-                        targetColumnElem.SetAttribute("ColumnLength", column.Scale.ToString());
-                    }
-
                     if (!string.IsNullOrEmpty(column.Precision.ToString()))
                     {
-                        targetColumnElem.SetAttribute("ColumnDecimals", column.Precision.ToString());
+                        targetColumnElem.SetAttribute("ColumnLength", column.Precision.ToString());
+                    }
+
+                    if (!string.IsNullOrEmpty(column.Scale.ToString()))
+                    {
+                        targetColumnElem.SetAttribute("ColumnDecimals", column.Scale.ToString());
                     }
 
                     if (!string.IsNullOrEmpty(column.DateFormat))
@@ -501,9 +501,9 @@ namespace SELDANOR.Tasks
 
                 foreach (var parameter in export.OutputParameters)
                 {
-                    var parameterElem = xmlDoc.CreateElement("Parameter");
+                    var parameterElem = xmlDoc.CreateElement("OutputParameter");
                     parameterElem.SetAttribute("Name", parameter.Name);
-                    parameterElem.InnerText = parameter.Value;
+                    parameterElem.SetAttribute("Value", parameter.Value);
                     outputParametersElem.AppendChild(parameterElem);
                 }
             }
@@ -607,7 +607,9 @@ namespace SELDANOR.Tasks
 
             if (databaseBackup.Source != null)
             {
-                CreateDatabaseCall(xmlDoc, parentNode, databaseBackup.Source);
+                var sourceNode = xmlDoc.CreateElement("Source");
+                parentNode.AppendChild(sourceNode);
+                CreateDatabaseCall(xmlDoc, sourceNode, databaseBackup.Source);
             }
 
             // settings

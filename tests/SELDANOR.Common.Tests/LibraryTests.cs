@@ -106,7 +106,9 @@ namespace SELDANOR.Common.Tests
                     var message = File.ReadAllText(Directory.GetFiles(Path.Combine(mailbox, "new")).Single());
                     Assert.Contains("Subject: Deploy done", message);
                     Assert.Contains("To: ops@example.com", message);
-                    Assert.DoesNotContain("boss@example.com", message);
+                    // The BCC address is only in the envelope (the sink's X-RcptTo), never in a header.
+                    Assert.Contains("X-RcptTo: ops@example.com, boss@example.com", message);
+                    Assert.DoesNotContain("Cc:", message);
                     Assert.Contains("report.txt", message);
                 }
                 finally

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SELDANOR.Caching.Caches;
 using SELDANOR.Caching.Configuration;
 using StackExchange.Redis;
@@ -78,6 +79,18 @@ namespace SELDANOR.SharedLibs.Tests
             cache.Set(key, "buffered again");
             cache.Remove(key);
             Assert.Null(cache.Get(key));
+        }
+
+        [Fact]
+        public void Pages_of_keys_by_pattern_cover_every_key_once()
+        {
+            for (var i = 0; i < 5; i++)
+                cache.Set(prefix + "page:" + i, i);
+
+            var pages = new[] { 0, 1, 2, 3 }.Select(page => cache.KeysByPattern(prefix + "page:*", 2, page).ToList()).ToList();
+
+            Assert.Equal(new[] { 2, 2, 1, 0 }, pages.Select(page => page.Count));
+            Assert.Equal(5, pages.SelectMany(page => page).Distinct().Count());
         }
 
         [Fact]

@@ -39,17 +39,22 @@ namespace SELDANOR.SharedLibs.Tests
 
         public EchoHost()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Address = "http://127.0.0.1:" + port + "/echo";
+            Address = FreeAddress();
             host = new ServiceHost(typeof(EchoService));
             host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), Address);
             host.Open();
         }
 
         public string Address { get; private set; }
+
+        public static string FreeAddress()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return "http://127.0.0.1:" + port + "/echo";
+        }
 
         public void Dispose() { host.Close(); }
     }
@@ -85,7 +90,7 @@ namespace SELDANOR.SharedLibs.Tests
         [Fact]
         public void Unreachable_service_gives_its_own_error_not_a_faulted_channel_error()
         {
-            var client = new EchoClient("http://127.0.0.1:9/echo");
+            var client = new EchoClient(EchoHost.FreeAddress());
 
             var error = Assert.ThrowsAny<CommunicationException>(() => UsingServiceClient.Do(client, c => c.Echo("x")));
 

@@ -11,3 +11,11 @@ if ! pgrep -x Xvfb >/dev/null; then
   sleep 2
   (DISPLAY=:99 matchbox-window-manager -use_titlebar no >/dev/null 2>&1 &)
 fi
+
+# FTP (vsftpd :2121) and SFTP (sshd :2222) with the test user and key; LDAP (slapd :3389) with AD attributes.
+bash "$(dirname "$0")/start-ftp.sh"
+bash "$(dirname "$0")/start-ldap.sh"
+
+# Redis (:6379) for RedisCache; the SMTP sink is started by the tests that need it (python3-aiosmtpd).
+bash "$(dirname "$0")/start-redis.sh"
+apt-get install -y -qq python3-aiosmtpd >/dev/null

@@ -17,6 +17,9 @@ using SELDANOR.Web;
 using SELDANOR.Automation.Sql;
 using SELDANOR.Platform.Entities.SQL;
 using System.Data.SqlClient;
+using Company = SELDANOR.Platform.Entities.Deployment.Company;
+using Domain = SELDANOR.Platform.Entities.Deployment.Domain;
+using Instance = SELDANOR.Platform.Entities.SQL.Instance;
 
 namespace SELDANOR.Deploy.Soldavik.Services
 {

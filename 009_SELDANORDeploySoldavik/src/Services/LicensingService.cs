@@ -5,6 +5,7 @@ using SELDANOR.Platform.Entities.Deployment;
 using SELDANOR.Logger;
 using SELDANOR.Licensing;
 using SELDANOR.Licensing.DM;
+using Domain = SELDANOR.Licensing.DM.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;

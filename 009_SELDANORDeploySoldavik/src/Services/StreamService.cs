@@ -1,5 +1,6 @@
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Platform.Entities.Infrastructure;
+using Agent = SELDANOR.Platform.Entities.Infrastructure.Agent;
 using Action = SELDANOR.Platform.Entities.CopyAction.Action;
 using SELDANOR.Web;
 using System;

@@ -42,17 +42,17 @@ namespace SELDANOR.Deploy.Web.BL.Verification
         {
             var message = "Connection made successfully";
             var logEntryType = LogEntryTypes.Info;
-            using (var sqlConn = new SqlConnection(setting.Value))
+            try
             {
-                try
+                using (var sqlConn = new SqlConnection(setting.Value))
                 {
                     sqlConn.Open();
                 }
-                catch (Exception e)
-                {
-                    ProfileSettingsHubCommunicator.Instance.SendMessage(setting.Name, "Sql Connection failed.", LogEntryTypes.Error);
-                    return false;
-                }
+            }
+            catch (Exception e)
+            {
+                ProfileSettingsHubCommunicator.Instance.SendMessage(setting.Name, "Sql Connection failed.", LogEntryTypes.Error);
+                return false;
             }
             ProfileSettingsHubCommunicator.Instance.SendMessage(setting.Name, message, logEntryType);
             return true;

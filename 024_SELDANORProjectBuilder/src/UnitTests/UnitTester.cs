@@ -20,9 +20,9 @@ namespace SELDANOR.ProjectBuilder
 {
     public class UnitTester
     {
-        public void RunTestProject(BuildResult buildResult, Component component, string buildConfiguration, BuildOptions options)
+        public void RunTestProject(BuildResult buildResult, Component component, string buildConfiguration, BuildOptions options, Action<string, int> output = null)
         {
-            var logger = new BuildLogger(options);
+            var logger = new BuildLogger(options) { Output = output };
             //Don't run unit tests if none was selected or component is null or no test project was selected
             if (options.SkipUnitTests ||
                 component == null ||

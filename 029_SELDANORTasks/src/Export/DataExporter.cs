@@ -134,6 +134,8 @@ namespace SELDANOR.Tasks.Export
                     FtpUploader.UploadToFtp(RequestStoredProcedure.Ftp, RequestStoredProcedure.Output.FilePath, verbose);
                 }
             }
+
+            FtpUploader.Message -= CallSendMessageFromAnotherHandler;
         }
         public void SolveRequest(Guid? applicationId, Dictionary<string, SqlParameter> parameters = null, TaskSheet sheet = null, ArchiveOption archiveOption = null)
         {

@@ -106,7 +106,7 @@ namespace SELDANOR.Tasks.Ftp
                         if (Path.IsPathRooted(localFileName))
                         {
                             localFileName = localFileName.TrimStart(Path.DirectorySeparatorChar);
-                            localFileName = localFileName.TrimStart(Path.AltDirectorySeparatorChar);
+                            localFileName = localFileName.TrimStart('/');
                         };
 
                         var localFilePath = Path.Combine(tempPath, localFileName);

@@ -54,6 +54,7 @@ namespace SELDANOR.Tasks.Operations
                 result.Exception = ex;
             }
 
+            FtpUploader.Message -= CallSendMessageFromAnotherHandler;
             Result = result;
 
             Log.Info("Operation finished!");

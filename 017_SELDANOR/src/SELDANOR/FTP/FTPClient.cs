@@ -125,7 +125,7 @@ namespace SELDANOR.FTP
                 var fileLine = reader.ReadLine();
                 if (!string.IsNullOrEmpty(fileLine))
                 {
-                    var filePath = Path.Combine(directoryPath, new FileInfo(fileLine).Name).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                    var filePath = Path.Combine(directoryPath, new FileInfo(fileLine).Name).Replace('\\', '/');
                     files.Add(filePath);
                 }
             }
@@ -278,7 +278,7 @@ namespace SELDANOR.FTP
         {
             relativePath = relativePath?.TrimStart(new[] { '/' });
 
-            var request = (FtpWebRequest)WebRequest.Create(Path.Combine(ConnectionInfo.Host, Path.Combine(ConnectionInfo.WorkingDirectory.TrimStart('/'), relativePath ?? string.Empty)).Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            var request = (FtpWebRequest)WebRequest.Create(Path.Combine(ConnectionInfo.Host, Path.Combine(ConnectionInfo.WorkingDirectory.TrimStart('/'), relativePath ?? string.Empty)).Replace('\\', '/'));
 
             if (networkCredentials != null)
                 request.Credentials = networkCredentials;

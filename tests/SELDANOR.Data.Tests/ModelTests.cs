@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace SELDANOR.Data.Tests
+{
+    /// Each database-first model (embedded csdl/ssdl/msl, MySql.Data provider, MariaDB schema) through the project's own
+    /// repositories, as the programs use them. Needs MariaDB on 127.0.0.1:3306 (tests/servers/mariadb.sh).
+    public class ModelTests
+    {
+        static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 12);
+
+        [Fact]
+        public void DeployMasterRegistersServerOnceByIp()
+        {
+            var ip = "10.0.0." + Unique();
+            var first = new Deploy.Soldavik.DL.InfrastructureRepository("name=AdminEntities").RegisterServer("srv-a", ip);
+            var again = new Deploy.Soldavik.DL.InfrastructureRepository("name=AdminEntities").RegisterServer("srv-b", ip);
+
+            Assert.Equal(first, again);
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+            {
+                Assert.Equal("srv-b", db.Servers.Single(s => s.IP == ip).Name);
+                Assert.Equal("srv-b", db.InstanceServers.Single(s => s.IP == ip).Name);
+            }
+        }
+
+        [Fact]
+        public void DeployWebListsAddedApplicationWithoutInstallation()
+        {
+            var repository = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities");
+            var applicationId = Guid.NewGuid();
+            var id = repository.AddApplication(new Deploy.Web.DAL.InstalledApplication { ApplicationId = applicationId, Name = "app " + Unique() });
+
+            var listed = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities").GetInstalledApplications().Single(a => a.InstalledApplicationId == id);
+            Assert.Equal(applicationId, listed.Id);
+            Assert.Null(listed.VersionName);
+        }
+
+        [Fact]
+        public void SolsaVoReturnsOnlyUsersOfTheCompanyAmongTheLogins()
+        {
+            var code = "C" + Unique();
+            using (var db = new Deploy.Soldavik.SolsaVo.DL.SolsaVoEntities())
+            {
+                var company = new Deploy.Soldavik.SolsaVo.DL.SOCIETATI { SCT_COD = code, SCT_NUME = code, DOM_UID = Guid.NewGuid() };
+                company.USERI.Add(new Deploy.Soldavik.SolsaVo.DL.USERI { USR_LOGIN = code + "a", USR_NUME = "Ana", DATA_ULTIMA_MODIFICARE_PAROLA = DateTime.Now });
+                company.USERI.Add(new Deploy.Soldavik.SolsaVo.DL.USERI { USR_LOGIN = code + "b", DATA_ULTIMA_MODIFICARE_PAROLA = DateTime.Now });
+                db.SOCIETATIs.Add(company);
+                db.USERI.Add(new Deploy.Soldavik.SolsaVo.DL.USERI { USR_LOGIN = code + "c", DATA_ULTIMA_MODIFICARE_PAROLA = DateTime.Now });
+                db.SaveChanges();
+            }
+
+            var users = new Deploy.Soldavik.SolsaVo.DL.SocietatiRepository("name=SolsaVoEntities")
+                .GetUsers(code, new System.Collections.Generic.List<string> { code + "a", code + "b", code + "c" }).OrderBy(u => u.Login).ToList();
+
+            Assert.Equal(new[] { code + "a", code + "b" }, users.Select(u => u.Login));
+            Assert.Equal(new[] { "Ana", code + "b" }, users.Select(u => u.Name));
+            Assert.Contains(new Deploy.Soldavik.SolsaVo.DL.SocietatiRepository("name=SolsaVoEntities").GetCompanies(), c => c.Code == code);
+        }
+
+        [Fact]
+        public void TesterReadsTheErrorLogOfABuild()
+        {
+            var sid = Guid.NewGuid();
+            using (var db = new Tasks.Tester.DAL.ProjectsEntities())
+            {
+                var build = new Tasks.Tester.DAL.ApplicationBuild { ApplicationStageId = Guid.NewGuid(), DateAdded = DateTime.Now, SId = sid };
+                build.ApplicationBuildLogs.Add(new Tasks.Tester.DAL.ApplicationBuildLog { Date = DateTime.Now, Message = "compiled", Type = 1 });
+                build.ApplicationBuildLogs.Add(new Tasks.Tester.DAL.ApplicationBuildLog { Date = DateTime.Now, Message = "CS0001 broken", Type = 3 });
+                db.ApplicationBuilds.Add(build);
+                db.SaveChanges();
+            }
+
+            var repository = new Tasks.Tester.DAL.BuildResultRepository("name=ProjectsEntities");
+            Assert.True(repository.GetBuildBySID(sid));
+            Assert.Equal("CS0001 broken", repository.GetApplicationBuildError(sid));
+        }
+    }
+}

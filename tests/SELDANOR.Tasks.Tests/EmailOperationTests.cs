@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using SELDANOR.Data;
+using Xunit;
+
+namespace SELDANOR.Tasks.Tests
+{
+    /// <summary>
+    /// The Email operation reports an earlier operation to an SMTP sink (Debian python3-aiosmtpd) on 127.0.0.1.
+    /// </summary>
+    public class EmailOperationTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "seldanor-mail-" + Guid.NewGuid().ToString("N"));
+        private readonly int port = TaskRunnerTests.FreePort();
+        private readonly Process sink;
+
+        public EmailOperationTests()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "work"));
+            sink = Process.Start(new ProcessStartInfo("/usr/bin/python3",
+                "-m aiosmtpd -n -l 127.0.0.1:" + port + " -c aiosmtpd.handlers.Mailbox " + Path.Combine(dir, "mail")) { UseShellExecute = false });
+            for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
+        }
+
+        public void Dispose()
+        {
+            if (!sink.HasExited) sink.Kill();
+            sink.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        private bool Listening()
+        {
+            try { using (new TcpClient("127.0.0.1", port)) return true; }
+            catch (SocketException) { return false; }
+        }
+
+        [Fact]
+        public void EmailReportsTheSourceOperation()
+        {
+            var xml = "<Task><Parameters/><Operations>" +
+                "<Operation Name=\"clean\" Type=\"DeleteFiles\"><Targets><Target>" + Path.Combine(dir, "work") + "</Target></Targets>" +
+                "<Settings><Setting Name=\"OlderThanHours\">1</Setting></Settings></Operation>" +
+                "<Operation Name=\"mail\" Type=\"Email\"><Sources><Source>clean</Source></Sources><Settings><SendEmail>true</SendEmail>" +
+                "<From>tasks@seldanor.test</From><To>ops@seldanor.test</To><Host>127.0.0.1</Host><Port>" + port + "</Port>" +
+                "<Subject>Nightly clean</Subject><Username>tasks</Username><Password>secret</Password></Settings></Operation>" +
+                "</Operations></Task>";
+
+            var runner = new TaskRunner();
+            var task = runner.Run(runner.GetTask(xml, new ConnectionData()));
+
+            Assert.Null(task.Operations[1].Result.Exception);
+            var newMail = Path.Combine(dir, "mail", "new");
+            string[] mails = new string[0];
+            for (int i = 0; i < 50 && mails.Length == 0; i++)
+            {
+                if (Directory.Exists(newMail)) mails = Directory.GetFiles(newMail);
+                if (mails.Length == 0) Thread.Sleep(100);
+            }
+            var mail = File.ReadAllText(mails.Single());
+            Assert.Contains("Subject: Nightly clean", mail);
+            Assert.Contains("ops@seldanor.test", mail);
+            Assert.Contains("clean", mail.Substring(mail.IndexOf("\n\n", StringComparison.Ordinal) < 0 ? 0 : mail.IndexOf("\n\n", StringComparison.Ordinal)));
+        }
+    }
+}

@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using NPOI.XSSF.UserModel;
+using SELDANOR.Data;
+using SELDANOR.Tasks;
+using SELDANOR.Tasks.Operations;
+using Xunit;
+
+namespace SELDANOR.Tasks.Tests
+{
+    /// <summary>
+    /// Runs task definitions the way 009 TasksEngine does: TaskRunner.GetTask(xml, connection) then Run(task).
+    /// </summary>
+    public class TaskRunnerTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "seldanor-tasks-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> messages = new List<string>();
+
+        public TaskRunnerTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private Task Run(string operations, string parameters = "")
+        {
+            var xml = "<Task><Parameters>" + parameters + "</Parameters><Operations>" + operations + "</Operations></Task>";
+            var runner = new TaskRunner();
+            runner.Messager.Message += (source, e) => messages.Add(e.LogMessage);
+            var task = runner.GetTask(xml, new ConnectionData());
+            return runner.Run(task);
+        }
+
+        private string Shell(string name, string command, string extra = "")
+        {
+            return "<Operation Name=\"" + name + "\" Type=\"Shell\"><Executable>/bin/sh</Executable><Arguments>-c \"" + command + "\"</Arguments>" + extra + "</Operation>";
+        }
+
+        [Fact]
+        public void RunsOperationsInOrderWithParametersAndReportsThem()
+        {
+            var output = Path.Combine(dir, "out.txt");
+            var task = Run(
+                Shell("first", "echo [Word]-1 >> " + output) + Shell("second", "echo [Word]-2 >> " + output),
+                "<Parameter Name=\"Word\">hello</Parameter>");
+
+            Assert.Equal(new[] { "hello-1", "hello-2" }, File.ReadAllLines(output));
+            Assert.Contains("Operation first", messages);
+            Assert.Contains("Operation second", messages);
+            Assert.All(task.Operations, op => Assert.Null(op.Result.Exception));
+        }
+
+        [Fact]
+        public void FailingBlockingOperationStopsTheRestAndIsReported()
+        {
+            var marker = Path.Combine(dir, "after.txt");
+            var task = Run(
+                Shell("broken", "exit 3", "<IsBlocking>true</IsBlocking>") + Shell("after", "touch " + marker));
+
+            Assert.Contains("returned: 3", task.Operations[0].Result.Exception.Message);
+            Assert.False(File.Exists(marker));
+        }
+
+        [Fact]
+        public void ParameterConditionSkipsOperation()
+        {
+            var skipped = Path.Combine(dir, "skipped.txt");
+            var run = Path.Combine(dir, "run.txt");
+            var condition = "<ExecuteCondition><Parameter><Name>{0}</Name><Operator>{1}</Operator><Value>{2}</Value></Parameter></ExecuteCondition>";
+            Run(
+                Shell("skipped", "touch " + skipped, string.Format(condition, "Empty", "IsNull", "")) + Shell("run", "touch " + run, string.Format(condition, "Full", "==", "'y'")),
+                "<Parameter Name=\"Empty\"></Parameter><Parameter Name=\"Full\">x</Parameter>");
+
+            Assert.False(File.Exists(skipped));
+            Assert.True(File.Exists(run));
+        }
+
+        [Fact]
+        public void RecurrentOperationIsParkedAndDisabledRecurrenceRuns()
+        {
+            var parked = Path.Combine(dir, "parked.txt");
+            var disabled = Path.Combine(dir, "disabled.txt");
+            var recurrence = "<Recurrence Enabled=\"{0}\"><Frequency Type=\"Daily\" Interval=\"1\"/><StartDate Value=\"2026-01-01\" Hour=\"08:00\"/></Recurrence>";
+            Run(Shell("parked", "touch " + parked, string.Format(recurrence, "true")) + Shell("disabled", "touch " + disabled, string.Format(recurrence, "false")));
+
+            Assert.False(File.Exists(parked));
+            Assert.True(File.Exists(disabled));
+            Assert.Contains(RecurrenceEngine.Instance.RecurrentOperations, op => op.Name == "parked");
+        }
+
+        [Fact]
+        public void ConvertFileReadsXmlAndWritesExcel()
+        {
+            var source = Path.Combine(dir, "d112.xml");
+            var target = Path.Combine(dir, "out", "d112.xlsx");
+            File.WriteAllText(source, "<declaratieUnica luna_r=\"5\"><asigurat cnpAsig=\"1800101123456\"/><asigurat cnpAsig=\"2800101123456\"/></declaratieUnica>");
+
+            Run("<Operation Name=\"convert\" Type=\"ConvertFile\"><Source><Files>" + source + "</Files><SelectNode>//asigurat</SelectNode></Source>" +
+                "<Destination><FilePath>" + target + "</FilePath><Columns><Column Name=\"Luna\" XPath=\"ancestor::declaratieUnica/@luna_r\" Type=\"Decimal\"/>" +
+                "<Column Name=\"CNP\" XPath=\"@cnpAsig\" Type=\"String\"/></Columns></Destination></Operation>");
+
+            using (var stream = File.OpenRead(target))
+            {
+                var sheet = new XSSFWorkbook(stream).GetSheetAt(0);
+                Assert.Equal("Luna", sheet.GetRow(0).GetCell(0).StringCellValue);
+                Assert.Equal(5, sheet.GetRow(1).GetCell(0).NumericCellValue);
+                Assert.Equal("2800101123456", sheet.GetRow(2).GetCell(1).StringCellValue);
+            }
+        }
+
+        [Fact]
+        public void DeleteFilesRemovesOnlyOldFiles()
+        {
+            var old = Path.Combine(dir, "old.txt");
+            var nestedOld = Path.Combine(dir, "sub", "old.txt");
+            var fresh = Path.Combine(dir, "fresh.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(nestedOld));
+            foreach (var file in new[] { old, nestedOld, fresh }) File.WriteAllText(file, "x");
+            File.SetLastWriteTime(old, DateTime.Now.AddHours(-3));
+            File.SetLastWriteTime(nestedOld, DateTime.Now.AddHours(-3));
+
+            Run("<Operation Name=\"clean\" Type=\"DeleteFiles\"><Targets><Target>" + dir + "</Target></Targets>" +
+                "<Settings><Setting Name=\"OlderThanHours\">2</Setting></Settings></Operation>");
+
+            Assert.False(File.Exists(old));
+            Assert.False(File.Exists(nestedOld));
+            Assert.True(File.Exists(fresh));
+        }
+
+        [Fact]
+        public void HttpCallGetsWithParametersAndVerifiesTheAssert()
+        {
+            var port = FreePort();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var server = new Thread(() =>
+                {
+                    var context = listener.GetContext();
+                    var body = System.Text.Encoding.UTF8.GetBytes("pong " + context.Request.QueryString["name"]);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                });
+                server.Start();
+
+                var task = Run("<Operation Name=\"call\" Type=\"HttpCall\"><HttpCall Method=\"Get\"><Url>http://127.0.0.1:" + port + "/ping</Url>" +
+                    "<Parameters><Parameter Name=\"name\">[Who]</Parameter></Parameters></HttpCall>" +
+                    "<Assert><VerifyEquality><ExpectedResult>pong tasks</ExpectedResult></VerifyEquality></Assert></Operation>",
+                    "<Parameter Name=\"Who\">tasks</Parameter>");
+                server.Join(5000);
+
+                var operation = task.Operations[0];
+                Assert.Equal("pong tasks", operation.Result.Report.Content);
+                Assert.Equal(RunOperation.Status.SUCCEEDED, operation.Assert.Status);
+            }
+        }
+
+        internal static int FreePort()
+        {
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+    }
+}
