@@ -33,7 +33,7 @@ namespace SELDANOR.Deploy.Web.BL
 
             // Example: key "WEB:Port" selects the add element whose key attribute is WEB:Port. A
             // missing key yields null, and the else branch appends a new element.
-            XmlElement elem = (XmlElement)appSettingsNode.SelectSingleNode(string.Format("//add[@key='{0}']", key));
+            XmlElement elem = (XmlElement)appSettingsNode.SelectSingleNode(string.Format("add[@key='{0}']", key));
 
             if (elem != null)
             {

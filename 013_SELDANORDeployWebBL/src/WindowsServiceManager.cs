@@ -34,7 +34,7 @@ namespace SELDANOR.Deploy.Web.BL
             {
                 foreach (var managementObject in managementObjectSearcher.Get())
                 {
-                    configPath = managementObject["PathName"].ToString().TrimStart('"').TrimEnd('"');
+                    configPath = managementObject["PathName"].ToString().TrimStart('"').Split('"')[0];
                 }
             }
 

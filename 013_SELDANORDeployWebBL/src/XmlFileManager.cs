@@ -41,7 +41,7 @@ namespace SELDANOR.Deploy.Web.BL
                 throw new InvalidOperationException("appSettings section not found in config file.");
             }
 
-            var settingElement = appSettingsNode.SelectNodes("//add").OfType<XmlElement>().FirstOrDefault(el => el.HasAttribute("key") && el.GetAttribute("key") == (key ?? string.Empty));
+            var settingElement = appSettingsNode.SelectNodes("add").OfType<XmlElement>().FirstOrDefault(el => el.HasAttribute("key") && el.GetAttribute("key") == (key ?? string.Empty));
             if (settingElement != null)
                 settingElement.SetAttribute("value", value);
             else

@@ -1,28 +1,46 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.ServiceModel;
-using SELDANOR.Deploy.Soldavik;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikLicensingService;
 using Xunit;
 
 namespace SELDANOR.Deploy.Tests
 {
     /// <summary>
-    /// Starts the deploy master's service class (its six WCF hosts from App.config on 127.0.0.1:8751-8756)
-    /// and calls it through the 012 client proxies over loopback.
+    /// Starts the deploy master as its console program (mono SELDANOR.Deploy.Soldavik.exe, its six WCF hosts
+    /// from the exe's config on 127.0.0.1:8701-8706), calls it through the 012 client proxy over loopback and
+    /// stops it with the typed command "q".
     /// </summary>
     public class DeployMasterServiceTests : IDisposable
     {
-        private const string LicensingUrl = "http://127.0.0.1:8752/services/SELDANOR.Deploy.Soldavik.Services.LicensingService/";
-        private readonly DeployMasterWindowsService service = new DeployMasterWindowsService();
+        private const string LicensingUrl = "http://127.0.0.1:8702/services/SELDANOR.Deploy.Soldavik.Services.LicensingService/";
+        private readonly Process program;
 
         public DeployMasterServiceTests()
         {
-            service.RunService(new Options());
+            var directory = AppDomain.CurrentDomain.BaseDirectory;
+            program = Process.Start(new ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe")
+            {
+                WorkingDirectory = directory,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            });
+            // The console loop prompts once every host is open and every engine has been started.
+            string line;
+            while ((line = program.StandardOutput.ReadLine()) != null && !line.StartsWith("Press q to exit")) { }
+            Assert.True(line != null, program.StandardError.ReadToEnd());
         }
 
         public void Dispose()
         {
-            service.Stop();
+            program.StandardInput.WriteLine("q");
+            var exited = program.WaitForExit(60000);
+            if (!exited)
+                program.Kill();
+            Assert.True(exited);
         }
 
         private static LicensingServiceClient Client()
@@ -55,6 +73,7 @@ namespace SELDANOR.Deploy.Tests
 
             using (var client = Client())
             {
+                // Upper-case key: the registry keys licences by the lower-cased environment id.
                 client.AddLicenseToList(environmentId.ToString().ToUpper(), content);
 
                 var check = client.CheckApplicationInLicense(domainId, applicationId, environmentId.ToString());

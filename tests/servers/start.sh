@@ -19,3 +19,6 @@ bash "$(dirname "$0")/start-ldap.sh"
 # Redis (:6379) for RedisCache; the SMTP sink is started by the tests that need it (python3-aiosmtpd).
 bash "$(dirname "$0")/start-redis.sh"
 apt-get install -y -qq python3-aiosmtpd >/dev/null
+
+# MariaDB (:3306) with the admin, SolsaVo and projects databases, user seldanor, schemas loaded.
+bash "$(dirname "$0")/mariadb.sh"
