@@ -293,6 +293,7 @@ namespace SELDANOR.Deploy.Soldavik
                                                     SELDANOR.Deploy.Soldavik.DL.VideoLocalization tempLocalization = new SELDANOR.Deploy.Soldavik.DL.VideoLocalization
                                                     {
                                                         Id = videoLocalization.Id,
+                                                        Video = tempVideo,
                                                         LanguageISO = videoLocalization.LanguageISO,
                                                         Title = videoLocalization.Title,
                                                         ShortDescription = videoLocalization.ShortDescription,

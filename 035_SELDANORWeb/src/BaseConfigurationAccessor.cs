@@ -39,7 +39,7 @@ namespace SELDANOR.Web
         /// </summary>
         public static string GetApplicationPath()
         {
-            return HostingEnvironment.ApplicationPhysicalPath ?? AppDomain.CurrentDomain.BaseDirectory;
+            return (WebApplication.IsHosted ? HostingEnvironment.ApplicationPhysicalPath : null) ?? AppDomain.CurrentDomain.BaseDirectory;
         }
     }
 }

@@ -14,9 +14,16 @@ namespace SELDANOR.Web
         /// </summary>
         public string GetName()
         {
-            if (HostingEnvironment.IsHosted)
+            if (IsHosted)
                 return (HostingEnvironment.SiteName + HostingEnvironment.ApplicationVirtualPath).TrimEnd('/');
             return AppDomain.CurrentDomain.FriendlyName;
         }
+
+        /// <summary>
+        /// Whether this runs in an ASP.NET host. ".appDomain" is set only in ASP.NET domains; it is tested first because
+        /// under Mono touching HostingEnvironment outside a web host starts HttpRuntime, which replaces the
+        /// configuration system and empties AppSettings for the rest of the process.
+        /// </summary>
+        internal static bool IsHosted => AppDomain.CurrentDomain.GetData(".appDomain") != null && HostingEnvironment.IsHosted;
     }
 }

@@ -18,7 +18,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -70,7 +69,8 @@ namespace Stubs.ProjectsApi
             var form = new System.Collections.Specialized.NameValueCollection();
             string text = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
             if ((request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded"))
-                form = HttpUtility.ParseQueryString(text);
+                foreach (var pair in text.Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2))
+                    form.Add(WebUtility.UrlDecode(pair[0]), WebUtility.UrlDecode(pair[1]));
 
             switch (route)
             {

@@ -7,6 +7,9 @@ using SELDANOR.Deploy.Web.BL.Caching;
 using SELDANOR.Deploy.Web.DomainModel;
 using Xunit;
 
+// The code under test keeps process-wide state (Cache.Default, static consumers), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SELDANOR.DeployWeb.Tests
 {
     // The web site's start: read config/<ClientConfigurationFileName> beside the BL assembly, build the

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.ServiceModel;
+using System.Threading;
+using DeployPlatform;
+using SELDANOR.Logger;
+using SELDANOR.Platform.Entities.SettingsVerification;
+using SELDANOR.Platform.Entities.Deployment;
+using SELDANOR.Platform.Entities.Deployment.Requests;
+using Xunit;
+
+namespace SELDANOR.Deploy.EndToEnd.Tests
+{
+    /// <summary>
+    /// Jobs of the deploy master, each from its own WCF entry point to the stand-ins and back.
+    /// Needs tests/servers/mariadb.sh and tests/servers/start-ftp.sh.
+    /// </summary>
+    [Collection("master")]
+    public class DeployJobsTests
+    {
+        private readonly MasterFixture fixture;
+
+        public DeployJobsTests(MasterFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private Guid InstallApplication(Guid applicationId, Component component, string installRoot, Dictionary<string, string> files)
+        {
+            fixture.AddComponent(component.Id, component.Name, component.Type, installRoot, component.DeployRelativePath);
+            fixture.Publish(applicationId, component, "1.0.0", files);
+            using (var client = fixture.Master())
+                return client.QueueApplicationInstall(new ApplicationInstallRequest(MasterFixture.Admin, 0, fixture.EnvironmentId, applicationId) { ClientId = fixture.ClientId, UserName = "e2e" });
+        }
+
+        private static Component WebService(string name)
+        {
+            return new Component { Id = Guid.NewGuid(), Name = name, Type = ComponentTypes.WebService, DeployRelativePath = name, SourceRelativePath = "e2e-" + Guid.NewGuid().ToString("N"), Order = 1 };
+        }
+
+        [Fact]
+        public void InstallsAnApplicationVersionThroughTheAgent()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("api");
+            var installRoot = Path.Combine(fixture.Folder, "server1");
+
+            var installationId = InstallApplication(applicationId, component, installRoot,
+                new Dictionary<string, string> { { "bin/api.txt", "api 1.0.0" }, { "Web.config", "<configuration />" } });
+            var result = fixture.WaitForResult(installationId);
+
+            Assert.True(result.IsSuccess, result.Exception + fixture.Output);
+            // The agent unzipped the package the master downloaded from FTP into the component's folder.
+            Assert.Equal("api 1.0.0", File.ReadAllText(Path.Combine(installRoot, "api", "bin", "api.txt")));
+            // Status and version recorded in the environment database, with the installation log.
+            Assert.Equal((short)InstallationStatus.Successful, Convert.ToInt16(MasterFixture.Query("SELECT Status FROM Installations WHERE Id = @p0", installationId).Single()[0]));
+            Assert.Equal("1.0.0", MasterFixture.Query("SELECT Version FROM AgentComponents WHERE ComponentId = @p0", component.Id).Single()[0]);
+            var logs = MasterFixture.Query("SELECT Message FROM InstallationLogs WHERE InstallationId = @p0", installationId).Select(el => (string)el[0]).ToList();
+            Assert.Contains("Component api version 1.0.0 installed on server e2e-server", logs);
+            Assert.Contains("Finished installing application.", logs);
+        }
+
+        [Fact]
+        public void ReappliesTheConfigurationOfTheInstalledComponents()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("web");
+            var installRoot = Path.Combine(fixture.Folder, "server2");
+            var installationId = InstallApplication(applicationId, component, installRoot,
+                new Dictionary<string, string> { { "index.html", "web" }, { "Web.config", "<configuration><appSettings /></configuration>" } });
+            Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
+            // The application as the environment records it once installed.
+            var installedApplicationId = Guid.NewGuid();
+            MasterFixture.Sql("INSERT INTO InstalledApplications (Id, ApplicationId, Name, InstallationId) VALUES (@p0, @p1, 'web', @p2)", installedApplicationId, applicationId, installationId);
+            MasterFixture.Sql("INSERT INTO InstalledApplicationComponents (Id, InstalledApplicationId, ComponentId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), installedApplicationId, component.Id);
+            var config = Path.Combine(installRoot, "web", "Web.config");
+            File.WriteAllText(config, "edited by hand");
+
+            using (var client = fixture.Master())
+                client.ApplicationInstallConfig(new ApplyConfigurationRequest(MasterFixture.Admin, fixture.EnvironmentId, applicationId));
+
+            for (var i = 0; i < 60 && File.ReadAllText(config) != "<configuration><appSettings /></configuration>"; i++)
+                Thread.Sleep(500);
+            Assert.Equal("<configuration><appSettings /></configuration>", File.ReadAllText(config));
+        }
+
+        [Fact]
+        public void ChecksASettingOnEveryAgent()
+        {
+            var agents = MasterFixture.Query("SELECT COUNT(*) FROM Agents WHERE IsActive = 1").Single()[0];
+            List<VerificationMessage> reachable, closed;
+            using (var client = fixture.Master())
+            {
+                reachable = client.CheckSetting(new VerifySettingsRequest { ConnectionData = MasterFixture.Admin, Type = ProfileSettingType.Http, Value = "http://127.0.0.1:" + (MasterFixture.PortBase + 11) + "/" });
+                closed = client.CheckSetting(new VerifySettingsRequest { ConnectionData = MasterFixture.Admin, Type = ProfileSettingType.Http, Value = "http://127.0.0.1:9/" });
+            }
+
+            Assert.Equal(Convert.ToInt32(agents), reachable.Count);
+            Assert.All(reachable, el => Assert.Equal(LogEntryTypes.Info, el.Type));
+            Assert.All(closed, el => Assert.Equal(LogEntryTypes.Error, el.Type));
+        }
+
+        [Fact]
+        public void ForwardsTheClientsCopyRequestsToTheProcessor()
+        {
+            var action = new SELDANOR.Platform.Entities.CopyAction.Action
+            {
+                Id = new Random().Next(1, int.MaxValue), SourceClientId = fixture.ClientId, SourceEnvironmentId = fixture.EnvironmentId,
+                SourceCompany = "ACME", DestinationCompany = "ACME copy", DateAdded = DateTime.Now
+            };
+            fixture.Catalogue.CopyRequests.Add(action);
+            fixture.SaveCatalogue();
+
+            // One GDPR poll, as the engine's timer runs it, triggered through the REST service.
+            var forwarded = new WebClient().DownloadString("http://127.0.0.1:" + (MasterFixture.PortBase + 3) + "/services/SELDANOR.Deploy.Soldavik.Services.DeployMasterRestService/CheckForRequests");
+
+            Assert.Equal(fixture.Catalogue.CopyRequests.Count.ToString(), forwarded);
+            var queued = Newtonsoft.Json.JsonConvert.DeserializeObject<SELDANOR.Platform.Entities.CopyAction.Action>(
+                File.ReadAllText(Path.Combine(fixture.Folder, "processor", "actions", action.Id + ".json")));
+            Assert.Equal("ACME copy", queued.DestinationCompany);
+        }
+
+        [Fact]
+        public void RelaysAPackageStreamFromTheProcessor()
+        {
+            var content = "package " + Guid.NewGuid();
+            var local = Path.Combine(fixture.Folder, "dbpackage.bacpac");
+            File.WriteAllText(local, content);
+            var ftp = new SELDANOR.FTP.FTPClient(fixture.Catalogue.Ftp.Host, fixture.Catalogue.Ftp.Username, fixture.Catalogue.Ftp.Password);
+            var folder = "e2e-" + Guid.NewGuid().ToString("N");
+            ftp.CreateDirectory(folder);
+            ftp.UploadFile(local, folder);
+            // The Processor builds the package of a task (as the web asks it to).
+            Guid taskId;
+            var processor = new ChannelFactory<IProcessorDatabaseService>(new BasicHttpBinding(), "http://127.0.0.1:" + (MasterFixture.PortBase + 14) + "/services/DatabaseService/");
+            taskId = processor.CreateChannel().DownloadDatabasePackage(Guid.NewGuid(), fixture.StageId, folder + "/dbpackage.bacpac");
+            processor.Close();
+
+            var binding = new NetTcpBinding(SecurityMode.None) { TransferMode = TransferMode.Streamed, MaxReceivedMessageSize = int.MaxValue };
+            var factory = new ChannelFactory<SELDANOR.Deploy.Soldavik.Services.IStreamService>(binding, "net.tcp://127.0.0.1:" + (MasterFixture.PortBase + 5) + "/services/SELDANOR.Deploy.Soldavik.Services.StreamService/");
+            using (var reader = new StreamReader(factory.CreateChannel().GetPackageStream(taskId, "127.0.0.1")))
+                Assert.Equal(content, reader.ReadToEnd());
+            factory.Close();
+        }
+    }
+}

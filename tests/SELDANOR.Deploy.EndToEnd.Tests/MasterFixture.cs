@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using DeployPlatform;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using SELDANOR.Data;
+using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikService;
+using SELDANOR.FTP;
+using SELDANOR.Platform.Entities;
+using SELDANOR.Platform.Entities.Deployment;
+using Xunit;
+
+namespace SELDANOR.Deploy.EndToEnd.Tests
+{
+    /// <summary>
+    /// One deploy master for all tests: the console program (mono SELDANOR.Deploy.Soldavik.exe) with its own
+    /// config pointed at MariaDB, the stand-ins of stubs/DeployPlatform in this process, and one environment
+    /// (stage, environment, agent on 127.0.0.1) in the admin database.
+    /// </summary>
+    public class MasterFixture : IDisposable
+    {
+        public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
+        public static readonly ConnectionData Admin = new ConnectionData("127.0.0.1", "seldanor_admin", "seldanor", "seldanor");
+        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
+
+        /// <summary>Ports 97xx instead of the config's 87xx, so other tests' masters on 87xx do not collide.</summary>
+        public const int PortBase = 9700;
+        public const string MasterUrl = "http://127.0.0.1:9701/services/SELDANOR.Deploy.Soldavik.Services.DeployMasterService/";
+
+        public readonly Guid ClientId = Guid.NewGuid();
+        public readonly Guid StageId = Guid.NewGuid();
+        public readonly Guid EnvironmentId = Guid.NewGuid();
+        public readonly Guid AgentId = Guid.NewGuid();
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "seldanor-e2e", Guid.NewGuid().ToString("N"));
+        public readonly Catalogue Catalogue;
+        private readonly StandIns standIns;
+        private readonly Process master;
+        private readonly StringBuilder output = new StringBuilder();
+
+        public MasterFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            Catalogue = new Catalogue
+            {
+                Ftp = new FTPServer { Host = "ftp://127.0.0.1:2121", Username = "seldanorftp", Password = "seldanor" },
+                Clients = { new CatalogueClient { Id = ClientId, Name = "E2E client" } }
+            };
+            SaveCatalogue();
+
+            Sql("INSERT INTO Stages (Id, Name, `Order`, Branch) VALUES (@p0, 'Test', 1, 'main')", StageId);
+            Sql("INSERT INTO Environments (Id, Name, StageId, `Database`, NeedsSync, IsSSSEnabled) VALUES (@p0, 'E2E', @p1, 'seldanor_admin', 0, 1)", EnvironmentId, StageId);
+            Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server', '127.0.0.1', NOW(), 1, '1.0')", AgentId);
+
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            ConfigureMaster(Path.Combine(bin, "SELDANOR.Deploy.Soldavik.exe.config"));
+            // What the admin bootstrap (SetAdminConnectionData, whose last step asks SQL Server for its IP) leaves behind.
+            File.WriteAllText(Path.Combine(bin, "data.config"), JsonConvert.SerializeObject(new ConfigurationData
+            {
+                ConnectionData = Admin, LogConnectionData = Admin, ClientId = ClientId, ClientName = "E2E client",
+                EnvironmentId = EnvironmentId, HasPlatform = true, SSSIntervalMinutes = 30, SQLServerIP = "127.0.0.1"
+            }));
+
+            standIns = StandIns.Start(Folder, MasterUrl, PortBase);
+            master = Process.Start(new ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe")
+            {
+                WorkingDirectory = bin, UseShellExecute = false,
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+            });
+            var started = new ManualResetEventSlim();
+            master.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); if (e.Data != null && e.Data.StartsWith("Press q to exit")) started.Set(); };
+            master.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            master.BeginOutputReadLine();
+            master.BeginErrorReadLine();
+            Assert.True(started.Wait(TimeSpan.FromMinutes(2)) , Output);
+        }
+
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        /// <summary>The master's App.config with its databases on MariaDB (MySql.Data.Entity, readme-parts/db.md).</summary>
+        private static void ConfigureMaster(string file)
+        {
+            var doc = XDocument.Load(file);
+            var root = doc.Root;
+            void Setting(string key, string value) => root.Element("appSettings").Elements("add").Single(el => (string)el.Attribute("key") == key).SetAttributeValue("value", value);
+            Setting("APP:ConnectionStringTemplate", string.Format(Template, "AdminModel", "[INSTANCE]", "database=[DATABASE];", "[USERNAME]", "[PASSWORD]"));
+            Setting("APP:ConnectionStringInstanceTemplate", string.Format(Template, "AdminModel", "[INSTANCE]", "", "[USERNAME]", "[PASSWORD]"));
+            Setting("APP:SolsaVoConnectionStringTemplate", string.Format(Template, "SolsaVoModel", "[INSTANCE]", "database=[DATABASE];", "[USERNAME]", "[PASSWORD]"));
+            foreach (var add in root.Element("connectionStrings").Elements("add"))
+            {
+                var solsaVo = (string)add.Attribute("name") == "SolsaVoEntities";
+                add.SetAttributeValue("connectionString", string.Format(Template, solsaVo ? "SolsaVoModel" : "AdminModel", "127.0.0.1", solsaVo ? "database=seldanor_solsavo;" : "database=seldanor_admin;", "seldanor", "seldanor"));
+            }
+            var providers = root.Element("entityFramework").Element("providers");
+            providers.Elements("provider").Where(el => (string)el.Attribute("invariantName") == "MySql.Data.MySqlClient").Remove();
+            providers.Add(new XElement("provider", new XAttribute("invariantName", "MySql.Data.MySqlClient"), new XAttribute("type", "MySql.Data.MySqlClient.MySqlProviderServices, MySql.Data.Entity.EF6")));
+            root.Elements("system.data").Remove();
+            root.Add(new XElement("system.data", new XElement("DbProviderFactories",
+                new XElement("remove", new XAttribute("invariant", "MySql.Data.MySqlClient")),
+                new XElement("add", new XAttribute("name", "MySQL Data Provider"), new XAttribute("invariant", "MySql.Data.MySqlClient"),
+                    new XAttribute("description", ".Net Framework Data Provider for MySQL"), new XAttribute("type", "MySql.Data.MySqlClient.MySqlClientFactory, MySql.Data")))));
+            // Every address and port of the master and of its clients moves from 87xx to 97xx.
+            File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(doc.ToString(), "(?<=[:\"])87(\\d\\d)(?=[/\"])", "97$1"));
+        }
+
+        public void SaveCatalogue()
+        {
+            File.WriteAllText(Path.Combine(Folder, "catalogue.json"), JsonConvert.SerializeObject(Catalogue));
+        }
+
+        public DeployMasterServiceClient Master()
+        {
+            return new DeployMasterServiceClient(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromMinutes(5) }, new EndpointAddress(MasterUrl));
+        }
+
+        /// <summary>A component of the environment, assigned to the agent with its install folder.</summary>
+        public void AddComponent(Guid componentId, string name, ComponentTypes type, string deployRootPath, string deployRelativePath)
+        {
+            Sql("INSERT INTO Components (Id, Name, Type, DeployName, DeployRelativePath, IsActive) VALUES (@p0, @p1, @p2, @p1, @p3, 1)", componentId, name, (short)type, deployRelativePath);
+            Sql("INSERT INTO AgentComponents (Id, AgentId, ComponentId, DeployRelativePath, IsActive, DeployRootPath) VALUES (@p0, @p1, @p2, @p3, 1, @p4)", Guid.NewGuid(), AgentId, componentId, deployRelativePath, deployRootPath);
+        }
+
+        /// <summary>Builds a component package, uploads it to the FTP server and publishes it on the platform as a new application version.</summary>
+        public CatalogueVersion Publish(Guid applicationId, Component component, string version, Dictionary<string, string> files)
+        {
+            var local = Path.Combine(Folder, "packages", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(local);
+            var package = Path.Combine(local, version + ".zip");
+            using (var zip = ZipFile.Open(package, ZipArchiveMode.Create))
+                foreach (var file in files)
+                    using (var writer = new StreamWriter(zip.CreateEntry(file.Key).Open()))
+                        writer.Write(file.Value);
+
+            var ftp = new FTPClient(Catalogue.Ftp.Host, Catalogue.Ftp.Username, Catalogue.Ftp.Password);
+            ftp.CreateDirectory(component.SourceRelativePath);
+            ftp.CreateDirectory(component.SourceRelativePath + "/main");
+            ftp.UploadFile(package, component.SourceRelativePath + "/main");
+
+            component.Versions = new List<ComponentVersion> { new ComponentVersion(version) };
+            var published = new CatalogueVersion
+            {
+                Id = Catalogue.Versions.Select(el => el.Id).DefaultIfEmpty((int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond % 1000000000)).Max() + 1,
+                ApplicationId = applicationId, Name = version, StageId = StageId, Stage = "Test", Branch = "main",
+                Components = { component }
+            };
+            Catalogue.Versions.Add(published);
+            SaveCatalogue();
+            return published;
+        }
+
+        public InstallResult WaitForResult(Guid installationId)
+        {
+            for (var i = 0; i < 240; i++)
+            {
+                using (var client = Master())
+                {
+                    var result = client.GetApplicationInstallResult(installationId);
+                    if (result != null)
+                        return result;
+                }
+                Thread.Sleep(500);
+            }
+            throw new TimeoutException("No install result. Master output:\n" + Output);
+        }
+
+        public static void Sql(string sql, params object[] args)
+        {
+            using (var connection = new MySqlConnection(Provider))
+            using (var command = new MySqlCommand(sql, connection))
+            {
+                for (var i = 0; i < args.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, args[i] is Guid ? args[i].ToString() : args[i]);
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public static List<object[]> Query(string sql, params object[] args)
+        {
+            using (var connection = new MySqlConnection(Provider))
+            using (var command = new MySqlCommand(sql, connection))
+            {
+                for (var i = 0; i < args.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, args[i] is Guid ? args[i].ToString() : args[i]);
+                connection.Open();
+                var rows = new List<object[]>();
+                using (var reader = command.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                return rows;
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                master.StandardInput.WriteLine("q");
+                if (!master.WaitForExit(10000))
+                    master.Kill();
+            }
+            finally
+            {
+                standIns.Dispose();
+                // The stand-in agent is gone: its agent and components leave the environment.
+                Sql("UPDATE AgentComponents SET IsActive = 0 WHERE AgentId = @p0", AgentId);
+                Sql("UPDATE Components SET IsActive = 0 WHERE Id IN (SELECT ComponentId FROM AgentComponents WHERE AgentId = @p0)", AgentId);
+                Sql("UPDATE Agents SET IsActive = 0 WHERE Id = @p0", AgentId);
+            }
+        }
+    }
+
+    [CollectionDefinition("master")]
+    public class MasterCollection : ICollectionFixture<MasterFixture>
+    {
+    }
+}
