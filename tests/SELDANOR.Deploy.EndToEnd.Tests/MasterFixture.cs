@@ -27,9 +27,9 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
     /// </summary>
     public class MasterFixture : IDisposable
     {
-        public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
+        public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;AutoEnlist=false;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
         public static readonly ConnectionData Admin = new ConnectionData("127.0.0.1", "seldanor_admin", "seldanor", "seldanor");
-        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
+        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;AutoEnlist=false;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
 
         /// <summary>Ports 97xx instead of the config's 87xx, so other tests' masters on 87xx do not collide.</summary>
         public const int PortBase = 9700;
@@ -55,8 +55,19 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             };
             SaveCatalogue();
 
-            Sql("INSERT INTO Stages (Id, Name, `Order`, Branch) VALUES (@p0, 'Test', 1, 'main')", StageId);
-            Sql("INSERT INTO Environments (Id, Name, StageId, `Database`, NeedsSync, IsSSSEnabled) VALUES (@p0, 'E2E', @p1, 'seldanor_admin', 0, 1)", EnvironmentId, StageId);
+            // The environment of an earlier run is taken again: a running master keeps the Environments rows it read
+            // share-locked (SERIALIZABLE reads of MySql.Data), which holds inserts back.
+            var environment = Query("SELECT Id, StageId FROM Environments WHERE Name = 'E2E'").FirstOrDefault();
+            if (environment != null)
+            {
+                EnvironmentId = Guid.Parse(environment[0].ToString());
+                StageId = Guid.Parse(environment[1].ToString());
+            }
+            else
+            {
+                Sql("INSERT INTO Stages (Id, Name, `Order`, Branch) VALUES (@p0, 'Test', 1, 'main')", StageId);
+                Sql("INSERT INTO Environments (Id, Name, StageId, `Database`, NeedsSync, IsSSSEnabled) VALUES (@p0, 'E2E', @p1, 'seldanor_admin', 0, 1)", EnvironmentId, StageId);
+            }
             Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server', '127.0.0.1', NOW(), 1, '1.0')", AgentId);
 
             var bin = AppDomain.CurrentDomain.BaseDirectory;

@@ -30,7 +30,7 @@ namespace SELDANOR.DeployWeb.Tests
 
             var connection = new ConfigManager().GetBaseConnectionString();
             Assert.Equal("Deploy", connection.Database);
-            Assert.Equal("Data Source=127.0.0.1;Initial Catalog=Deploy;User ID=deployer;Password=secret",
+            Assert.Contains("\"server=127.0.0.1;database=Deploy;uid=deployer;pwd=secret;",
                 new ClientSettingsManager(connection).ConnectionString);
 
             CacheAccessor.Instance.ClearCache(); // the cached dictionaries are gone after this

@@ -1,5 +1,5 @@
 using SELDANOR.CSharp.Attributes;
-using RS.Data.EdmxUpdater;
+using SELDANOR.Data.EdmxUpdater;
 using SELDANOR.Logger;
 using SELDANOR.Tasks.Calls;
 using SELDANOR.Tasks.Operations.Results;
