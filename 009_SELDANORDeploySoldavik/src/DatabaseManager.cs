@@ -596,7 +596,7 @@ namespace SELDANOR.Deploy.Soldavik
                 profileRepo.SetProfileSettingValue("SQL.Password", Configuration.Data.ConnectionData.Password);
                 profileRepo.SetProfileSettingValue("SQL.Username", Configuration.Data.ConnectionData.Username);
                 profileRepo.SetProfileSettingValue("SAASDatabaseName", connectionData.Database);
-                profileRepo.SetProfileSettingValue("SAASDatabaseInstanceId", generatedAdminSQLInstanceId.ToString());
+                profileRepo.SetProfileSettingValue("SAASDatabaseInstanceId", generatedAdminConnectionId.ToString());
                 // AllowedIPs is set to this machine's address alone. The fixed Guid is passed as
                 // the third argument.
                 profileRepo.SetProfileSettingValue("AllowedIPs", localIPAddress.ToString(), Guid.Parse("f10a62a1-859d-460d-93af-4db2392e3cac"));
@@ -1335,7 +1335,7 @@ namespace SELDANOR.Deploy.Soldavik
                 return null;
             }
 
-            return databases.Select(el => el.Version).OrderBy(el => el).FirstOrDefault().ToString();
+            return databases.Select(el => el.Version).OrderBy(el => new System.Version(el)).FirstOrDefault().ToString();
         }
 
         private bool CheckIfHostIsSftp(string host)

@@ -123,8 +123,15 @@ namespace SELDANOR.Deploy.Soldavik
                 if (!string.IsNullOrWhiteSpace(options?.Uninstall))
                 {
                     var uninstallTypes = new Dictionary<string, ComponentTypes> { { "webs", ComponentTypes.WebService }, { "weba", ComponentTypes.WebApplication }, { "wins", ComponentTypes.WindowsService }, { "db", ComponentTypes.Database } };
-                    foreach (var type in options.Uninstall.Split(';').Where(el => uninstallTypes.ContainsKey(el.Trim().ToLower())))
-                        new ComponentsUninstaller().UninstallComponents(uninstallTypes[type.Trim().ToLower()]);
+                    try
+                    {
+                        foreach (var type in options.Uninstall.Split(';').Where(el => uninstallTypes.ContainsKey(el.Trim().ToLower())))
+                            new ComponentsUninstaller().UninstallComponents(uninstallTypes[type.Trim().ToLower()]);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error(ex);
+                    }
                 }
 
                 #region Initialize install request if defined in the config
@@ -908,7 +915,7 @@ namespace SELDANOR.Deploy.Soldavik
 
                     // Tells the installer to close the installation as failed with the exception
                     // text, before it is disposed.
-                    packageInstaller.FinishInstallation(false, ex.Message);
+                    packageInstaller?.FinishInstallation(false, ex.Message);
 
                     //Mark the request as finished
                     currentInstallRequest = null;

@@ -102,6 +102,9 @@ namespace SELDANOR.Deploy.Soldavik
                 if (nodeUsers == null)
                 {
                     this.CreateUsersFile(); // create file as it is empty file on this point
+                    doc.Load(this.usersFile);
+                    nodeUsers = doc.SelectSingleNode("data/users");
+                    nodeCompanies = doc.SelectSingleNode("data/companies");
                 }
 
                 var domainName = this.TryGetDomainById(domaindId, environment);

@@ -423,7 +423,7 @@ namespace SELDANOR.Deploy.Soldavik
 
             bool nothingToUpdate = false;
 
-            var componentSettings = new DeployServiceConsumer().GetComponentSettings(component.Id, applicationInstallRequest.ApplicationVersion.StageId);
+            var componentSettings = new DeployServiceConsumer().GetComponentSettings(component.ComponentId, applicationInstallRequest.ApplicationVersion.StageId);
 
             //Send only InstallComponentCommand for components with higher version then stored in AgentComponent
             foreach (var agent in assignedAgents)

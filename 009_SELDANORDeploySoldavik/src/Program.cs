@@ -56,6 +56,7 @@ namespace SELDANOR.Deploy.Soldavik
                             Test();
                             break;
                         }
+                    case null:
                     case ("q"):
                         {
                             endApp = false;

@@ -237,7 +237,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
             }
             installation.EndDate = DateTime.Now;
             bool success = request.HasCriticalError || request.HasNonCriticalError;
-            installation.Status = success == false ? (short)InstallationStatus.Successful : request.HasNonCriticalError ? (short)InstallationStatus.SuccessfulWithWarnings : (short)InstallationStatus.Failed;
+            installation.Status = success == false ? (short)InstallationStatus.Successful : request.HasCriticalError ? (short)InstallationStatus.Failed : (short)InstallationStatus.SuccessfulWithWarnings;
 
 
             var application = DataContext.InstalledApplications.FirstOrDefault(el => el.ApplicationId == installation.ApplicationId.Value);

@@ -43,6 +43,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
                 {
                     File.Delete(video.Thumbnail);
                 }
+                DataContext.VideoLocalizations.RemoveRange(video.VideoLocalizations.ToList());
                 DataContext.Videos.Remove(video);
                 DataContext.SaveChanges();
             }

@@ -43,17 +43,14 @@ namespace SELDANOR.Deploy.Web.BL
                 exists = dbExists > 0;
             }
 
-            // Closing the connection lets the next call reopen the same connection object.
+            // Closing the connection returns it to the pool; each call builds one for its own instance.
             connection.Close();
             return exists;
         }
 
         private static SqlConnection GetConnection(SQLInstance instance)
         {
-            if (connection == null)
-            {
-                connection = new SqlConnection(String.Format("Server={0};Database=;User Id={1};Password={2}", instance.Instance, instance.Username, instance.Password));
-            }
+            connection = new SqlConnection(String.Format("Server={0};Database=;User Id={1};Password={2}", instance.Instance, instance.Username, instance.Password));
             if (connection.State != System.Data.ConnectionState.Open)
             {
                 connection.Open();

@@ -14,7 +14,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.ServiceModel;
-using System.Threading.Tasks;
 using SELDANOR.Data;
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikService;
@@ -48,7 +47,7 @@ namespace DeployPlatform
 
         public void InstallComponent(InstallRequest request)
         {
-            Task.Run(() =>
+            Run(() =>
             {
                 var version = request.VersionsToInstall.Last();
                 bool success = false;
@@ -74,7 +73,7 @@ namespace DeployPlatform
                 }
                 catch (Exception ex)
                 {
-                    Log.Error(ex);
+                    Error(ex);
                 }
                 Master(client => client.SetComponentInstallationAsFinished(request.AgentComponentInstallationId, version.Version, success));
             });
@@ -82,7 +81,7 @@ namespace DeployPlatform
 
         public void InstallConfig(InstallConfigurationRequest request)
         {
-            Task.Run(() =>
+            Run(() =>
             {
                 try
                 {
@@ -98,7 +97,7 @@ namespace DeployPlatform
                 }
                 catch (Exception ex)
                 {
-                    Log.Error(ex);
+                    Error(ex);
                 }
                 Master(client => client.FinishReapplyConfiguration());
             });
@@ -106,7 +105,7 @@ namespace DeployPlatform
 
         public void StartComponent(StartComponentRequest request)
         {
-            Task.Run(() =>
+            Run(() =>
             {
                 bool started = false;
                 try
@@ -118,7 +117,7 @@ namespace DeployPlatform
                 }
                 catch (Exception ex)
                 {
-                    Log.Error(ex);
+                    Error(ex);
                 }
                 Master(client => client.SetComponentAsStarted(request.AgentComponentInstallationId, started));
             });
@@ -167,6 +166,24 @@ namespace DeployPlatform
                 else
                     File.WriteAllText(page, "<html><body>Installation " + installationId + " in progress.</body></html>");
             }
+        }
+
+        /// <summary>
+        /// The agent's work after it answered, on a thread of its own: a pooled thread may carry an ambient transaction
+        /// scope left by Mono's WCF channels (see StandIns.TcpStreamed), which the agent's database reads would enlist in.
+        /// </summary>
+        private static void Run(System.Action work)
+        {
+            new System.Threading.Thread(() => work()) { IsBackground = true }.Start();
+        }
+
+        /// <summary>The agent's log: <see cref="Folder"/>/agent.log.</summary>
+        private static void Error(Exception ex)
+        {
+            Log.Error(ex);
+            Directory.CreateDirectory(Folder);
+            lock (typeof(DeployAgent))
+                File.AppendAllText(Path.Combine(Folder, "agent.log"), $"{DateTime.Now:s} {ex}{Environment.NewLine}");
         }
 
         private static bool CanConnect(string host, int port)
@@ -238,7 +255,7 @@ namespace DeployPlatform
             catch (Exception ex)
             {
                 client.Abort();
-                Log.Error(ex);
+                Error(ex);
             }
         }
     }

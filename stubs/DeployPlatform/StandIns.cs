@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 
 namespace DeployPlatform
@@ -47,9 +48,20 @@ namespace DeployPlatform
         private void Tcp(Type service, Type contract, string address)
         {
             var host = new ServiceHost(service, new Uri(address));
-            host.AddServiceEndpoint(contract, new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue, TransferMode = TransferMode.Streamed }, "");
+            host.AddServiceEndpoint(contract, TcpStreamed(), "");
             host.Open();
             hosts.Add(host);
+        }
+
+        /// <summary>
+        /// net.tcp as netTcpBinding with security None puts it on the wire (binary encoding, TCP framing), built without the
+        /// transaction-flow element: Mono's netTcpBinding always adds it, and its channels leave an ambient (Serializable)
+        /// transaction scope on the thread that opens them, which database connections opened later on that thread enlist in.
+        /// </summary>
+        public static CustomBinding TcpStreamed()
+        {
+            return new CustomBinding(new BinaryMessageEncodingBindingElement(),
+                new TcpTransportBindingElement { TransferMode = TransferMode.Streamed, MaxReceivedMessageSize = int.MaxValue });
         }
 
         public void Dispose()

@@ -139,8 +139,7 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             taskId = processor.CreateChannel().DownloadDatabasePackage(Guid.NewGuid(), fixture.StageId, folder + "/dbpackage.bacpac");
             processor.Close();
 
-            var binding = new NetTcpBinding(SecurityMode.None) { TransferMode = TransferMode.Streamed, MaxReceivedMessageSize = int.MaxValue };
-            var factory = new ChannelFactory<SELDANOR.Deploy.Soldavik.Services.IStreamService>(binding, "net.tcp://127.0.0.1:" + (MasterFixture.PortBase + 5) + "/services/SELDANOR.Deploy.Soldavik.Services.StreamService/");
+            var factory = new ChannelFactory<SELDANOR.Deploy.Soldavik.Services.IStreamService>(StandIns.TcpStreamed(), "net.tcp://127.0.0.1:" + (MasterFixture.PortBase + 5) + "/services/SELDANOR.Deploy.Soldavik.Services.StreamService/");
             using (var reader = new StreamReader(factory.CreateChannel().GetPackageStream(taskId, "127.0.0.1")))
                 Assert.Equal(content, reader.ReadToEnd());
             factory.Close();

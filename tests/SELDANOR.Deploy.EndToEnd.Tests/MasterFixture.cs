@@ -27,9 +27,9 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
     /// </summary>
     public class MasterFixture : IDisposable
     {
-        public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;AutoEnlist=false;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
+        public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
         public static readonly ConnectionData Admin = new ConnectionData("127.0.0.1", "seldanor_admin", "seldanor", "seldanor");
-        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;AutoEnlist=false;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
+        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
 
         /// <summary>Ports 97xx instead of the config's 87xx, so other tests' masters on 87xx do not collide.</summary>
         public const int PortBase = 9700;
@@ -112,6 +112,19 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var providers = root.Element("entityFramework").Element("providers");
             providers.Elements("provider").Where(el => (string)el.Attribute("invariantName") == "MySql.Data.MySqlClient").Remove();
             providers.Add(new XElement("provider", new XAttribute("invariantName", "MySql.Data.MySqlClient"), new XAttribute("type", "MySql.Data.MySqlClient.MySqlProviderServices, MySql.Data.Entity.EF6")));
+            // net.tcp endpoints as a custom binding without the transaction-flow element (StandIns.TcpStreamed says why).
+            var bindings = root.Element("system.serviceModel").Element("bindings");
+            bindings.Elements("customBinding").Remove();
+            bindings.Add(new XElement("customBinding", new XElement("binding", new XAttribute("name", "streamed"), new XAttribute("sendTimeout", "01:00:00"), new XAttribute("receiveTimeout", "01:00:00"),
+                new XElement("binaryMessageEncoding"), new XElement("tcpTransport", new XAttribute("transferMode", "Streamed"), new XAttribute("maxReceivedMessageSize", "2147483647")))));
+            foreach (var endpoint in root.Descendants("endpoint").Where(el => (string)el.Attribute("binding") == "netTcpBinding"))
+            {
+                endpoint.SetAttributeValue("binding", "customBinding");
+                // Mono finds no scheme on a config custom binding: a service endpoint takes its base address as its own address.
+                var baseAddress = endpoint.Parent.Element("host")?.Element("baseAddresses")?.Element("add")?.Attribute("baseAddress");
+                if (baseAddress != null && (string)endpoint.Attribute("address") == "")
+                    endpoint.SetAttributeValue("address", baseAddress.Value);
+            }
             root.Elements("system.data").Remove();
             root.Add(new XElement("system.data", new XElement("DbProviderFactories",
                 new XElement("remove", new XAttribute("invariant", "MySql.Data.MySqlClient")),
@@ -183,17 +196,31 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
 
         public static void Sql(string sql, params object[] args)
         {
-            using (var connection = new MySqlConnection(Provider))
-            using (var command = new MySqlCommand(sql, connection))
-            {
-                for (var i = 0; i < args.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, args[i] is Guid ? args[i].ToString() : args[i]);
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            Clean(() => QueryHere(sql, args));
+        }
+
+        /// <summary>
+        /// Runs on a fresh thread: threads that opened Mono WCF channels carry an ambient transaction scope
+        /// (StandIns.TcpStreamed), which MySql.Data would enlist these statements in.
+        /// </summary>
+        private static T Clean<T>(Func<T> work)
+        {
+            T result = default(T);
+            Exception error = null;
+            var thread = new Thread(() => { try { result = work(); } catch (Exception ex) { error = ex; } });
+            thread.Start();
+            thread.Join();
+            if (error != null)
+                throw new InvalidOperationException(error.Message, error);
+            return result;
         }
 
         public static List<object[]> Query(string sql, params object[] args)
+        {
+            return Clean(() => QueryHere(sql, args));
+        }
+
+        private static List<object[]> QueryHere(string sql, object[] args)
         {
             using (var connection = new MySqlConnection(Provider))
             using (var command = new MySqlCommand(sql, connection))

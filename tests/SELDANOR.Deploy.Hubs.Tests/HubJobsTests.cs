@@ -81,9 +81,9 @@ namespace SELDANOR.Deploy.Hubs.Tests
             master.WaitFor(() => master.Query("SELECT COUNT(*) FROM ScheduledInstallations WHERE Id = @p0 AND (InstallationId IS NOT NULL OR IsExpired = 1)", scheduledId.ToString()).ToString() == "1", 150, "the scheduled installation");
 
             Assert.True(DateTime.Now >= scheduledAt.AddSeconds(-10));
-            var installationId = master.Query("SELECT InstallationId FROM ScheduledInstallations WHERE Id = @p0", scheduledId.ToString()) as string;
-            Assert.True(installationId != null, "Not started. Master output:\n" + master.Output);
-            Assert.Equal(master.ApplicationId.ToString(), master.Query("SELECT ApplicationId FROM Installations WHERE Id = @p0", installationId));
+            var installationId = Convert.ToString(master.Query("SELECT InstallationId FROM ScheduledInstallations WHERE Id = @p0", scheduledId.ToString()));
+            Assert.True(installationId != "", "Not started. Master output:\n" + master.Output);
+            Assert.Equal(master.ApplicationId.ToString(), Convert.ToString(master.Query("SELECT ApplicationId FROM Installations WHERE Id = @p0", installationId)));
         }
     }
 }

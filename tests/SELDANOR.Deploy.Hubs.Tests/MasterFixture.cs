@@ -109,7 +109,8 @@ namespace SELDANOR.Deploy.Hubs.Tests
 
         public object Query(string sql, params object[] args)
         {
-            using (var connection = new MySqlConnection(Db))
+            // AutoEnlist=false: Mono's WCF hosts can leave an ambient transaction on the opening thread (stubs/DeployPlatform StandIns.TcpStreamed).
+            using (var connection = new MySqlConnection(Db + ";AutoEnlist=false"))
             {
                 connection.Open();
                 var command = new MySqlCommand(sql, connection);
@@ -139,8 +140,8 @@ namespace SELDANOR.Deploy.Hubs.Tests
             Query("INSERT INTO EnvironmentInstances (Id, EnvironmentId, SQLInstanceId, IsPrimary) VALUES (@p0, @p1, @p2, 1)", Guid.NewGuid().ToString(), EnvironmentId.ToString(), instanceId);
             Query("INSERT INTO Applications (Id, Name, IsDeleted, DateCreated, IsActive, HasRoles, HasCustomAccessData, `Order`, UseDBManagementSystem, UseSubdomains, FullName, Color) " +
                   "VALUES (@p0, 'hubs', 0, NOW(), 1, 0, 0, 0, 0, 0, 'Hubs app', '#123456')", ApplicationId.ToString());
-            var profileId = Query("SELECT Id FROM Profiles WHERE MasterProfileId IS NULL LIMIT 1") as string;
-            if (profileId == null)
+            var profileId = Convert.ToString(Query("SELECT Id FROM Profiles WHERE MasterProfileId IS NULL LIMIT 1"));
+            if (profileId == "")
                 Query("INSERT INTO Profiles (Id, Name, IsDefault) VALUES (@p0, 'base', 1)", profileId = Guid.NewGuid().ToString());
             foreach (var setting in new[] { "SELDANOR.Tutorial.VideoFolderPath", "SELDANOR.Tutorial.ThumbFolderPath" })
             {
@@ -194,12 +195,16 @@ namespace SELDANOR.Deploy.Hubs.Tests
                 master.StandardInput.WriteLine("q");
                 if (!master.WaitForExit(5000)) master.Kill();
             }
-            catch (InvalidOperationException) { }
-            Hubs.Dispose();
-            platform.Dispose();
-            // A later run's sync would delete this video; its localizations would hold the delete back.
-            Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
-            Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString());
+            catch (Exception) { }
+            finally
+            {
+                try { Hubs.Dispose(); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "H " + e + "\n"); }
+                try { platform?.Dispose(); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "P " + e + "\n"); }
+                // A later run's sync deletes this video.
+                try {
+                Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
+                Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString()); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "Q " + e + "\n"); }
+            }
         }
     }
 

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceModel;
+using System.Text;
+using System.Threading;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikLicensingService;
 using Xunit;
 
@@ -16,6 +18,7 @@ namespace SELDANOR.Deploy.Tests
     {
         private const string LicensingUrl = "http://127.0.0.1:8702/services/SELDANOR.Deploy.Soldavik.Services.LicensingService/";
         private readonly Process program;
+        private readonly StringBuilder output = new StringBuilder();
 
         public DeployMasterServiceTests()
         {
@@ -29,9 +32,16 @@ namespace SELDANOR.Deploy.Tests
                 RedirectStandardError = true
             });
             // The console loop prompts once every host is open and every engine has been started.
-            string line;
-            while ((line = program.StandardOutput.ReadLine()) != null && !line.StartsWith("Press q to exit")) { }
-            Assert.True(line != null, program.StandardError.ReadToEnd());
+            var prompted = new ManualResetEventSlim();
+            program.OutputDataReceived += (sender, e) => { if (e.Data != null) { output.AppendLine(e.Data); if (e.Data.StartsWith("Press q to exit")) prompted.Set(); } };
+            program.ErrorDataReceived += (sender, e) => { if (e.Data != null) output.AppendLine(e.Data); };
+            program.BeginOutputReadLine();
+            program.BeginErrorReadLine();
+            if (!prompted.Wait(60000))
+            {
+                program.Kill();
+                Assert.Fail(output.ToString());
+            }
         }
 
         public void Dispose()

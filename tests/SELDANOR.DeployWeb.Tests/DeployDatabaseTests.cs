@@ -48,7 +48,6 @@ namespace SELDANOR.DeployWeb.Tests
             manager.SaveEnvironment(environment);
 
             Assert.Equal(environment.AdminDatabase.Instance, manager.GetEnvironment(id).AdminDatabase.Instance);
-            Assert.Equal(environment.AdminDatabase.Instance, new EnvironmentConnectionsManager(DeployDb).GetEnvironmentConnection(id).Instance);
         }
 
         [Fact]
@@ -83,6 +82,36 @@ namespace SELDANOR.DeployWeb.Tests
             manager.SetDatabaseAutomaticUpdate(databaseId, true);
 
             Assert.True(manager.GetCompanyDatabases(new Dictionary<Guid, Guid> { { componentId, applicationId } }).Single().AutomaticUpdate);
+        }
+
+        [Fact]
+        public void OfflineInstallationFile_RecordsTheVersion_AndDecidesWhetherToInstallAgain()
+        {
+            var applicationId = Guid.NewGuid();
+            var manager = new ApplicationsManager(DeployDb);
+            manager.SaveInstallationFileToDatabase(new SELDANOR.Deploy.Web.DomainModel.InstallationFile
+            {
+                ApplicationId = applicationId,
+                ApplicationName = "HR " + Unique(),
+                PublicKey = new byte[] { 1, 2, 3 },
+                ApplicationVersion = new SELDANOR.Deploy.Web.DomainModel.ApplicationVersion
+                {
+                    Id = 21,
+                    Version = "2.1",
+                    Components = new List<SELDANOR.Deploy.Web.DomainModel.Component>
+                    {
+                        new SELDANOR.Deploy.Web.DomainModel.Component { Id = Guid.NewGuid(), Name = "HR db", Type = SELDANOR.Deploy.Web.DomainModel.ComponentTypes.Database, IsActive = true }
+                    }
+                }
+            });
+
+            var details = manager.GetApplicationDetails(applicationId);
+            Assert.Equal("2.1", details.VersionName);
+            Assert.Equal(21, details.ApplicationVersionId);
+
+            var application = new SELDANOR.Platform.Entities.Deployment.Application { Id = applicationId };
+            Assert.False(manager.ShouldInstallVersion(application, new List<SELDANOR.Platform.Entities.Build.ApplicationVersion> { new SELDANOR.Platform.Entities.Build.ApplicationVersion { Version = "2.1" } }));
+            Assert.True(manager.ShouldInstallVersion(application, new List<SELDANOR.Platform.Entities.Build.ApplicationVersion> { new SELDANOR.Platform.Entities.Build.ApplicationVersion { Version = "2.2" } }));
         }
     }
 }

@@ -185,7 +185,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             {
                 throw new HandledException("CompanyCode is null");
             }
-            ConnectionData data = Configuration.Data.ConnectionData;
+            ConnectionData data = Configuration.Data.ConnectionData.Clone();
             if (Configuration.Data.HasPlatform)
                 data = new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(environmentId, true);
 
@@ -212,7 +212,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             try
             {
                 Log.Debug("Attempting to set companyinfo in sal.");
-                ConnectionData data = Configuration.Data.ConnectionData;
+                ConnectionData data = Configuration.Data.ConnectionData.Clone();
                 if (Configuration.Data.HasPlatform)
                     data = new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(environmentId, true);
 
@@ -241,7 +241,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             try
             {
                 Log.Debug("Attempting to anonymize " + databaseName + ".");
-                ConnectionData data = Configuration.Data.ConnectionData;
+                ConnectionData data = Configuration.Data.ConnectionData.Clone();
                 if (Configuration.Data.HasPlatform)
                     data = new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(environmentId, true);
 
@@ -295,7 +295,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             try
             {
                 Log.Debug("Attempting to delete files.");
-                ConnectionData data = Configuration.Data.ConnectionData;
+                ConnectionData data = Configuration.Data.ConnectionData.Clone();
                 if (Configuration.Data.HasPlatform)
                     data = new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(environmentId, true);
 
@@ -326,7 +326,7 @@ DBCC SHRINKDATABASE(N'" + escapedName + @"', TRUNCATEONLY)");
             try
             {
                 Log.Debug("Attempting to delete database.");
-                ConnectionData data = Configuration.Data.ConnectionData;
+                ConnectionData data = Configuration.Data.ConnectionData.Clone();
                 if (Configuration.Data.HasPlatform)
                     data = new EnvironmentsRepository(Configuration.GetAdminConnectionString()).GetEnvironmentConnectionData(environmentId, true);
 

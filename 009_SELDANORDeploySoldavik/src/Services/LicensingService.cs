@@ -168,7 +168,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
                 return new Response<string>()
                 {
                     Data = Newtonsoft.Json.JsonConvert.SerializeObject(lm.License.Domains
-                .Where(el => el.Key.ToLower() == domainId)
+                .Where(el => el.Key.ToLower() == domainId.ToLower())
                 .ToDictionary(x => x.Key, y => y.Value))
                 };
             }
