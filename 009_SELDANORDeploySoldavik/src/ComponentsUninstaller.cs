@@ -17,7 +17,7 @@ namespace SELDANOR.Deploy.Soldavik
         {
             Log.Info("Gettings agents with components...");
 
-            var allAgents = new AgentsRepository(ConnectionStringsHelper.GenerateFromEFConnectionString("AdminEntities"))
+            var allAgents = new AgentsRepository(Configuration.GetConnectionString())
                 .GetAgents(true, false);
 
             Log.Info("Found {0} agents.", allAgents.Count);

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Web;
 using SELDANOR.Automation.Sql;
 using SELDANOR.Common;
 using SELDANOR.Common.Extensions;
@@ -1073,7 +1072,7 @@ namespace SELDANOR.Deploy.Soldavik
                     throw new HandledException("Unable to get environment connection string to administration database.");
                 }
 
-                foreach (var database in HttpUtility.UrlDecode(databases).Split(','))
+                foreach (var database in WebUtility.UrlDecode(databases).Split(','))
                 {
                     // The same connection data object is reused, with its Database changed on
                     // every pass.
@@ -1129,7 +1128,7 @@ namespace SELDANOR.Deploy.Soldavik
             {
                 // Without the platform, databases holds one database name, not a list. Rows are
                 // added without deduplication and must carry the PRS_ columns.
-                var database = HttpUtility.UrlDecode(databases);
+                var database = WebUtility.UrlDecode(databases);
                 var ssConnectionData = Configuration.Data.ConnectionData.Clone();
                 ssConnectionData.Database = database;
                 var connector = new SqlConnector(ssConnectionData);
@@ -1175,7 +1174,7 @@ namespace SELDANOR.Deploy.Soldavik
                     var connector = new SqlConnector(environmentConnectionData);
                     connector.RunAsProcedure = true;
 
-                    var dbs = HttpUtility.UrlDecode(databases);
+                    var dbs = WebUtility.UrlDecode(databases);
                     connector.RunQuery("GetUserWithAccessToAtLeastOneApplication", reader =>
                     {
                         var adminUsr = new AdminUser()
@@ -1207,7 +1206,7 @@ namespace SELDANOR.Deploy.Soldavik
                                    "where\r\n    ((PRS_ROL_TIP = 'OS' or PRS_ROL_TIP = 'DRU' or PRS_ROL_TIP = 'MRU') and USR_LOGIN is not null)";
 
                     
-                    var database = HttpUtility.UrlDecode(databases);
+                    var database = WebUtility.UrlDecode(databases);
                     var ssConnectionData = Configuration.Data.ConnectionData.Clone();
                     ssConnectionData.Database = database;
 

@@ -896,7 +896,7 @@ namespace SELDANOR.Deploy.Soldavik
                             // reaching the finished install.
                             if (packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
                         }
-                    }, onlyDatabases);
+                    }, onlyDatabases, dequeued: true);
                 }
             }
             catch (Exception ex)
@@ -930,13 +930,14 @@ namespace SELDANOR.Deploy.Soldavik
         /// Starts an install directly. It returns as soon as the installer's InstallPackage call
         /// returns, and the callback receives the final result.
         /// </summary>
-        public void InstallApplication(ApplicationInstallRequest applicationInstallRequest, Action<InstallResult> callback, bool onlyDatabases = false)
+        public void InstallApplication(ApplicationInstallRequest applicationInstallRequest, Action<InstallResult> callback, bool onlyDatabases = false, bool dequeued = false)
         {
             if (applicationInstallRequest == null) { return; }
 
-            // Refused while any request is still waiting in the queue. The callback then gets a
+            // A direct caller is refused while any request is still waiting in the queue. The callback then gets a
             // result holding only the exception text, and no installer is created.
-            if (installRequests != null && installRequests.Any())
+            // A request the polling loop has just dequeued is the one whose turn it is (the others wait behind it).
+            if (!dequeued && installRequests != null && installRequests.Any())
             {
                 if (callback != null) { callback(new InstallResult { Exception = "There is already an installation in progress..." }); }
 

@@ -135,6 +135,8 @@ namespace SELDANOR.Deploy.Soldavik
 			Parser.Default.ParseArguments(args, commandLineOptions);
 
 			RunService(commandLineOptions);
+			// mono-service calls OnStart/OnStop across AppDomains; the log4net context left on this thread cannot travel back.
+			System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("log4net.Util.LogicalThreadContextProperties");
 		}
 
 		protected override void OnStop()
@@ -202,6 +204,7 @@ namespace SELDANOR.Deploy.Soldavik
 				apmMasterAgentServiceHost.Close();
 				apmMasterAgentServiceHost = null;
 			}
+			System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("log4net.Util.LogicalThreadContextProperties");
 		}
 	}
 }

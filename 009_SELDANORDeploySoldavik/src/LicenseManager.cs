@@ -3,7 +3,7 @@
  * environment licence file "<environmentId>.lic" in the licence folder, keyed by the lower-cased file
  * name without extension (the environment id). LicenseStore passes the folder's file events here;
  * LicensingService and LicensingEngine read licensesManagers. A file that cannot be read is kept as a
- * manager without a licence file, whose licence is never valid.
+ * manager without a licence file, whose licence is never valid. File events that arrive after Stop are ignored.
  */
 using SELDANOR.Deploy.Soldavik.DL;
 using SELDANOR.Logger;
@@ -79,9 +79,12 @@ namespace SELDANOR.Deploy.Soldavik
                 Log.Error(e);
                 manager = new LM();
             }
-            lock (licensesManagers)
+            var managers = licensesManagers;
+            if (managers == null)
+                return;
+            lock (managers)
             {
-                licensesManagers[key] = manager;
+                managers[key] = manager;
             }
         }
 
@@ -123,9 +126,12 @@ namespace SELDANOR.Deploy.Soldavik
 
         public static void DeleteLicenseFile(string fileName)
         {
-            lock (licensesManagers)
+            var managers = licensesManagers;
+            if (managers == null)
+                return;
+            lock (managers)
             {
-                licensesManagers.Remove(GetKey(fileName));
+                managers.Remove(GetKey(fileName));
             }
         }
 

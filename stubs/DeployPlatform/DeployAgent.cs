@@ -42,6 +42,9 @@ namespace DeployPlatform
         /// <summary>Address of the deploy master's DeployMasterService, as an agent's configuration holds it.</summary>
         public static string MasterUrl { get; set; }
 
+        /// <summary>EF connection string with [INSTANCE] [DATABASE] [USERNAME] [PASSWORD], as the master's APP:ConnectionStringTemplate.</summary>
+        public static string ConnectionStringTemplate { get; set; } = ConfigurationManager.AppSettings["APP:ConnectionStringTemplate"];
+
         /// <summary>Folder of this agent's own files (command log).</summary>
         public static string Folder { get; set; }
 
@@ -201,7 +204,9 @@ namespace DeployPlatform
 
         private static string ConnectionString(ConnectionData connectionData)
         {
-            return ConfigurationManager.AppSettings["APP:ConnectionStringTemplate"]
+            if (connectionData == null)
+                throw new ArgumentNullException(nameof(connectionData), "The request names no environment database.");
+            return ConnectionStringTemplate
                 .Replace("[INSTANCE]", connectionData.Instance).Replace("[DATABASE]", connectionData.Database)
                 .Replace("[USERNAME]", connectionData.Username).Replace("[PASSWORD]", connectionData.Password);
         }

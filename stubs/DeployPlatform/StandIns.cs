@@ -33,6 +33,7 @@ namespace DeployPlatform
             standIns.Http(typeof(DeployAgent), typeof(IDeploySlaveService), $"http://127.0.0.1:{portBase + 12}/services/DeploySlaveService/");
             standIns.Http(typeof(Processor), typeof(IProcessorDatabaseService), $"http://127.0.0.1:{portBase + 14}/services/DatabaseService/");
             standIns.Tcp(typeof(Processor), typeof(IProcessorStreamService), $"net.tcp://127.0.0.1:{portBase + 15}/services/StreamService/");
+            standIns.Http(typeof(ApmAgent), typeof(IAgentService), $"http://127.0.0.1:{portBase + 16}/services/AgentService/");
             return standIns;
         }
 

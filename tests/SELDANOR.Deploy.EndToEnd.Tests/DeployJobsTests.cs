@@ -30,8 +30,18 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
 
         private Guid InstallApplication(Guid applicationId, Component component, string installRoot, Dictionary<string, string> files)
         {
+            Prepare(applicationId, component, installRoot, files);
+            return Queue(applicationId);
+        }
+
+        private void Prepare(Guid applicationId, Component component, string installRoot, Dictionary<string, string> files)
+        {
             fixture.AddComponent(component.Id, component.Name, component.Type, installRoot, component.DeployRelativePath);
             fixture.Publish(applicationId, component, "1.0.0", files);
+        }
+
+        private Guid Queue(Guid applicationId)
+        {
             using (var client = fixture.Master())
                 return client.QueueApplicationInstall(new ApplicationInstallRequest(MasterFixture.Admin, 0, fixture.EnvironmentId, applicationId) { ClientId = fixture.ClientId, UserName = "e2e" });
         }
@@ -61,6 +71,20 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var logs = MasterFixture.Query("SELECT Message FROM InstallationLogs WHERE InstallationId = @p0", installationId).Select(el => (string)el[0]).ToList();
             Assert.Contains("Component api version 1.0.0 installed on server e2e-server", logs);
             Assert.Contains("Finished installing application.", logs);
+        }
+
+        [Fact]
+        public void InstallsEveryQueuedRequestInTurn()
+        {
+            // Two applications queued back to back: the first is dequeued while the second still waits.
+            Guid firstApplication = Guid.NewGuid(), secondApplication = Guid.NewGuid();
+            Prepare(firstApplication, WebService("first"), Path.Combine(fixture.Folder, "server3"), new Dictionary<string, string> { { "a.txt", "a" } });
+            Prepare(secondApplication, WebService("second"), Path.Combine(fixture.Folder, "server3"), new Dictionary<string, string> { { "b.txt", "b" } });
+            var first = Queue(firstApplication);
+            var second = Queue(secondApplication);
+
+            Assert.Null(fixture.WaitForResult(first).Exception);
+            Assert.Null(fixture.WaitForResult(second).Exception);
         }
 
         [Fact]
@@ -143,6 +167,20 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             using (var reader = new StreamReader(factory.CreateChannel().GetPackageStream(taskId, "127.0.0.1")))
                 Assert.Equal(content, reader.ReadToEnd());
             factory.Close();
+        }
+
+        [Fact]
+        public void GathersTheHardwareOfTheEnvironmentsServers()
+        {
+            var serverId = MasterFixture.Query("INSERT INTO Servers (Name, IP) VALUES ('e2e-server', '127.0.0.1'); SELECT LAST_INSERT_ID()").Single()[0];
+            MasterFixture.Sql("INSERT INTO ServerEnvironments (ServerId, EnvironmentId, DateAdded) VALUES (@p0, @p1, NOW())", serverId, fixture.EnvironmentId);
+            var servers = Convert.ToInt32(MasterFixture.Query("SELECT COUNT(*) FROM ServerEnvironments WHERE EnvironmentId = @p0", fixture.EnvironmentId).Single()[0]);
+
+            var client = new SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikAPMService.MasterAgentServiceClient(new BasicHttpBinding(),
+                new EndpointAddress("http://127.0.0.1:" + (MasterFixture.PortBase + 6) + "/services/SELDANOR.Deploy.Soldavik.APM.Service.MasterAgentService/"));
+            // One answer per server of the environment, each from the APM agent on that server.
+            Assert.Equal(servers, client.GetServerHardwares(fixture.EnvironmentId).Count);
+            client.Close();
         }
     }
 }

@@ -29,7 +29,6 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
     {
         public const string Provider = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
         public static readonly ConnectionData Admin = new ConnectionData("127.0.0.1", "seldanor_admin", "seldanor", "seldanor");
-        private const string Template = "metadata=res://*/{0}.csdl|res://*/{0}.ssdl|res://*/{0}.msl;provider=MySql.Data.MySqlClient;provider connection string=\"server={1};{2}uid={3};pwd={4};port=3306;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation\"";
 
         /// <summary>Ports 97xx instead of the config's 87xx, so other tests' masters on 87xx do not collide.</summary>
         public const int PortBase = 9700;
@@ -68,6 +67,12 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
                 Sql("INSERT INTO Stages (Id, Name, `Order`, Branch) VALUES (@p0, 'Test', 1, 'main')", StageId);
                 Sql("INSERT INTO Environments (Id, Name, StageId, `Database`, NeedsSync, IsSSSEnabled) VALUES (@p0, 'E2E', @p1, 'seldanor_admin', 0, 1)", EnvironmentId, StageId);
             }
+            // The environment's own database is this admin database (the environment instance names it).
+            if (Convert.ToInt64(Query("SELECT COUNT(*) FROM EnvironmentInstances WHERE EnvironmentId = @p0", EnvironmentId).Single()[0]) == 0)
+            {
+                var sqlInstanceId = Query("INSERT INTO SQLInstances (Name, Username, Password, AuthenticationType) VALUES ('127.0.0.1', 'seldanor', 'seldanor', 0); SELECT LAST_INSERT_ID()").Single()[0];
+                Sql("INSERT INTO EnvironmentInstances (Id, EnvironmentId, SQLInstanceId, IsPrimary) VALUES (@p0, @p1, @p2, 1)", Guid.NewGuid(), EnvironmentId, sqlInstanceId);
+            }
             Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server', '127.0.0.1', NOW(), 1, '1.0')", AgentId);
 
             var bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -95,41 +100,19 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
 
         public string Output { get { lock (output) return output.ToString(); } }
 
-        /// <summary>The master's App.config with its databases on MariaDB (MySql.Data.Entity, readme-parts/db.md).</summary>
+        /// <summary>
+        /// The master's App.config (already on MariaDB) with its own ports and its net.tcp service endpoint as a custom
+        /// binding, as its net.tcp clients are (009 App.config, StandIns.TcpStreamed).
+        /// </summary>
         private static void ConfigureMaster(string file)
         {
             var doc = XDocument.Load(file);
-            var root = doc.Root;
-            void Setting(string key, string value) => root.Element("appSettings").Elements("add").Single(el => (string)el.Attribute("key") == key).SetAttributeValue("value", value);
-            Setting("APP:ConnectionStringTemplate", string.Format(Template, "AdminModel", "[INSTANCE]", "database=[DATABASE];", "[USERNAME]", "[PASSWORD]"));
-            Setting("APP:ConnectionStringInstanceTemplate", string.Format(Template, "AdminModel", "[INSTANCE]", "", "[USERNAME]", "[PASSWORD]"));
-            Setting("APP:SolsaVoConnectionStringTemplate", string.Format(Template, "SolsaVoModel", "[INSTANCE]", "database=[DATABASE];", "[USERNAME]", "[PASSWORD]"));
-            foreach (var add in root.Element("connectionStrings").Elements("add"))
-            {
-                var solsaVo = (string)add.Attribute("name") == "SolsaVoEntities";
-                add.SetAttributeValue("connectionString", string.Format(Template, solsaVo ? "SolsaVoModel" : "AdminModel", "127.0.0.1", solsaVo ? "database=seldanor_solsavo;" : "database=seldanor_admin;", "seldanor", "seldanor"));
-            }
-            var providers = root.Element("entityFramework").Element("providers");
-            providers.Elements("provider").Where(el => (string)el.Attribute("invariantName") == "MySql.Data.MySqlClient").Remove();
-            providers.Add(new XElement("provider", new XAttribute("invariantName", "MySql.Data.MySqlClient"), new XAttribute("type", "MySql.Data.MySqlClient.MySqlProviderServices, MySql.Data.Entity.EF6")));
-            // net.tcp endpoints as a custom binding without the transaction-flow element (StandIns.TcpStreamed says why).
-            var bindings = root.Element("system.serviceModel").Element("bindings");
-            bindings.Elements("customBinding").Remove();
-            bindings.Add(new XElement("customBinding", new XElement("binding", new XAttribute("name", "streamed"), new XAttribute("sendTimeout", "01:00:00"), new XAttribute("receiveTimeout", "01:00:00"),
-                new XElement("binaryMessageEncoding"), new XElement("tcpTransport", new XAttribute("transferMode", "Streamed"), new XAttribute("maxReceivedMessageSize", "2147483647")))));
-            foreach (var endpoint in root.Descendants("endpoint").Where(el => (string)el.Attribute("binding") == "netTcpBinding"))
+            foreach (var endpoint in doc.Descendants("endpoint").Where(el => (string)el.Attribute("binding") == "netTcpBinding"))
             {
                 endpoint.SetAttributeValue("binding", "customBinding");
-                // Mono finds no scheme on a config custom binding: a service endpoint takes its base address as its own address.
-                var baseAddress = endpoint.Parent.Element("host")?.Element("baseAddresses")?.Element("add")?.Attribute("baseAddress");
-                if (baseAddress != null && (string)endpoint.Attribute("address") == "")
-                    endpoint.SetAttributeValue("address", baseAddress.Value);
+                // Mono finds no scheme on a config custom binding: the service endpoint takes its base address as its own address.
+                endpoint.SetAttributeValue("address", endpoint.Parent.Element("host").Element("baseAddresses").Element("add").Attribute("baseAddress").Value);
             }
-            root.Elements("system.data").Remove();
-            root.Add(new XElement("system.data", new XElement("DbProviderFactories",
-                new XElement("remove", new XAttribute("invariant", "MySql.Data.MySqlClient")),
-                new XElement("add", new XAttribute("name", "MySQL Data Provider"), new XAttribute("invariant", "MySql.Data.MySqlClient"),
-                    new XAttribute("description", ".Net Framework Data Provider for MySQL"), new XAttribute("type", "MySql.Data.MySqlClient.MySqlClientFactory, MySql.Data")))));
             // Every address and port of the master and of its clients moves from 87xx to 97xx.
             File.WriteAllText(file, System.Text.RegularExpressions.Regex.Replace(doc.ToString(), "(?<=[:\"])87(\\d\\d)(?=[/\"])", "97$1"));
         }

@@ -55,6 +55,7 @@ namespace SELDANOR.Deploy.Hubs.Tests
 
             master.WaitFor(() => !File.Exists(old), 60, "the task to delete the old file");
             Assert.True(File.Exists(fresh));
+            File.Delete(Path.Combine(master.BinDir, "Content", "tasks", name + ".xml"));
         }
 
         [Fact]

@@ -25,7 +25,9 @@ namespace SELDANOR.Deploy.Hubs.Tests
         public const string Db = "server=127.0.0.1;port=3306;database=seldanor_admin;uid=seldanor;pwd=seldanor;SslMode=None;CharSet=utf8mb4;commandinterceptors=MySqlCollation.CollationInterceptor,MySqlCollation";
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "hubs-" + Guid.NewGuid().ToString("N"));
         public readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory;
-        public readonly Guid ClientId = Guid.NewGuid(), EnvironmentId = Guid.NewGuid(), ApplicationId = Guid.NewGuid(), VideoId = Guid.NewGuid();
+        public readonly Guid ClientId = Guid.NewGuid(), ApplicationId = Guid.NewGuid(), VideoId = Guid.NewGuid();
+        /// <summary>Sorts first: VideoEngine takes the environments in key order and waits 24 h after the first one with a video folder.</summary>
+        public readonly Guid EnvironmentId = Guid.Parse("00000000" + Guid.NewGuid().ToString().Substring(8));
         public readonly string MasterServiceUrl;
         public readonly HubServer Hubs;
         private readonly Guid stageId = Guid.NewGuid();
@@ -198,12 +200,12 @@ namespace SELDANOR.Deploy.Hubs.Tests
             catch (Exception) { }
             finally
             {
-                try { Hubs.Dispose(); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "H " + e + "\n"); }
-                try { platform?.Dispose(); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "P " + e + "\n"); }
-                // A later run's sync deletes this video.
-                try {
+                // A later run's sync deletes this video. Before the platform stand-in closes: closing completes the
+                // transaction scope its hosts left on this thread, and MySql.Data then refuses to open.
                 Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
-                Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString()); } catch (Exception e) { File.AppendAllText("/tmp/hubs_dispose.txt", "Q " + e + "\n"); }
+                Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString());
+                Hubs.Dispose();
+                platform.Dispose();
             }
         }
     }

@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikLicensingService;
+using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikService;
 using Xunit;
 
 namespace SELDANOR.Deploy.Tests
@@ -17,6 +18,7 @@ namespace SELDANOR.Deploy.Tests
     public class DeployMasterServiceTests : IDisposable
     {
         private const string LicensingUrl = "http://127.0.0.1:8702/services/SELDANOR.Deploy.Soldavik.Services.LicensingService/";
+        private const string DeployMasterUrl = "http://127.0.0.1:8701/services/SELDANOR.Deploy.Soldavik.Services.DeployMasterService/";
         private readonly Process program;
         private readonly StringBuilder output = new StringBuilder();
 
@@ -59,12 +61,17 @@ namespace SELDANOR.Deploy.Tests
         }
 
         [Fact]
-        public void LicensingServiceAnswersThroughTheClientContract()
+        public void ServicesAnswerThroughTheClientContracts()
         {
             using (var client = Client())
             {
                 // No licence file for this environment: an empty domain list comes back.
                 Assert.Equal("{}", client.GetLicenseForValidate(true, Guid.NewGuid().ToString(), null).Data);
+            }
+            using (var client = new DeployMasterServiceClient(new BasicHttpBinding(), new EndpointAddress(DeployMasterUrl)))
+            {
+                // WEB:Protocol + WEB:Host + ":" + WEB:Port of the exe's config.
+                Assert.Equal("http://127.0.0.1:8711/", client.GetDeployWebUrl());
             }
         }
 

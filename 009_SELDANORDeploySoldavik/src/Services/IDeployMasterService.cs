@@ -15,6 +15,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
     /// </summary>
     [ServiceContract(Namespace = "http://www.deploy-vendor.example")]
     [ServiceKnownType(typeof(ClearCacheData))]
+    [ServiceKnownType(typeof(SELDANOR.FTP.FtpConnectionInfo))]
     public interface IDeployMasterService
     {
         [OperationContract]
