@@ -628,6 +628,8 @@ namespace SELDANOR.Deploy.Soldavik
                             }
                         }
                     }
+                    // No agent had a configuration to apply, so no callback will end the reapply.
+                    if (this.nrOfRemainingComponents == 0) { currentConfigurationInstallRequest = null; }
                 }
                 catch (Exception ex)
                 {

@@ -96,10 +96,7 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var installationId = InstallApplication(applicationId, component, installRoot,
                 new Dictionary<string, string> { { "index.html", "web" }, { "Web.config", "<configuration><appSettings /></configuration>" } });
             Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
-            // The application as the environment records it once installed.
-            var installedApplicationId = Guid.NewGuid();
-            MasterFixture.Sql("INSERT INTO InstalledApplications (Id, ApplicationId, Name, InstallationId) VALUES (@p0, @p1, 'web', @p2)", installedApplicationId, applicationId, installationId);
-            MasterFixture.Sql("INSERT INTO InstalledApplicationComponents (Id, InstalledApplicationId, ComponentId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), installedApplicationId, component.Id);
+            RecordInstalled(applicationId, installationId, component.Id);
             var config = Path.Combine(installRoot, "web", "Web.config");
             File.WriteAllText(config, "edited by hand");
 
@@ -109,6 +106,34 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             for (var i = 0; i < 60 && File.ReadAllText(config) != "<configuration><appSettings /></configuration>"; i++)
                 Thread.Sleep(500);
             Assert.Equal("<configuration><appSettings /></configuration>", File.ReadAllText(config));
+        }
+
+        [Fact]
+        public void AReapplyWithNothingToConfigureDoesNotHoldBackLaterInstalls()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("gone");
+            var installationId = InstallApplication(applicationId, component, Path.Combine(fixture.Folder, "server4"), new Dictionary<string, string> { { "c.txt", "c" } });
+            Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
+            RecordInstalled(applicationId, installationId, component.Id);
+            // The component has left every server since: no agent has a configuration to apply.
+            MasterFixture.Sql("UPDATE AgentComponents SET IsActive = 0 WHERE ComponentId = @p0", component.Id);
+
+            using (var client = fixture.Master())
+                client.ApplicationInstallConfig(new ApplyConfigurationRequest(MasterFixture.Admin, fixture.EnvironmentId, applicationId));
+            Thread.Sleep(2000);
+
+            var next = Guid.NewGuid();
+            Prepare(next, WebService("next"), Path.Combine(fixture.Folder, "server4"), new Dictionary<string, string> { { "d.txt", "d" } });
+            Assert.True(fixture.WaitForResult(Queue(next)).IsSuccess, fixture.Output);
+        }
+
+        private static void RecordInstalled(Guid applicationId, Guid installationId, Guid componentId)
+        {
+            // The application as the environment records it once installed.
+            var installedApplicationId = Guid.NewGuid();
+            MasterFixture.Sql("INSERT INTO InstalledApplications (Id, ApplicationId, Name, InstallationId) VALUES (@p0, @p1, 'app', @p2)", installedApplicationId, applicationId, installationId);
+            MasterFixture.Sql("INSERT INTO InstalledApplicationComponents (Id, InstalledApplicationId, ComponentId) VALUES (@p0, @p1, @p2)", Guid.NewGuid(), installedApplicationId, componentId);
         }
 
         [Fact]
