@@ -74,6 +74,9 @@ namespace SELDANOR.Deploy.Soldavik
 
 				apmMasterAgentServiceHost = new ServiceHost(typeof(MasterAgentService));
 				apmMasterAgentServiceHost.Open();
+				// Mono: opening a config-defined host leaves an ambient Serializable transaction on this thread; the engines'
+				// DB work below would enlist in it and never commit.
+				System.Transactions.Transaction.Current = null;
 
 				Log.Info("Host created, starting engines...");
 				DeployEngine.Instance.Start(options);

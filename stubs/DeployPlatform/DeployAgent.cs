@@ -45,7 +45,7 @@ namespace DeployPlatform
         /// <summary>EF connection string with [INSTANCE] [DATABASE] [USERNAME] [PASSWORD], as the master's APP:ConnectionStringTemplate.</summary>
         public static string ConnectionStringTemplate { get; set; } = ConfigurationManager.AppSettings["APP:ConnectionStringTemplate"];
 
-        /// <summary>Folder of this agent's own files (command log).</summary>
+        /// <summary>Folder of this agent's own files (commands.log, agent.log).</summary>
         public static string Folder { get; set; }
 
         public void InstallComponent(InstallRequest request)

@@ -58,6 +58,7 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var component = WebService("api");
             var installRoot = Path.Combine(fixture.Folder, "server1");
 
+            var mails = Directory.Exists(Path.Combine(fixture.Mail, "new")) ? Directory.GetFiles(Path.Combine(fixture.Mail, "new")) : new string[0];
             var installationId = InstallApplication(applicationId, component, installRoot,
                 new Dictionary<string, string> { { "bin/api.txt", "api 1.0.0" }, { "Web.config", "<configuration />" } });
             var result = fixture.WaitForResult(installationId);
@@ -71,6 +72,11 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var logs = MasterFixture.Query("SELECT Message FROM InstallationLogs WHERE InstallationId = @p0", installationId).Select(el => (string)el[0]).ToList();
             Assert.Contains("Component api version 1.0.0 installed on server e2e-server", logs);
             Assert.Contains("Finished installing application.", logs);
+            // The report e-mail, with the Excel log attached, to the configured addresses and the client's contacts from the platform.
+            var mail = File.ReadAllText(Directory.GetFiles(Path.Combine(fixture.Mail, "new")).Except(mails).Single());
+            Assert.Contains("client@localhost", mail);
+            Assert.Contains("Installation report on environment E2E (Success)", mail);
+            Assert.Contains("InstallationReport_E2E_", mail);
         }
 
         [Fact]
@@ -85,6 +91,32 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
 
             Assert.Null(fixture.WaitForResult(first).Exception);
             Assert.Null(fixture.WaitForResult(second).Exception);
+        }
+
+        [Fact]
+        public void CreatesAnOfflineInstallPackageFromTheCommandLine()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("offline");
+            var version = fixture.Publish(applicationId, component, "1.0.0", new Dictionary<string, string> { { "o.txt", "o" } });
+            var request = Path.Combine(fixture.Folder, "request.json");
+            File.WriteAllText(request, Newtonsoft.Json.JsonConvert.SerializeObject(new ClientPackage { ClientId = fixture.ClientId, ApplicationId = applicationId, StageId = fixture.StageId }));
+
+            // The master's own command line: -C -I <request>.
+            var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe -C -I " + request)
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true
+            });
+            var output = program.StandardOutput.ReadToEnd();
+            Assert.True(program.WaitForExit(120000), output);
+
+            var package = output.Split('\n').Select(el => el.Trim()).Single(el => el.StartsWith("Package created: ")).Substring("Package created: ".Length);
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(package))
+            {
+                var entries = zip.Entries.Select(el => el.FullName.Replace('\\', '/')).ToList();
+                Assert.Contains(version.Id + ".dpackage", entries);
+                Assert.Contains(component.Id + "/1.0.0.zip", entries);
+            }
         }
 
         [Fact]
@@ -139,7 +171,8 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         [Fact]
         public void ChecksASettingOnEveryAgent()
         {
-            var agents = MasterFixture.Query("SELECT COUNT(*) FROM Agents WHERE IsActive = 1").Single()[0];
+            Func<int> agents = () => Convert.ToInt32(MasterFixture.Query("SELECT COUNT(*) FROM Agents WHERE IsActive = 1").Single()[0]);
+            var before = agents();
             List<VerificationMessage> reachable, closed;
             using (var client = fixture.Master())
             {
@@ -147,7 +180,8 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
                 closed = client.CheckSetting(new VerifySettingsRequest { ConnectionData = MasterFixture.Admin, Type = ProfileSettingType.Http, Value = "http://127.0.0.1:9/" });
             }
 
-            Assert.Equal(Convert.ToInt32(agents), reachable.Count);
+            // One answer per active agent (other tests may add agents meanwhile).
+            Assert.InRange(reachable.Count, Math.Min(before, agents()), Math.Max(before, agents()));
             Assert.All(reachable, el => Assert.Equal(LogEntryTypes.Info, el.Type));
             Assert.All(closed, el => Assert.Equal(LogEntryTypes.Error, el.Type));
         }

@@ -42,6 +42,10 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         public readonly Catalogue Catalogue;
         private readonly StandIns standIns;
         private readonly Process master;
+        private readonly Process smtp;
+
+        /// <summary>Maildir of the SMTP sink the master's install e-mails go to (127.0.0.1:9725).</summary>
+        public string Mail => Path.Combine(Folder, "mail");
         private readonly StringBuilder output = new StringBuilder();
 
         public MasterFixture()
@@ -50,7 +54,7 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             Catalogue = new Catalogue
             {
                 Ftp = new FTPServer { Host = "ftp://127.0.0.1:2121", Username = "seldanorftp", Password = "seldanor" },
-                Clients = { new CatalogueClient { Id = ClientId, Name = "E2E client" } }
+                Clients = { new CatalogueClient { Id = ClientId, Name = "E2E client", Contacts = { { SELDANOR.Deploy.Soldavik.Constants.InstallNotificationContactTypeId, "client@localhost" } } } }
             };
             SaveCatalogue();
 
@@ -73,6 +77,9 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
                 var sqlInstanceId = Query("INSERT INTO SQLInstances (Name, Username, Password, AuthenticationType) VALUES ('127.0.0.1', 'seldanor', 'seldanor', 0); SELECT LAST_INSERT_ID()").Single()[0];
                 Sql("INSERT INTO EnvironmentInstances (Id, EnvironmentId, SQLInstanceId, IsPrimary) VALUES (@p0, @p1, @p2, 1)", Guid.NewGuid(), EnvironmentId, sqlInstanceId);
             }
+            // An earlier run that ended without its cleanup leaves its agent behind.
+            Sql("UPDATE AgentComponents SET IsActive = 0 WHERE AgentId IN (SELECT Id FROM Agents WHERE Name = 'e2e-server')");
+            Sql("UPDATE Agents SET IsActive = 0 WHERE Name = 'e2e-server'");
             Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server', '127.0.0.1', NOW(), 1, '1.0')", AgentId);
 
             var bin = AppDomain.CurrentDomain.BaseDirectory;
@@ -85,6 +92,7 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             }));
 
             standIns = StandIns.Start(Folder, MasterUrl, PortBase);
+            smtp = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m aiosmtpd -n -l 127.0.0.1:" + (PortBase + 25) + " -c aiosmtpd.handlers.Mailbox " + Mail) { UseShellExecute = false });
             master = Process.Start(new ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe")
             {
                 WorkingDirectory = bin, UseShellExecute = false,
@@ -101,12 +109,13 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         public string Output { get { lock (output) return output.ToString(); } }
 
         /// <summary>
-        /// The master's App.config (already on MariaDB) with its own ports and its net.tcp service endpoint as a custom
+        /// The master's App.config (already on MariaDB) with install e-mails on, its own ports and its net.tcp service endpoint as a custom
         /// binding, as its net.tcp clients are (009 App.config, StandIns.TcpStreamed).
         /// </summary>
         private static void ConfigureMaster(string file)
         {
             var doc = XDocument.Load(file);
+            doc.Descendants("add").Single(el => (string)el.Attribute("key") == "APP:IsEmailEnabled").SetAttributeValue("value", "true");
             foreach (var endpoint in doc.Descendants("endpoint").Where(el => (string)el.Attribute("binding") == "netTcpBinding"))
             {
                 endpoint.SetAttributeValue("binding", "customBinding");
@@ -233,11 +242,14 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             }
             finally
             {
+                if (!smtp.HasExited)
+                    smtp.Kill();
                 standIns.Dispose();
                 // The stand-in agent is gone: its agent and components leave the environment.
                 Sql("UPDATE AgentComponents SET IsActive = 0 WHERE AgentId = @p0", AgentId);
                 Sql("UPDATE Components SET IsActive = 0 WHERE Id IN (SELECT ComponentId FROM AgentComponents WHERE AgentId = @p0)", AgentId);
                 Sql("UPDATE Agents SET IsActive = 0 WHERE Id = @p0", AgentId);
+                Directory.Delete(Folder, true);
             }
         }
     }

@@ -200,12 +200,15 @@ namespace SELDANOR.Deploy.Hubs.Tests
             catch (Exception) { }
             finally
             {
+                File.AppendAllText("/tmp/hubs_dispose.txt", "start " + DateTime.Now + " " + VideoId + "\n");
                 // A later run's sync deletes this video. Before the platform stand-in closes: closing completes the
                 // transaction scope its hosts left on this thread, and MySql.Data then refuses to open.
                 Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
                 Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString());
                 Hubs.Dispose();
                 platform.Dispose();
+                Directory.Delete(Dir, true);
+                File.AppendAllText("/tmp/hubs_dispose.txt", "end " + DateTime.Now + "\n");
             }
         }
     }
