@@ -192,24 +192,19 @@ namespace SELDANOR.Deploy.Hubs.Tests
 
         public void Dispose()
         {
+            // A later run's sync deletes this video. Before the platform stand-in closes: closing completes the
+            // transaction scope its hosts left on this thread, and MySql.Data then refuses to open.
+            Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
+            Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString());
             try
             {
                 master.StandardInput.WriteLine("q");
-                if (!master.WaitForExit(5000)) master.Kill();
+                if (!master.WaitForExit(2000)) master.Kill();
             }
-            catch (Exception) { }
-            finally
-            {
-                File.AppendAllText("/tmp/hubs_dispose.txt", "start " + DateTime.Now + " " + VideoId + "\n");
-                // A later run's sync deletes this video. Before the platform stand-in closes: closing completes the
-                // transaction scope its hosts left on this thread, and MySql.Data then refuses to open.
-                Query("DELETE FROM VideoLocalizations WHERE VideoId = @p0", VideoId.ToString());
-                Query("DELETE FROM Videos WHERE Id = @p0", VideoId.ToString());
-                Hubs.Dispose();
-                platform.Dispose();
-                Directory.Delete(Dir, true);
-                File.AppendAllText("/tmp/hubs_dispose.txt", "end " + DateTime.Now + "\n");
-            }
+            catch (InvalidOperationException) { }
+            Hubs.Dispose();
+            platform.Dispose();
+            Directory.Delete(Dir, true);
         }
     }
 
