@@ -140,7 +140,7 @@ namespace SELDANOR.Deploy.Tests
             using (var client = new DeployMasterServiceClient(new BasicHttpBinding(), new EndpointAddress(deployMasterUrl)))
             {
                 // WEB:Protocol + WEB:Host + ":" + WEB:Port of the exe's config.
-                Assert.Equal("http://127.0.0.1:8711/", client.GetDeployWebUrl());
+                Assert.Equal("http://127.0.0.1:8718/", client.GetDeployWebUrl());
             }
         }
 
