@@ -103,33 +103,22 @@ namespace SELDANOR.Deploy.Soldavik.DL
 
         public List<CompanyDatabase> GetDatabasesToAutomaticallyUpdate(Guid applicationId)
         {
-            var databases = DataContext.CompanyDatabases.Where(cd => cd.CompanyApplication.ApplicationId == applicationId).Select(cd => new CompanyDatabase()
-            {
-                Id = cd.Id,
-                Database = cd.DatabaseName,
-                Instance = cd.Instance.Name,
-                Username = cd.Instance.Username,
-                Password = cd.Instance.Password,
-                CompanyId = cd.CompanyApplication.CompanyId
-            }).ToList();
-
-            foreach (var db in databases.ToList())
-            {
-                db.Password = Decode(db.Password);
-                var version = GetDatabaseVersion(db);
-                if (string.IsNullOrWhiteSpace(version))
-                    databases.Remove(db);
-                else db.Version = version;
-            }
-
-            return databases;
+            return DatabasesWithVersion(DataContext.CompanyDatabases.Where(cd => cd.CompanyApplication.ApplicationId == applicationId));
         }
 
         public List<CompanyDatabase> GetDatabasesToAutomaticallyUpdateByIds(List<Guid> companyDatabaseIds)
         {
             if (companyDatabaseIds == null || !companyDatabaseIds.Any()) return null;
 
-            var databases = DataContext.CompanyDatabases.Where(cd => companyDatabaseIds.Contains(cd.Id)).Select(cd => new CompanyDatabase()
+            return DatabasesWithVersion(DataContext.CompanyDatabases.Where(cd => companyDatabaseIds.Contains(cd.Id)));
+        }
+
+        /// <summary>
+        /// The given company databases with their decoded passwords; those whose version cannot be read are left out.
+        /// </summary>
+        private List<CompanyDatabase> DatabasesWithVersion(IQueryable<CompanyDatabas> companyDatabases)
+        {
+            var databases = companyDatabases.Select(cd => new CompanyDatabase()
             {
                 Id = cd.Id,
                 Database = cd.DatabaseName,
