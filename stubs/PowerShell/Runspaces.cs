@@ -3,8 +3,8 @@
  * which runs only on Windows. Only the members SELDANOR.Tasks calls: RunspaceFactory.CreateRunspace,
  * RunspaceConfiguration.Create, Runspace.Open/Close/CreatePipeline, Pipeline.Commands/Invoke, Command, CommandParameter,
  * PSObject. A pipeline of script commands is handed to a PowerShell process: the program named by the environment
- * variable POWERSHELL_PATH, else "pwsh", run as `-NoProfile -NonInteractive -File script -Name value ...`;
- * each line it writes becomes a PSObject.
+ * variable POWERSHELL_PATH, else the PowerShell global tool that .ci/run installs (/opt/seldanor-pwsh/pwsh), else "pwsh",
+ * run as `-NoProfile -NonInteractive -File script -Name value ...`; each line it writes becomes a PSObject.
  */
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -81,6 +81,8 @@ namespace System.Management.Automation.Runspaces
 
     public sealed class Pipeline : IDisposable
     {
+        private const string ToolPath = "/opt/seldanor-pwsh/pwsh";
+
         internal Pipeline()
         {
         }
@@ -94,7 +96,7 @@ namespace System.Management.Automation.Runspaces
             {
                 var arguments = "-NoProfile -NonInteractive -File " + Quote(command.CommandText) + " " +
                     string.Join(" ", command.Parameters.Select(p => p.Name + (p.Value == null ? string.Empty : " " + Quote(p.Value.ToString()))));
-                var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("POWERSHELL_PATH") ?? "pwsh", arguments)
+                var info = new ProcessStartInfo(Environment.GetEnvironmentVariable("POWERSHELL_PATH") ?? (IO.File.Exists(ToolPath) ? ToolPath : "pwsh"), arguments)
                 {
                     UseShellExecute = false,
                     RedirectStandardOutput = true,

@@ -50,10 +50,39 @@ namespace SELDANOR.Tasks.Tests
                 "<Subject>Nightly clean</Subject><Username>tasks</Username><Password>secret</Password></Settings></Operation>" +
                 "</Operations></Task>";
 
+            var mail = RunAndReceive(xml);
+            Assert.Contains("Subject: Nightly clean", mail);
+            Assert.Contains("ops@seldanor.test", mail);
+            Assert.Contains("clean", mail.Substring(mail.IndexOf("\n\n", StringComparison.Ordinal) < 0 ? 0 : mail.IndexOf("\n\n", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void EmailReportsTestAndBuildOperations()
+        {
+            var script = Path.Combine(dir, "smoke.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho Error: boom\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            var xml = "<Task><Parameters/><Operations>" +
+                "<Operation Name=\"smoke\" Type=\"Test\"><TestType>Console</TestType><Path>" + script + "</Path></Operation>" +
+                "<Operation Name=\"build\" Type=\"Build\"><TestType>Console</TestType><UseDatabase>false</UseDatabase>" +
+                "<Parameters><Parameter Name=\"Solution\" option=\"--solution\">App.sln</Parameter></Parameters></Operation>" +
+                "<Operation Name=\"mail\" Type=\"Email\"><Sources><Source>smoke</Source><Source>build</Source></Sources><Settings><SendEmail>true</SendEmail>" +
+                "<From>tasks@seldanor.test</From><To>ops@seldanor.test</To><Host>127.0.0.1</Host><Port>" + port + "</Port>" +
+                "<Subject>Nightly tests</Subject><Username>tasks</Username><Password>secret</Password></Settings></Operation>" +
+                "</Operations></Task>";
+
+            var body = RunAndReceive(xml);
+            Assert.Matches(@"smoke\s+- Failed\s+http://127\.0\.0\.1/TestResults/[0-9a-f-]{36}", body);
+            Assert.Contains("build", body);
+            Assert.Contains("Succesfully built solution.", body);
+        }
+
+        private string RunAndReceive(string xml)
+        {
             var runner = new TaskRunner();
             var task = runner.Run(runner.GetTask(xml, new ConnectionData()));
 
-            Assert.Null(task.Operations[1].Result.Exception);
+            Assert.Null(task.Operations.Last().Result.Exception);
             var newMail = Path.Combine(dir, "mail", "new");
             string[] mails = new string[0];
             for (int i = 0; i < 50 && mails.Length == 0; i++)
@@ -61,10 +90,7 @@ namespace SELDANOR.Tasks.Tests
                 if (Directory.Exists(newMail)) mails = Directory.GetFiles(newMail);
                 if (mails.Length == 0) Thread.Sleep(100);
             }
-            var mail = File.ReadAllText(mails.Single());
-            Assert.Contains("Subject: Nightly clean", mail);
-            Assert.Contains("ops@seldanor.test", mail);
-            Assert.Contains("clean", mail.Substring(mail.IndexOf("\n\n", StringComparison.Ordinal) < 0 ? 0 : mail.IndexOf("\n\n", StringComparison.Ordinal)));
+            return File.ReadAllText(mails.Single());
         }
     }
 }

@@ -164,6 +164,51 @@ namespace SELDANOR.Tasks.Tests
             }
         }
 
+        [Fact]
+        public void ImportReadsAndValidatesTheXmlFilesOfAFolderAndHandsThemToTheTarget()
+        {
+            var source = Path.Combine(dir, "in");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "people1.xml"), "<people><person id=\"1\" name=\"Ana\" age=\"30\"/><person id=\"2\" name=\"Ion\" age=\"old\"/></people>");
+            File.WriteAllText(Path.Combine(source, "people2.xml"), "<people><person id=\"3\" name=\"Eva\" age=\"41\"/></people>");
+            File.WriteAllText(Path.Combine(source, "notes.txt"), "not a source");
+            var import = "<Operation Name=\"{0}\" Type=\"Import\"{1}><Settings><Setting Name=\"DeleteFilesAfterImport\">true</Setting></Settings>" +
+                "<Source Type=\"File\"><FolderPath>" + source + "</FolderPath><Files><File FilePatternName=\"people*.xml\">" +
+                "<DatabaseCall><ConnectionString>data source=127.0.0.1;initial catalog=crm;user id=crm;password=crm</ConnectionString><Query Type=\"StoredProcedure\">[dbo].[ImportPerson]</Query></DatabaseCall>" +
+                "<Columns><Column Name=\"Id\" XPath=\"@id\" Type=\"int\"/><Column Name=\"Name\" XPath=\"@name\" Type=\"string\" Required=\"true\"/><Column Name=\"Age\" XPath=\"@age\" Type=\"int\"/></Columns>" +
+                "<Settings><Setting Name=\"XPath\">//person</Setting></Settings></File></Files></Source></Operation>";
+
+            var task = Run(string.Format(import, "check", " OnlyValidate=\"true\"") + string.Format(import, "load", ""));
+
+            var check = task.Operations[0].Result;
+            Assert.Null(check.Exception);
+            Assert.True(check.Report.IsError);
+            Assert.Contains("Rows with success: 1 of 2.", check.Report.Content);
+            Assert.Contains("Row number: 2 Column: Age", check.Report.Content);
+            Assert.Contains("Rows with success: 1 of 1.", check.Report.Content);
+            Assert.DoesNotContain("notes.txt", check.Report.Content);
+            Assert.Contains("2 files were found.", messages);
+            // The target is a SQL Server procedure called through OLE DB, which Mono does not implement: the files stay.
+            Assert.Equal("OleDb is not implemented.", task.Operations[1].Result.Exception.Message);
+            Assert.Contains("people2.xml" + Environment.NewLine + "OleDb is not implemented.", task.Operations[1].Result.Report.Content);
+            Assert.True(File.Exists(Path.Combine(source, "people2.xml")));
+        }
+
+        [Fact]
+        public void RunPowerShellPassesTheArgumentsAndFailsOnAnErrorLine()
+        {
+            var script = Path.Combine(dir, "check.ps1");
+            File.WriteAllText(script, "param([string]$Server, [string]$Level)\nWrite-Output \"checking $Server\"\n" +
+                "if ($Level -eq 'strict') { Write-Output \"error: $Server is not reachable\" }\n");
+            var operation = "<Operation Name=\"{0}\" Type=\"RunPowerShell\"><FilePath>" + script + "</FilePath>" +
+                "<Arguments><Argument Name=\"Server\" Value=\"db01\"/><Argument Name=\"Level\" Value=\"{0}\"/></Arguments></Operation>";
+
+            var task = Run(string.Format(operation, "normal") + string.Format(operation, "strict"));
+
+            Assert.Null(task.Operations[0].Result.Exception);
+            Assert.Equal("error: db01 is not reachable", task.Operations[1].Result.Exception.Message);
+        }
+
         internal static int FreePort()
         {
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);

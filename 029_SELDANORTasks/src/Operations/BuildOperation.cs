@@ -97,7 +97,8 @@ namespace SELDANOR.Tasks.Operations
                 }
             }
 
-            return null;
+            Result = new BaseOperationResult(this) { Report = new BaseOperationReport { Content = Assert.ActualResult, IsError = Assert.Status == Status.FAILED } };
+            return Result;
         }
 
 

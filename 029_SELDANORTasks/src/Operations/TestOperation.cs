@@ -45,7 +45,8 @@ namespace SELDANOR.Tasks.Operations
             }
 
             SendMessage(string.Format("Operation ended."), LogType.INF);
-            return null;
+            Result = new BaseOperationResult(this) { Report = new BaseOperationReport { Content = Assert.ActualResult, IsError = Assert.Status == Status.FAILED } };
+            return Result;
         }
 
         protected virtual Guid SaveTestResult(TestResult testResult)
