@@ -47,15 +47,15 @@ namespace SELDANOR.AD
                 throw new KeyNotFoundException(Static.Error_UserNotFound);
             }
 
-            var userAccountControl = (int)entry.Properties["userAccountControl"].Value;
+            var userAccountControl = Convert.ToInt32(entry.Properties["userAccountControl"].Value);
 
             if (enable)
             {
-                entry.Properties["userAccountControl"].Value = userAccountControl & ~0x2;
+                entry.Properties["userAccountControl"].Value = (userAccountControl & ~0x2).ToString();
             }
             else
             {
-                entry.Properties["userAccountControl"].Value = userAccountControl | 0x2;
+                entry.Properties["userAccountControl"].Value = (userAccountControl | 0x2).ToString();
             }
 
             entry.CommitChanges();
@@ -155,7 +155,7 @@ namespace SELDANOR.AD
                     return false;
                 }
 
-                var nativeObject = entry.NativeObject;
+                entry.RefreshCache();
                 result = true;
             }
             catch
@@ -202,26 +202,19 @@ namespace SELDANOR.AD
                 return false;
             }
 
-            foreach (PropertyValueCollection prop in entry.Properties)
+            var prop = entry.Properties["memberOf"];
+            if (prop.Value == null)
             {
-                if (prop.PropertyName == "memberOf")
-                {
-                    if (prop.Value == null)
-                    {
-                        return false;
-                    }
-
-                    var membersOf = prop.Value as object[] ?? new object[] { prop.Value };
-                    if (membersOf == null || !membersOf.Any())
-                    {
-                        return false;
-                    }
-
-                    return membersOf.Any(el => el.ToString().Contains("CN=" + groupName + ","));   
-                }
+                return false;
             }
 
-            return false;
+            var membersOf = prop.Value as object[] ?? new object[] { prop.Value };
+            if (membersOf == null || !membersOf.Any())
+            {
+                return false;
+            }
+
+            return membersOf.Any(el => el.ToString().IndexOf("CN=" + groupName + ",", StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         public OrganizationalUnitStore GetOrganizationalUnits()
@@ -260,13 +253,13 @@ namespace SELDANOR.AD
             }
             finally
             {
-                entry.Close();
-                entry.Dispose();
-
                 if (mySearcher != null)
                 {
                     mySearcher.Dispose();
                 }
+
+                entry.Close();
+                entry.Dispose();
             }
 
             return currStore;

@@ -31,6 +31,11 @@ namespace SELDANOR.Deploy.Web.BL
             var localIP = NetworkManager.GetLocalIP();
             var infrastructureRepository = new InfrastructureRepository(ConnectionString);
             var servers = infrastructureRepository.GetInfrastructure();
+            if (servers.Count == 0)
+            {
+                AddMasterServerIfNoServerDefined(localIP, releaseEnvironmentName);
+                servers = infrastructureRepository.GetInfrastructure();
+            }
 
             return servers;
         }

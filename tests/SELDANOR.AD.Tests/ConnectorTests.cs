@@ -45,6 +45,30 @@ public class ConnectorTests
     }
 
     [Fact]
+    public void AuthenticatesWithTheRightPasswordOnly()
+    {
+        Assert.True(Admin().Authenticate("cn=ivan,ou=Sales,ou=Staff,dc=seldanor,dc=test", "ivanpass"));
+        Assert.False(Admin().Authenticate("cn=ivan,ou=Sales,ou=Staff,dc=seldanor,dc=test", "wrong"));
+    }
+
+    [Fact]
+    public void TellsGroupMembership()
+    {
+        Assert.True(Admin().IsMemberOfGroup("ivan", "Administrators"));
+        Assert.False(Admin().IsMemberOfGroup("ivan", "Admin"));
+    }
+
+    [Fact]
+    public void DisablesAndEnablesAUser()
+    {
+        var connector = Admin();
+        connector.ChangeState("ivan", false);
+        Assert.Equal(514, System.Convert.ToInt32(connector.GetUserAttributes("ivan", new List<string> { "userAccountControl" })["userAccountControl"]));
+        connector.ChangeState("ivan", true);
+        Assert.Equal(512, System.Convert.ToInt32(connector.GetUserAttributes("ivan", new List<string> { "userAccountControl" })["userAccountControl"]));
+    }
+
+    [Fact]
     public void DeletesAUser()
     {
         // CreateUserAccount cannot run here (see README): the entry is added directly.
