@@ -38,6 +38,7 @@ namespace SELDANOR.Deploy.Soldavik
             SELDANOR.Logger.Log.Info("Downloading application version " + selectedVersion.Version);
 
             var installRequest = new ApplicationInstallRequest(clientPackage.ApplicationId, selectedVersion.Id);
+            clientPackage.ApplicationVersionId = selectedVersion.Id;
 
             var deployPackage = new DeployServiceConsumer().GetComponentsToUpdate(installRequest, clientPackage);
 

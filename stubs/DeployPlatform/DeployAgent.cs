@@ -30,6 +30,7 @@ namespace DeployPlatform
     {
         [OperationContract] void InstallComponent(InstallRequest request);
         [OperationContract] void InstallConfig(InstallConfigurationRequest request);
+        [OperationContract] void UninstallComponent(UninstallRequest request);
         [OperationContract] void StartComponent(StartComponentRequest request);
         [OperationContract] void SendCommand(SendCommandRequest request);
         [OperationContract] VerificationMessage CheckSetting(VerifySettingsRequest request);
@@ -104,6 +105,14 @@ namespace DeployPlatform
                 }
                 Master(client => client.FinishReapplyConfiguration());
             });
+        }
+
+        public void UninstallComponent(UninstallRequest request)
+        {
+            // The component's installed folder on this machine is removed.
+            var folder = ComponentFolder(request.ConnectionData, request.AgentId, request.ComponentId);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
         }
 
         public void StartComponent(StartComponentRequest request)

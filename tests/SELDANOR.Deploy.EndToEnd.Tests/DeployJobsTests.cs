@@ -98,24 +98,31 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         {
             var applicationId = Guid.NewGuid();
             var component = WebService("offline");
-            var version = fixture.Publish(applicationId, component, "1.0.0", new Dictionary<string, string> { { "o.txt", "o" } });
+            // The platform holds 1.5.0 (the client's current version, named in the request), 2.0.0 and 2.1.0.
+            var versions = new[] { "1.5.0", "2.0.0", "2.1.0" }.Select(el => fixture.Publish(applicationId, new Component { Id = component.Id, Name = component.Name, Type = component.Type, SourceRelativePath = component.SourceRelativePath }, el, new Dictionary<string, string> { { "o.txt", el } })).ToList();
+            var version = versions[2];
             var request = Path.Combine(fixture.Folder, "request.json");
-            File.WriteAllText(request, Newtonsoft.Json.JsonConvert.SerializeObject(new ClientPackage { ClientId = fixture.ClientId, ApplicationId = applicationId, StageId = fixture.StageId }));
+            File.WriteAllText(request, Newtonsoft.Json.JsonConvert.SerializeObject(new ClientPackage { ClientId = fixture.ClientId, ApplicationId = applicationId, StageId = fixture.StageId, ApplicationVersionId = versions[0].Id }));
 
             // The master's own command line: -C -I <request>.
             var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe -C -I " + request)
             {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true
             });
+            program.StandardInput.WriteLine("1"); // the first version offered
             var output = program.StandardOutput.ReadToEnd();
             Assert.True(program.WaitForExit(120000), output);
 
+            Assert.Contains("1. Version 2.1.0", output);
+            Assert.Contains("2. Version 2.0.0", output);
+            Assert.DoesNotContain("Version 1.5.0", output);
             var package = output.Split('\n').Select(el => el.Trim()).Single(el => el.StartsWith("Package created: ")).Substring("Package created: ".Length);
+            Assert.EndsWith(version.Id + ".ipackage", package);
             using (var zip = System.IO.Compression.ZipFile.OpenRead(package))
             {
                 var entries = zip.Entries.Select(el => el.FullName.Replace('\\', '/')).ToList();
                 Assert.Contains(version.Id + ".dpackage", entries);
-                Assert.Contains(component.Id + "/1.0.0.zip", entries);
+                Assert.Contains(component.Id + "/2.1.0.zip", entries);
             }
         }
 

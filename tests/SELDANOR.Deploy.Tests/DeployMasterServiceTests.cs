@@ -10,10 +10,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
+using DeployPlatform;
 using MySql.Data.MySqlClient;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikLicensingService;
 using SELDANOR.Deploy.SoldavikServiceCommunicator.SoldavikService;
-using SELDANOR.Platform.Entities.Deployment.Requests;
 using Xunit;
 
 namespace SELDANOR.Deploy.Tests
@@ -226,48 +226,33 @@ namespace SELDANOR.Deploy.Tests
             Assert.True(File.Exists(usersFile));
         }
 
-        [ServiceContract(Name = "IDeploySlaveService", Namespace = "http://www.vendor.example")]
-        public interface IAgent
-        {
-            [OperationContract]
-            void UninstallComponent(UninstallRequest request);
-        }
-
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        public class Agent : IAgent
-        {
-            public readonly List<UninstallRequest> Requests = new List<UninstallRequest>();
-
-            public void UninstallComponent(UninstallRequest request)
-            {
-                lock (Requests) Requests.Add(request);
-            }
-        }
-
         [Fact]
         public void UninstallOptionAsksTheAgentsHoldingComponentsOfThatType()
         {
-            // An agent on 127.0.0.1 holding a Windows service component (type 3) in the admin database, and that agent's
-            // DeploySlaveService (UninstallComponent only) on a free port.
+            // An agent on 127.0.0.1 holding a Windows service component (type 3) installed in a folder of this machine, in the
+            // admin database, and that agent's DeploySlaveService (the stand-in of stubs/DeployPlatform) on a free port.
             Guid agentId = Guid.NewGuid(), componentId = Guid.NewGuid(), agentComponentId = Guid.NewGuid();
+            var root = Path.Combine(Path.GetTempPath(), "master2-" + agentId.ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "wins"));
+            File.WriteAllText(Path.Combine(root, "wins", "service.exe"), "installed");
+            cleanup.Add(new Cleanup(() => Directory.Delete(root, true)));
             Query("INSERT INTO Components (Id, Name, Type, IsActive) VALUES (@p0, 'master2', 3, 1)", componentId);
             Query("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive) VALUES (@p0, 'master2', '127.0.0.1', NOW(), 1)", agentId);
-            Query("INSERT INTO AgentComponents (Id, AgentId, ComponentId, IsActive) VALUES (@p0, @p1, @p2, 1)", agentComponentId, agentId, componentId);
+            Query("INSERT INTO AgentComponents (Id, AgentId, ComponentId, IsActive, DeployRootPath, DeployRelativePath) VALUES (@p0, @p1, @p2, 1, @p3, 'wins')", agentComponentId, agentId, componentId, root);
             const string delete = "DELETE FROM AgentComponents WHERE Id = @p0; DELETE FROM Agents WHERE Id = @p1; DELETE FROM Components WHERE Id = @p2";
             cleanup.Add(new Cleanup(() => Query(delete, agentComponentId, agentId, componentId)));
-            var agent = new Agent();
             var port = FreePort();
-            var host = new ServiceHost(agent);
-            host.AddServiceEndpoint(typeof(IAgent), new BasicHttpBinding(), "http://127.0.0.1:" + port + "/services/DeploySlaveService/");
+            var host = new ServiceHost(typeof(DeployAgent));
+            host.AddServiceEndpoint(typeof(IDeploySlaveService), new BasicHttpBinding(), "http://127.0.0.1:" + port + "/services/DeploySlaveService/");
             host.Open();
             cleanup.Add(new Cleanup(() => host.Close()));
 
             // -U runs in DeployEngine.Start, before the console prompts.
             Start("-U wins", "APP:relativeDeploySlaveServiceUrl", ":" + port + "/services/DeploySlaveService/");
 
-            var request = Assert.Single(agent.Requests, el => el.AgentId == agentId);
-            Assert.Equal(componentId, request.ComponentId);
-            Assert.Equal("seldanor_admin", request.ConnectionData.Database);
+            // The agent read the component's folder from the admin database the master named and removed it.
+            Assert.False(Directory.Exists(Path.Combine(root, "wins")), output.ToString());
+            Assert.True(Directory.Exists(root));
 
             // While the master runs, its reads hold no locks: the rows it read can be deleted.
             Query("SET SESSION innodb_lock_wait_timeout = 10; " + delete, agentComponentId, agentId, componentId);
