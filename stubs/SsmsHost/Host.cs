@@ -3,13 +3,17 @@
  * databases with their context menus, raises the selection-changed event, runs menu commands, and opens query windows.
  * A query window "executes" its text (records it in ExecutedText) when it gets F5, as SSMS runs a query on F5; there
  * is no SQL Server behind it. Keys reach a window only when it is active: under Xvfb a window manager must run.
+ * As in SSMS, the database nodes of a server share one menu handler. The main menus show the entries of the package's
+ * command table: SSMS reads the compiled Menus.ctmenu, this host the .vsct source beside the package assembly.
  */
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Microsoft.SqlServer.Management.SqlStudio.Explorer;
 using Microsoft.SqlServer.Management.UI.VSIntegration;
 using Microsoft.SqlServer.Management.UI.VSIntegration.Editors;
@@ -22,6 +26,7 @@ namespace SsmsHost
         private readonly Dictionary<string, Node> nodes = new Dictionary<string, Node>();
         private readonly ObjectExplorerService objectExplorer;
         private Microsoft.VisualStudio.Shell.Package package;
+        private XDocument commandTable;
 
         public Host()
         {
@@ -42,6 +47,12 @@ namespace SsmsHost
         public void Load(Microsoft.VisualStudio.Shell.Package package)
         {
             this.package = package;
+            // CodeBase, not Location: a test runner may run a shadow copy of the assembly without the files beside it.
+            var vsct = Path.Combine(Path.GetDirectoryName(new Uri(package.GetType().Assembly.CodeBase).LocalPath), package.GetType().Name + ".vsct");
+            if (package.GetType().IsDefined(typeof(Microsoft.VisualStudio.Shell.ProvideMenuResourceAttribute), false) && File.Exists(vsct))
+            {
+                commandTable = XDocument.Load(vsct);
+            }
             package.SetSite(this);
         }
 
@@ -51,14 +62,15 @@ namespace SsmsHost
         {
             var serverNode = nodes[$"Server[@Name='{server}']"];
             var folder = Add(serverNode, serverNode.Context + "/DatabasesFolder", "Databases");
-            return Add(folder, $"{serverNode.Context}/Database[@Name='{name}']", name).Context;
+            var shared = nodes.Values.FirstOrDefault(n => n.Parent == folder)?.Menu;
+            return Add(folder, $"{serverNode.Context}/Database[@Name='{name}']", name, shared).Context;
         }
 
-        private Node Add(Node parent, string urn, string name)
+        private Node Add(Node parent, string urn, string name, Menu menu = null)
         {
             if (!nodes.TryGetValue(urn, out var node))
             {
-                nodes[urn] = node = new Node(name, urn, parent);
+                nodes[urn] = node = new Node(name, urn, parent, menu ?? new Menu());
             }
             return node;
         }
@@ -73,6 +85,31 @@ namespace SsmsHost
         /// <summary>The items the node's context menu shows, built from what packages added to it.</summary>
         public ToolStripItem[] ContextMenu(string urn) =>
             nodes[urn].Menu.Children.Values.OfType<IWinformsMenuHandler>().SelectMany(h => h.GetMenuItems()).ToArray();
+
+        /// <summary>
+        /// The entries the package's command table places in a main menu ("Tools" for IDM_VS_MENU_TOOLS), through its
+        /// groups; a click runs the button's command as the shell does.
+        /// </summary>
+        public ToolStripItem[] MainMenu(string name)
+        {
+            XNamespace ns = "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable";
+            if (commandTable == null)
+            {
+                return new ToolStripItem[0];
+            }
+            string Key(XElement e) => (string)e.Attribute("guid") + "/" + (string)e.Attribute("id");
+            var groups = commandTable.Descendants(ns + "Group")
+                .Where(g => (string)g.Element(ns + "Parent").Attribute("id") == "IDM_VS_MENU_" + name.ToUpperInvariant()).Select(Key).ToList();
+            var symbols = commandTable.Descendants(ns + "GuidSymbol").ToDictionary(g => (string)g.Attribute("name"));
+            return commandTable.Descendants(ns + "Button").Where(b => groups.Contains(Key(b.Element(ns + "Parent")))).Select(b =>
+            {
+                var set = symbols[(string)b.Attribute("guid")];
+                var id = (string)set.Elements(ns + "IDSymbol").Single(i => (string)i.Attribute("name") == (string)b.Attribute("id")).Attribute("value");
+                var item = new ToolStripMenuItem(b.Descendants(ns + "ButtonText").Single().Value);
+                item.Click += (s, e) => Invoke(new Guid((string)set.Attribute("value")), Convert.ToInt32(id, id.StartsWith("0x") ? 16 : 10));
+                return (ToolStripItem)item;
+            }).ToArray();
+        }
 
         public bool Invoke(Guid commandSet, int commandId) =>
             ((IMenuCommandService)package.GetService(typeof(IMenuCommandService))).GlobalInvoke(new CommandID(commandSet, commandId));
@@ -98,11 +135,11 @@ namespace SsmsHost
 
     public class Node : INodeInformation
     {
-        public Node(string name, string context, Node parent) { Name = name; Context = context; Parent = parent; }
+        public Node(string name, string context, Node parent, Menu menu) { Name = name; Context = context; Parent = parent; Menu = menu; }
         public string Name { get; }
         public string Context { get; }
         public INodeInformation Parent { get; }
-        public Menu Menu { get; } = new Menu();
+        public Menu Menu { get; }
         public object GetService(Type serviceType) => serviceType == typeof(IMenuHandler) ? Menu : null;
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -13,14 +14,14 @@ using Xunit;
 
 namespace SELDANOR.SSMS.Tests
 {
-    /// <summary>The package loaded by the stand-in SSMS host, as SSMS loads it, with a server and a database node.</summary>
+    /// <summary>The package loaded by the stand-in SSMS host, as SSMS loads it, with a server and two database nodes.</summary>
     public class CustomScriptsPackageTests : IDisposable
     {
         private readonly string work = Path.Combine(Path.GetTempPath(), "ssms-tests-" + Guid.NewGuid().ToString("N"));
         private readonly string scripts;
         private readonly Host host = new Host();
         private readonly CustomScriptsPackage package = new CustomScriptsPackage();
-        private readonly string server, database;
+        private readonly string server, database, inventory;
 
         public CustomScriptsPackageTests()
         {
@@ -30,19 +31,48 @@ namespace SELDANOR.SSMS.Tests
             Environment.CurrentDirectory = work;   // Mono has no CommonDocuments: the default folder lands here
             server = host.AddServer("srv");
             database = host.AddDatabase("srv", "Sales");
+            inventory = host.AddDatabase("srv", "Inventory");
             host.Load(package);
             ChooseFolder(scripts);
         }
 
         public void Dispose() => Directory.Delete(work, true);
 
+        /// <summary>The "set scripts folder" command, reached through its Tools menu entry, answered in its dialog.</summary>
         private void ChooseFolder(string folder)
         {
-            using (var form = new SelectScriptsFolderForm(package) { SelectedFolder = folder })
+            var dialog = AnswerModal(() => Click(host.MainMenu("Tools"), "Set custom scripts folder..."), form =>
             {
-                form.Show();
+                ((SelectScriptsFolderForm)form).SelectedFolder = folder;
                 ((Button)form.AcceptButton).PerformClick();
-            }
+            });
+            Assert.IsType<SelectScriptsFolderForm>(dialog);
+        }
+
+        /// <summary>Runs the click and answers the modal form it opens (a dialog or a message box); returns that form.</summary>
+        private static Form AnswerModal(Action click, Action<Form> answer)
+        {
+            Form modal = null;
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                modal = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (modal != null)
+                {
+                    Application.Idle -= idle;
+                    answer(modal);
+                }
+            };
+            Application.Idle += idle;
+            click();
+            Application.Idle -= idle;
+            return modal;
+        }
+
+        private static void Click(ToolStripItem[] items, string text)
+        {
+            items.Single(i => i.Text == text).PerformClick();
+            Application.DoEvents();
         }
 
         private ToolStripMenuItem CustomScriptsMenu(string urn)
@@ -51,11 +81,13 @@ namespace SELDANOR.SSMS.Tests
             return (ToolStripMenuItem)host.ContextMenu(urn).Single();
         }
 
+        private static string[] Names(ToolStripMenuItem menu) => menu.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+
         [Fact]
         public void MenuListsTheScriptsOfTheFolder()
         {
-            host.Select(server);
-            var items = CustomScriptsMenu(database).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text);
+            // A database clicked without selecting its server node first, as a user who expands the server does.
+            var items = Names(CustomScriptsMenu(database));
             Assert.Equal(new[] { "Sizes", "Who", "Edit scripts" }, items.OrderBy(i => i == "Edit scripts").ThenBy(i => i));
         }
 
@@ -63,12 +95,12 @@ namespace SELDANOR.SSMS.Tests
         public void ChosenScriptRunsInTheSelectedDatabase()
         {
             host.Select(server);
-            var menu = CustomScriptsMenu(database);
-            menu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Who").PerformClick();
-            Application.DoEvents();
+            CustomScriptsMenu(database);
+            // A second database of the same server.
+            Click(CustomScriptsMenu(inventory).DropDownItems.Cast<ToolStripItem>().ToArray(), "Who");
 
             var window = host.QueryWindows.Single();
-            Assert.Equal("use [Sales]\ngo\n\nselect user_name()", window.QueryText);
+            Assert.Equal("use [Inventory]\ngo\n\nselect user_name()", window.QueryText);
             Assert.Equal(window.QueryText, window.ExecutedText);
         }
 
@@ -81,12 +113,55 @@ namespace SELDANOR.SSMS.Tests
         }
 
         [Fact]
+        public void EditScriptsWindowRunsSavesAndRefusesAnEmptyName()
+        {
+            host.Select(server);
+            Click(CustomScriptsMenu(database).DropDownItems.Cast<ToolStripItem>().ToArray(), "Edit scripts");
+            // Reopened on another database while the folder is unchanged: the same window.
+            Click(CustomScriptsMenu(inventory).DropDownItems.Cast<ToolStripItem>().ToArray(), "Edit scripts");
+            var window = Application.OpenForms.OfType<EditScriptsWindow>().Single(w => w.ScriptBaseFolder == scripts);
+            var list = window.Controls.OfType<ListBox>().Single();
+            var buttons = window.Controls.OfType<FlowLayoutPanel>().Single();
+            var name = buttons.Controls.OfType<TextBox>().Single();
+            var editor = window.Controls.OfType<TextBox>().Single();
+            Action<string> press = text => buttons.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+            try
+            {
+                list.SelectedItem = "Who";
+                press("Run");
+                Application.DoEvents();
+                Assert.Equal("use [Inventory]\ngo\n\nselect user_name()", host.QueryWindows.Single().QueryText);
+
+                // After a reload of the same folder, a script saved in the window reaches the menu.
+                ChooseFolder(scripts);
+                name.Text = "Added";
+                editor.Text = "select 2";
+                press("Save");
+                Assert.Contains("Added", Names(CustomScriptsMenu(inventory)));
+
+                // An empty name is refused with a message, on Save and on Rename.
+                name.Text = " ";
+                Assert.NotNull(AnswerModal(() => press("Save"), form => form.Close()));
+                list.SelectedItem = "Who";
+                name.Text = "";
+                Assert.NotNull(AnswerModal(() => press("Rename"), form => form.Close()));
+                Assert.False(File.Exists(Path.Combine(scripts, ".sql")));
+                Assert.True(File.Exists(Path.Combine(scripts, "Who.sql")));
+                Assert.DoesNotContain("", list.Items.Cast<string>());
+                Assert.DoesNotContain("", Names(CustomScriptsMenu(database)));
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
         public void FolderIsKeptInTheRegistryAndResetToTheDefault()
         {
             Assert.Equal(scripts, RegistryManager.GetScripsFolderPath(package));
 
-            // the "set default folder" command
-            Assert.True(host.Invoke(new Guid("6584fe28-c469-4df6-8b9a-b6d20df736b0"), 0x0100));
+            Click(host.MainMenu("Tools"), "Use the default custom scripts folder");
 
             Assert.Equal(package.DefaultFolder, RegistryManager.GetScripsFolderPath(package));
             Assert.Empty(package.Scripts);
@@ -95,11 +170,11 @@ namespace SELDANOR.SSMS.Tests
         [Fact]
         public void ErrorsLandInTheLogFile()
         {
-            // A database reached before its server was ever selected gets no menu; the error is logged.
-            host.Select(database);
+            // A shell that offers no Object Explorer: Initialize fails on the missing service and logs it.
+            new CustomScriptsPackage().SetSite(new ServiceContainer());
 
             var log = File.ReadAllText(Path.Combine(package.DefaultFolder, "log.txt"));
-            Assert.Contains("was not present in the dictionary", log);
+            Assert.Contains("Object reference not set", log);
         }
     }
 }

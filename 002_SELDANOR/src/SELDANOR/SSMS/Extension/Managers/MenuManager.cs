@@ -2,9 +2,9 @@
  * Attaches a custom scripts entry to the Object Explorer context menus of server and database
  * nodes, and records which database is selected. ObjectExplorerContext_CurrentContextChanged is
  * the entry point. It filters the new context string with two regexes, resolves it to a node
- * through ObjectBrowser, and keeps one ObjectBrowserMenu per server in ServerMenus. A server node
- * must be handled before any of its databases, because the database branch looks up its server's
- * menu by key. The chosen database name goes to CustomScriptsPackage.SelectedDatabase, and
+ * through ObjectBrowser, and keeps one ObjectBrowserMenu per server in ServerMenus. Whichever of a
+ * server node and its databases is handled first creates the server's entry, since a database can be
+ * selected without its server node ever being selected. The chosen database name goes to CustomScriptsPackage.SelectedDatabase, and
  * ResetMenus resets every tracked menu.
  */
 using EnvDTE;
@@ -174,15 +174,21 @@ namespace SELDANOR.SSMS.Extension.Managers
 
                 if (DatabaseRegex.IsMatch(infoNode.Context))
                 {
-                    // The node two levels up is taken as the server. Its menu must already be in
-                    // ServerMenus; if that server was never selected, the indexer throws and the
-                    // exception is only logged.
+                    // The node two levels up is taken as the server. A user may expand a server and
+                    // click a database without selecting the server node, so the server's entry is
+                    // created here when it is missing.
                     var parentHierarchyObject = ((IServiceProvider)infoNode.Parent.Parent).GetService(typeof(IMenuHandler)) as HierarchyObject;
+
+                    if (!ServerMenus.ContainsKey(parentHierarchyObject))
+                    {
+                        ServerMenus.Add(parentHierarchyObject, new ObjectBrowserMenu(parentHierarchyObject));
+                    }
 
                     if (ServerMenus[parentHierarchyObject].DatabasesMenu == null)
                     {
                         // The databases menu is built once per server, from the menu handler of
-                        // the first database node selected.
+                        // the first database node selected (SSMS gives a server's database nodes
+                        // one handler).
                         ServerMenus[parentHierarchyObject].AddDatabasesMenu(((IServiceProvider)infoNode).GetService(typeof(IMenuHandler)));
                     }
 

@@ -70,7 +70,7 @@ namespace SELDANOR.SSMS.Extension.MenuItems
                 // One shared window for all menu items; a closed or disposed window is recreated.
                 if (EditScriptWindow == null || EditScriptWindow.IsDisposed)
                 {
-                    EditScriptWindow = new EditScriptsWindow(Package.Scripts, Package.ScriptsFolder, CustomScriptsPackage.SelectedDatabase);
+                    EditScriptWindow = new EditScriptsWindow(Package);
                 }
                 else
                 {
@@ -80,7 +80,7 @@ namespace SELDANOR.SSMS.Extension.MenuItems
                     {
                         EditScriptWindow.Close();
                         EditScriptWindow.Dispose();
-                        EditScriptWindow = new EditScriptsWindow(Package.Scripts, Package.ScriptsFolder, CustomScriptsPackage.SelectedDatabase);
+                        EditScriptWindow = new EditScriptsWindow(Package);
                     }
 
                 }

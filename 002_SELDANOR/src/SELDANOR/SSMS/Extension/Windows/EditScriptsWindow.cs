@@ -1,7 +1,8 @@
 /*
  * The one shared "Edit scripts" window: lists the scripts of the scripts folder, shows the chosen one in an editor,
- * saves, renames or deletes it, or runs it in a new query window for the database selected in Object Explorer.
- * It edits the package's Scripts list in place, so the Custom scripts menu follows what is saved, renamed or deleted.
+ * saves, renames or deletes it, or runs it in a new query window for the database selected in Object Explorer now.
+ * It edits the package's current Scripts list in place (LoadScripts replaces the list), so the Custom scripts menu
+ * follows what is saved, renamed or deleted.
  */
 using SELDANOR.SSMS.Extension.Commands;
 using SELDANOR.SSMS.Extension.Managers;
@@ -14,8 +15,7 @@ namespace SELDANOR.SSMS.Extension.Windows
 {
     public class EditScriptsWindow : Form
     {
-        private readonly List<string> Scripts;
-        private readonly string SelectedDatabase;
+        private readonly CustomScriptsPackage Package;
         private readonly FileManager Files;
         private readonly ListBox ScriptsList = new ListBox { Dock = DockStyle.Left, Width = 220 };
         private readonly TextBox Editor = new TextBox { Multiline = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Both };
@@ -23,12 +23,11 @@ namespace SELDANOR.SSMS.Extension.Windows
 
         public string ScriptBaseFolder { get; }
 
-        public EditScriptsWindow(List<string> scripts, string scriptsFolder, string selectedDatabase)
+        public EditScriptsWindow(CustomScriptsPackage package)
         {
-            Scripts = scripts;
-            ScriptBaseFolder = scriptsFolder;
-            SelectedDatabase = selectedDatabase;
-            Files = new FileManager(scriptsFolder);
+            Package = package;
+            ScriptBaseFolder = package.ScriptsFolder;
+            Files = new FileManager(ScriptBaseFolder);
             Text = "Edit scripts";
             Width = 900;
             Height = 600;
@@ -47,7 +46,11 @@ namespace SELDANOR.SSMS.Extension.Windows
             FillList();
         }
 
-        private string SelectedScript => ScriptsList.SelectedIndex < 0 ? null : Scripts[ScriptsList.SelectedIndex];
+        /// <summary>The package's current list (LoadScripts replaces it).</summary>
+        private List<string> Scripts => Package.Scripts;
+
+        /// <summary>Found by the name shown, as the list may have been reloaded since it was filled.</summary>
+        private string SelectedScript => Scripts.Find(s => Path.GetFileNameWithoutExtension(s) == (string)ScriptsList.SelectedItem);
 
         /// <summary>The file the name box points at, in the scripts folder, with the .sql extension.</summary>
         private string TargetPath => Path.Combine(ScriptBaseFolder, Path.GetFileNameWithoutExtension(ScriptName.Text.Trim()) + ".sql");
@@ -57,6 +60,17 @@ namespace SELDANOR.SSMS.Extension.Windows
             var button = new Button { Text = text };
             button.Click += click;
             parent.Controls.Add(button);
+        }
+
+        /// <summary>An empty name would write ".sql" into the folder, a script without a name: it is refused.</summary>
+        private bool NameIsEmpty()
+        {
+            if (Path.GetFileNameWithoutExtension(TargetPath).Length > 0)
+            {
+                return false;
+            }
+            MessageBox.Show("Enter a script name");
+            return true;
         }
 
         private void FillList(string select = null)
@@ -82,6 +96,10 @@ namespace SELDANOR.SSMS.Extension.Windows
         private void Save_Click(object sender, EventArgs e)
         {
             var path = TargetPath;
+            if (NameIsEmpty())
+            {
+                return;
+            }
             if (Files.SaveContentToFile(path, Editor.Text) && !Scripts.Contains(path))
             {
                 Scripts.Add(path);
@@ -93,7 +111,7 @@ namespace SELDANOR.SSMS.Extension.Windows
         {
             var old = SelectedScript;
             var path = TargetPath;
-            if (old == null || old == path || !Files.SaveContenToFileAs(old, path, Editor.Text, true))
+            if (old == null || old == path || NameIsEmpty() || !Files.SaveContenToFileAs(old, path, Editor.Text, true))
             {
                 return;
             }
@@ -119,7 +137,7 @@ namespace SELDANOR.SSMS.Extension.Windows
                 MessageBox.Show("Nothing to run");
                 return;
             }
-            new ScriptRunner().CreateNewScriptWindow(Editor.Text, SelectedDatabase);
+            new ScriptRunner().CreateNewScriptWindow(Editor.Text, CustomScriptsPackage.SelectedDatabase);
         }
     }
 }
