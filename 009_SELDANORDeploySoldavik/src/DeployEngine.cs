@@ -769,20 +769,27 @@ namespace SELDANOR.Deploy.Soldavik
                                 }
                                  //End new feature
 
-                                UsingServiceClient.Do(AgentCommunicator.BuildAgentServiceConsumer(agent.IP), (DeploySlaveServiceReference.DeploySlaveServiceClient client) =>
+                                try
                                 {
-                                    // The async WCF call is started and not awaited. A failure
-                                    // that happens after it starts is never seen by the loop or by
-                                    // the catch below.
-                                    client.SendCommandAsync(new SendCommandRequest
+                                    UsingServiceClient.Do(AgentCommunicator.BuildAgentServiceConsumer(agent.IP), (DeploySlaveServiceReference.DeploySlaveServiceClient client) =>
                                     {
-                                        AgentId = agent.Id,
-                                        Command = command,
-                                        ConnectionData = connectionData,
-                                        Data = dataToSend,
-                                        BatchId = batchId
+                                        // The call completes before Do closes the proxy (an async call
+                                        // started here was cut off by the Close and never arrived). A
+                                        // failure is logged for this agent and the loop goes on.
+                                        client.SendCommand(new SendCommandRequest
+                                        {
+                                            AgentId = agent.Id,
+                                            Command = command,
+                                            ConnectionData = connectionData,
+                                            Data = dataToSend,
+                                            BatchId = batchId
+                                        });
                                     });
-                                });
+                                }
+                                catch (Exception ex)
+                                {
+                                    Log.Error($"SendCommand to {agent.IP} failed.", ex);
+                                }
                             }
             }
             catch (Exception ex)

@@ -135,11 +135,13 @@ namespace DeployPlatform
             });
         }
 
+        /// <summary>Records what it receives, one line per agent and command, in <see cref="Folder"/>/commands.log.</summary>
         public void SendCommand(SendCommandRequest request)
         {
             Directory.CreateDirectory(Folder);
-            File.AppendAllText(Path.Combine(Folder, "commands.log"),
-                $"{DateTime.Now:s}\t{request.AgentId}\t{request.Command}\t{request.BatchId}\t{request.Data}{Environment.NewLine}");
+            lock (typeof(DeployAgent))
+                File.AppendAllText(Path.Combine(Folder, "commands.log"),
+                    $"{DateTime.Now:s}\t{request.AgentId}\t{request.Command}\t{request.BatchId}\t{request.Data}{Environment.NewLine}");
         }
 
         public VerificationMessage CheckSetting(VerifySettingsRequest request)

@@ -58,10 +58,11 @@ namespace DeployPlatform
         /// net.tcp as netTcpBinding with security None puts it on the wire (binary encoding, TCP framing), built without the
         /// transaction-flow element: Mono's netTcpBinding always adds it, and its channels leave an ambient (Serializable)
         /// transaction scope on the thread that opens them, which database connections opened later on that thread enlist in.
+        /// Mono reads a streamed package as one string content: the reader quota lets packages over 8192 bytes through.
         /// </summary>
         public static CustomBinding TcpStreamed()
         {
-            return new CustomBinding(new BinaryMessageEncodingBindingElement(),
+            return new CustomBinding(new BinaryMessageEncodingBindingElement { ReaderQuotas = { MaxStringContentLength = int.MaxValue } },
                 new TcpTransportBindingElement { TransferMode = TransferMode.Streamed, MaxReceivedMessageSize = int.MaxValue });
         }
 

@@ -216,7 +216,8 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         [Fact]
         public void RelaysAPackageStreamFromTheProcessor()
         {
-            var content = "package " + Guid.NewGuid();
+            // A few hundred kB: the relay must read past the 8192 bytes of the default reader quotas.
+            var content = string.Concat(Enumerable.Repeat("package " + Guid.NewGuid() + "\n", 9000));
             var local = Path.Combine(fixture.Folder, "dbpackage.bacpac");
             File.WriteAllText(local, content);
             var ftp = new SELDANOR.FTP.FTPClient(fixture.Catalogue.Ftp.Host, fixture.Catalogue.Ftp.Username, fixture.Catalogue.Ftp.Password);
@@ -231,8 +232,47 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
 
             var factory = new ChannelFactory<SELDANOR.Deploy.Soldavik.Services.IStreamService>(StandIns.TcpStreamed(), "net.tcp://127.0.0.1:" + (MasterFixture.PortBase + 5) + "/services/SELDANOR.Deploy.Soldavik.Services.StreamService/");
             using (var reader = new StreamReader(factory.CreateChannel().GetPackageStream(taskId, "127.0.0.1")))
-                Assert.Equal(content, reader.ReadToEnd());
+            {
+                var relayed = reader.ReadToEnd();
+                Assert.True(content == relayed, $"{relayed.Length} of {content.Length} characters relayed");
+            }
             factory.Close();
+        }
+
+        [Fact]
+        public void SendsACommandToEveryAgent()
+        {
+            // A second agent of the environment, served by the same agent stand-in.
+            var secondAgentId = Guid.NewGuid();
+            MasterFixture.Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server2', '127.0.0.1', NOW(), 1, '1.0')", secondAgentId);
+            var pool = "e2e-pool-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                using (var client = fixture.Master())
+                    client.SendCommand(fixture.EnvironmentId, "RESTART_POOL", pool);
+            }
+            finally
+            {
+                MasterFixture.Sql("UPDATE Agents SET IsActive = 0 WHERE Id = @p0", secondAgentId);
+            }
+
+            // The agent records each command it receives: one line per agent, written before the master's call returns.
+            var received = File.ReadAllLines(Path.Combine(fixture.Folder, "agent", "commands.log")).Where(el => el.EndsWith("\tRESTART_POOL\t" + Guid.Empty + "\t" + pool)).ToList();
+            Assert.Contains(received, el => el.Contains(fixture.AgentId.ToString()));
+            Assert.Contains(received, el => el.Contains(secondAgentId.ToString()));
+        }
+
+        [Fact]
+        public void ShipsTheSqlScriptsTheMasterReads()
+        {
+            // The SQL Server-only jobs read these as the code names them (README: which script serves which job): resources of the
+            // master's exe (GetDatabaseVersion from the entry assembly, the exe too) and one file beside it.
+            var master = typeof(SELDANOR.Deploy.Soldavik.DeployEngine).Assembly;
+            Assert.Contains("[SERVICEURL]", SELDANOR.Common.AssemblyHelper.GetAssemblyResourceContent("Content/AddUrlToSolsaVo.sql", master));
+            Assert.Contains("HasFileTable", SELDANOR.Common.AssemblyHelper.GetAssemblyResourceContent("Content\\HasFileTable.sql", master));
+            Assert.Contains("PRS_GUID", SELDANOR.Common.AssemblyHelper.GetAssemblyResourceContent("Content/GetUsers.sql", master));
+            Assert.Contains("Version", SELDANOR.Common.AssemblyHelper.GetAssemblyResourceContent("Content\\GetDatabaseVersion.sql", master));
+            Assert.Contains("UsedSpace", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Content", "GetUserDatabaseInfo.sql")));
         }
 
         [Fact]

@@ -49,6 +49,9 @@ namespace SELDANOR.Deploy.Soldavik.Services
         private StreamServiceClient BuildClient(string processorIp = null)
         {
             var binding = new StreamServiceClient();
+            // Mono does not apply the readerQuotas of the config's binaryMessageEncoding: without this a package over 8192 bytes faults.
+            if (binding.Endpoint.Binding is CustomBinding custom)
+                custom.Elements.Find<BinaryMessageEncodingBindingElement>().ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
             if (!string.IsNullOrWhiteSpace(processorIp))
             {
