@@ -61,7 +61,7 @@ namespace SELDANOR.Common
 		public static string GetCurrentAssemblyTemporaryFolderPath()
 		{
 			return Path.Combine(Path.GetTempPath(),
-				GetCurrentAssemblyName());
+				GetAssemblyName(Assembly.GetCallingAssembly()));
 		}
 
 		public static string GetCurrentAssemblyName()
@@ -92,7 +92,7 @@ namespace SELDANOR.Common
 			// other methods.
 			var assembly = Assembly.GetCallingAssembly();
 			
-			var assemblyTempDirectoryPath = GetCurrentAssemblyTemporaryFolderPath();
+			var assemblyTempDirectoryPath = Path.Combine(Path.GetTempPath(), GetAssemblyName(assembly));
 
 			if (!Directory.Exists(assemblyTempDirectoryPath))
 				Directory.CreateDirectory(assemblyTempDirectoryPath);
@@ -105,11 +105,14 @@ namespace SELDANOR.Common
 			// again while the old copy remains.
 			if (!File.Exists(filePath))
 			{
-				var stream = assembly.GetManifestResourceStream(resourceName);
-				// When the resource name is not found, the stream is null and an empty file is
-				// still created and kept.
-				using (FileStream fileStream = File.Create(filePath))
-					stream?.CopyTo(fileStream);
+				using (var stream = assembly.GetManifestResourceStream(resourceName))
+				{
+					// When the resource name is not found, the stream is null and no file is
+					// created.
+					if (stream != null)
+						using (FileStream fileStream = File.Create(filePath))
+							stream.CopyTo(fileStream);
+				}
 			}
 
 			return filePath;
