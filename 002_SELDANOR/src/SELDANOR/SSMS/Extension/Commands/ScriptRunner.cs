@@ -32,7 +32,7 @@ namespace SELDANOR.SSMS.Extension.Commands
             // case, is left unchanged.
             if (!string.IsNullOrWhiteSpace(selectedDatabase) && !content.StartsWith("use ", StringComparison.OrdinalIgnoreCase))
             {
-                content = $"use [{selectedDatabase}]\ngo\n\n{content}";
+                content = $"use [{selectedDatabase.Replace("]", "]]")}]\ngo\n\n{content}";
             }
 
             doc.EndPoint.CreateEditPoint().Insert(content);
