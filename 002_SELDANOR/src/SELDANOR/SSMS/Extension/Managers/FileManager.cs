@@ -121,7 +121,7 @@ namespace SELDANOR.SSMS.Extension.Managers
 
         /// <summary>
         /// Only the new path is checked for blank; a blank old path fails inside Path.Combine or
-        /// File.Delete and returns false.
+        /// Path.GetFullPath and returns false.
         /// </summary>
         public bool SaveContenToFileAs(string oldfilepath, string newfilepath, string content, bool deleteOldFile, bool useBaseFolder = false)
         {
@@ -139,15 +139,15 @@ namespace SELDANOR.SSMS.Extension.Managers
                 var tempnewfilepath = useBaseFolder ? Path.Combine(BaseFolder, newfilepath) : newfilepath;
                 var tempoldfilepath = useBaseFolder ? Path.Combine(BaseFolder, oldfilepath) : oldfilepath;
 
-                // The old file is deleted before the new one is written, so a failed write loses
-                // both.
-                if (deleteOldFile)
+                // The new file is written before the old one is deleted, so a failed write keeps
+                // the old file.
+                File.WriteAllText(tempnewfilepath, content);
+
+                if (deleteOldFile && !string.Equals(Path.GetFullPath(tempoldfilepath), Path.GetFullPath(tempnewfilepath), StringComparison.OrdinalIgnoreCase))
                 {
                     //delete erwrite new file 
                     File.Delete(tempoldfilepath);
                 }
-
-                File.WriteAllText(tempnewfilepath, content);
                 return true;
 
             }
