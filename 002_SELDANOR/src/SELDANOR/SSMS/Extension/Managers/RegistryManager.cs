@@ -19,7 +19,12 @@ namespace SELDANOR.SSMS.Extension.Managers
 
             // CreateSubKey opens the key or creates it, so the first read returns null instead of
             // failing.
-            var value = package.UserRegistryRoot.CreateSubKey("Packages\\{CD6A6535-4B80-4C8A-BF51-90767CC195F4}").GetValue(ValueName);
+            object value;
+            using (var root = package.UserRegistryRoot)
+            using (var key = root.CreateSubKey("Packages\\{CD6A6535-4B80-4C8A-BF51-90767CC195F4}"))
+            {
+                value = key.GetValue(ValueName);
+            }
 
             if (value == null)
             {
@@ -38,7 +43,11 @@ namespace SELDANOR.SSMS.Extension.Managers
                 return;
             }
 
-            package.UserRegistryRoot.CreateSubKey("Packages\\{CD6A6535-4B80-4C8A-BF51-90767CC195F4}").SetValue(ValueName, path);
+            using (var root = package.UserRegistryRoot)
+            using (var key = root.CreateSubKey("Packages\\{CD6A6535-4B80-4C8A-BF51-90767CC195F4}"))
+            {
+                key.SetValue(ValueName, path);
+            }
         }
 
     }
