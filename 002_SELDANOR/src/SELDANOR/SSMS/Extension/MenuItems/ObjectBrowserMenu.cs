@@ -73,9 +73,9 @@ namespace SELDANOR.SSMS.Extension.MenuItems
         /// </summary>
         public void Reset()
         {
-            NewMenu = OldMenu;
+            NewMenu = OldMenu.Clone() as HierarchyObject;
             RootMenuHasItems = false;
-            DatabasesMenu = OldDatabasesMenu;
+            DatabasesMenu = OldDatabasesMenu?.Clone() as HierarchyObject;
             DatabasesMenuHasItems = false;
         }
 
