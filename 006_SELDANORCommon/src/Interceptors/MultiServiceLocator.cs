@@ -18,6 +18,7 @@ namespace SELDANOR.Common.Interceptors
     {
         private static MultiServiceLocator instance;
         private bool isInitialized;
+        private static readonly object syncRoot = new object();
 
         public Dictionary<Type, List<IInterceptor>> Interceptors { get; private set; }
 
@@ -28,11 +29,13 @@ namespace SELDANOR.Common.Interceptors
         public static MultiServiceLocator Instance
         {
             // Created on first access; the private constructor makes this the only instance.
-            get { return instance ?? (instance = new MultiServiceLocator()); }
+            get { lock (syncRoot) { return instance ?? (instance = new MultiServiceLocator()); } }
         }
 
         public void Initialize(Assembly[] assemblies = null, string mustStartWith = null, bool loadFromDisk = true, string[] files = null)
         {
+            lock (syncRoot)
+            {
             if (this.isInitialized)
             {
                 return;
@@ -148,6 +151,7 @@ namespace SELDANOR.Common.Interceptors
                         Instance.RegisterInterceptor(i);
                     }
                 }
+            }
             }
         }
 
