@@ -29,8 +29,16 @@ namespace SELDANOR.Common.Time
         public static int GetWeeksInYear(int year, CultureInfo culture = null)
         {
             // Equals the week number that Calendar.GetWeekOfYear gives the year's last day under
-            // those rules.
-            return GetWeekOfYear(GetLastDateOfYear(year), culture);
+            // those rules, or the day before its week when that week belongs to the next year.
+            culture = culture ?? Thread.CurrentThread.CurrentCulture;
+            DateTime lastDate = GetLastDateOfYear(year);
+            if (culture.DateTimeFormat.CalendarWeekRule == CalendarWeekRule.FirstFourDayWeek)
+            {
+                int daysIntoWeek = ((int)lastDate.DayOfWeek - (int)culture.DateTimeFormat.FirstDayOfWeek + 7) % 7;
+                if (daysIntoWeek < 3)
+                    lastDate = lastDate.AddDays(-(daysIntoWeek + 1));
+            }
+            return GetWeekOfYear(lastDate, culture);
         }
     }
 }
