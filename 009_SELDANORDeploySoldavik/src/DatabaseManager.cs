@@ -44,7 +44,8 @@ namespace SELDANOR.Deploy.Soldavik
         /// set back to false on every exit path: the early return, normal completion and both catch
         /// blocks.
         /// </summary>
-        private static bool isUpdating;
+        private static volatile bool isUpdating;
+        private static readonly object updateLock = new object();
 
         #endregion
 
@@ -81,8 +82,16 @@ namespace SELDANOR.Deploy.Soldavik
             try
             {
                 // Waits in two-second steps until the running update clears the flag.
-                while (isUpdating)
+                while (true)
                 {
+                    lock (updateLock)
+                    {
+                        if (!isUpdating)
+                        {
+                            isUpdating = true;
+                            break;
+                        }
+                    }
                     System.Threading.Thread.Sleep(2000);
                 }
 
@@ -684,8 +693,14 @@ namespace SELDANOR.Deploy.Soldavik
                 throw new HandledException("Unable to get database component stream from deploy web service.");
             }
 
-            FileDownloader.DownloadFile(destinationFile, stream, 61440);
-            stream.Dispose();
+            try
+            {
+                FileDownloader.DownloadFile(destinationFile, stream, 61440);
+            }
+            finally
+            {
+                stream.Dispose();
+            }
 
             return destinationFile;
         }
@@ -1021,7 +1036,10 @@ namespace SELDANOR.Deploy.Soldavik
             string script = string.Empty;
             try
             {
-                script = new StreamReader(Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, @"Content\GetUserDatabaseInfo.sql")).ReadToEnd();
+                using (var scriptReader = new StreamReader(Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, @"Content\GetUserDatabaseInfo.sql")))
+                {
+                    script = scriptReader.ReadToEnd();
+                }
 
                 // The clone, not the caller's object, is switched to master, so the instance-wide
                 // script runs there.
