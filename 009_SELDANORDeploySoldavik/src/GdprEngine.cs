@@ -50,8 +50,8 @@ namespace SELDANOR.Deploy.Soldavik
         TimeSpan interval;
 
         /// <summary>
-        /// Starts true so the first Start loops at once; nothing sets it back to true, so Start
-        /// after Stop runs no checks.
+        /// Starts true so the first Start loops at once; Start sets it back to true, so Start
+        /// after Stop runs checks again.
         /// </summary>
         bool running = true;
 
@@ -81,6 +81,7 @@ namespace SELDANOR.Deploy.Soldavik
         {
             try
             {
+                running = true;
                 // The loop runs on its own task so Start returns at once; each call to Start
                 // launches another loop.
                 new Task(() =>
