@@ -127,7 +127,14 @@ namespace SELDANOR.Deploy.Soldavik
 
                 return JsonConvert.DeserializeObject<ClientPackage>(text);
             }
-            catch { }
+            catch (HandledException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                throw new HandledException("Unable to read request file: " + ex.Message);
+            }
 
             return null;
         }
