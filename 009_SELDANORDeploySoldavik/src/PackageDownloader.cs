@@ -78,6 +78,7 @@ namespace SELDANOR.Deploy.Soldavik
         public List<string> DownloadPackage(ApplicationInstallRequest applicationInstallRequest, SELDANOR.Platform.Entities.Deployment.DeployPackage deployPackage, bool createInstallPackage = false, bool getLatestInstallation = true)
         {
             currentInstallRequest = applicationInstallRequest;
+            databasesDownloaded = false;
             string connectionString = string.Empty;
             // All downloads land under this root unless install package mode narrows it to a
             // per-version subfolder further down.
@@ -173,7 +174,8 @@ namespace SELDANOR.Deploy.Soldavik
                 if (component.Versions == null || component.Versions.Count == 0)
                 {
                     // A component with no versions is only logged, and for a database component
-                    // each database in the request is reported through the hub and marked Finished
+                    // each database in the request is reported through the hub and, outside install
+                    // package mode, marked Finished
                     // at the component's current version, since there is nothing newer to run.
                     InstallLogger.Instance.AddInstallationLog(applicationInstallRequest, "No versions returned for " + component.Name, InstallLogTypes.Normal, component.Id.ToString());
 
@@ -182,7 +184,7 @@ namespace SELDANOR.Deploy.Soldavik
                         foreach (var database in applicationInstallRequest.DatabasesToRun)
                         {
                             ComponentInstallationItemHub.Instance.SendMessage(database.InstallationComponentItemId, 3, database.CompanyDatabaseId.ToString(), component.CurrentVersion);
-                            installationsRepository.UpdateComponentInstallationItem(database.InstallationComponentItemId, applicationInstallRequest.AgentComponentInstallationId, InstallationStatus.Finished, component.CurrentVersion);
+                            installationsRepository?.UpdateComponentInstallationItem(database.InstallationComponentItemId, applicationInstallRequest.AgentComponentInstallationId, InstallationStatus.Finished, component.CurrentVersion);
                         }
                     }
 
@@ -197,7 +199,7 @@ namespace SELDANOR.Deploy.Soldavik
                     {
                         // The log callback tags every script message with the id of the first
                         // database component met, since the lambda captures that component.
-                        DownloadScripts(applicationInstallRequest.EnvironmentId, deployPackage.Components.Where(el => el.Type == ComponentTypes.Database).Select(el => el.Id).ToList(), getLatestInstallation, log =>
+                        DownloadScripts(applicationInstallRequest?.EnvironmentId ?? default(Guid), deployPackage.Components.Where(el => el.Type == ComponentTypes.Database).Select(el => el.Id).ToList(), getLatestInstallation, log =>
                         {
                             // Converts the log entry type to the install log type by matching enum
                             // member names; Enum.Parse throws if the name has no counterpart in
