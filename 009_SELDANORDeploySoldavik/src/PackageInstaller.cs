@@ -327,7 +327,7 @@ namespace SELDANOR.Deploy.Soldavik
 
             foreach (var component in DeployPackage.Components)
             {
-                foreach (var version in component.Versions)
+                foreach (var version in component.Versions ?? new List<ComponentVersion>())
                 {
                     version.Branch = appBranch;
                 }
@@ -336,7 +336,8 @@ namespace SELDANOR.Deploy.Soldavik
             InstallLogger.Instance.AddInstallationLog(applicationInstallRequest, $"Sending next component to install...", InstallLogTypes.Info,
                             applicationInstallRequest.ComponentId.ToString());
 
-            SendNextComponentToInstall();
+            if (componentsToInstall.Count > 0)
+                SendNextComponentToInstall();
 
             if (componentsToInstall != null)
             {
@@ -422,6 +423,7 @@ namespace SELDANOR.Deploy.Soldavik
             var installationsRepository = new InstallationsRepository(connectionString);
 
             bool nothingToUpdate = false;
+            bool requestSent = false;
 
             var componentSettings = new DeployServiceConsumer().GetComponentSettings(component.ComponentId, applicationInstallRequest.ApplicationVersion.StageId);
 
@@ -461,6 +463,7 @@ namespace SELDANOR.Deploy.Soldavik
                                 Log.Info("Updating " + databaseConnection.Database + " from version " + versionsToInstall.FirstOrDefault().Version + " to " + versionsToInstall.LastOrDefault().Version);
                                 SendInstallComponentCommand(agent, applicationInstallRequest.InstallationId.Value, component.ComponentId, versionsToInstall, applicationInstallRequest.SkipComponentVersionCheck, (Platform.Entities.Deployment.ComponentTypes)component.Type, dbConnData, db_id);
                                 InstallLogger.Instance.AddInstallationLog(applicationInstallRequest, $"Sent install request to server {agent.Name} for component {component.Name}", InstallLogTypes.Info, databaseConnection.Database);
+                                requestSent = true;
                                 nothingToUpdate = false;
                             }
                             else
@@ -487,19 +490,20 @@ namespace SELDANOR.Deploy.Soldavik
                     {
                         SendInstallComponentCommand(agent, applicationInstallRequest.InstallationId.Value, component.ComponentId, component2.Versions, applicationInstallRequest.SkipComponentVersionCheck, (Platform.Entities.Deployment.ComponentTypes)component.Type);
                         InstallLogger.Instance.AddInstallationLog(applicationInstallRequest, $"Sent install request to server {agent.Name} for component {component.Name}", InstallLogTypes.Info, component2.Id.ToString());
+                        requestSent = true;
                         nothingToUpdate = false;
                     }
                 }
             }
 
-            return !nothingToUpdate;
+            return !nothingToUpdate || requestSent;
         }
 
         private void SendInstallComponentCommand(Agent agent, Guid installationId, Guid componentId,
             List<ComponentVersion> versionsToInstall, bool skipVersionTest, ComponentTypes componentType
             , ConnectionData databaseToRunConnectionData = null, Guid? installationComponentItemId = null)
         {
-            var agentComponentInstallationId = Guid.Empty;
+            var agentComponentInstallationId = applicationInstallRequest.AgentComponentInstallationId;
             if (!applicationInstallRequest.SkipLogging)
             {
                 if (applicationInstallRequest.AgentComponentInstallationId == default(Guid))
