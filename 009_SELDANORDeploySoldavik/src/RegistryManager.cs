@@ -12,19 +12,21 @@ namespace SELDANOR.Deploy.Soldavik
 
         public static Guid GetClientId()
         {
-            var localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-            var subKey = localMachineKey.OpenSubKey(string.Format(@"SOFTWARE\{0}", RegistryManager.OrganizationName));
-            if (subKey == null)
+            using (var localMachineKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+            using (var subKey = localMachineKey.OpenSubKey(string.Format(@"SOFTWARE\{0}", RegistryManager.OrganizationName)))
             {
-                throw new HandledException(string.Format("Registry organization key not found. Expected {0} in HKLM\\SOFTWARE", RegistryManager.OrganizationName));
-            }
+                if (subKey == null)
+                {
+                    throw new HandledException(string.Format("Registry organization key not found. Expected {0} in HKLM\\SOFTWARE", RegistryManager.OrganizationName));
+                }
 
-            Guid clientId = Guid.Empty;
-            if (!Guid.TryParse(((subKey.GetValue("ClientId")) ?? string.Empty).ToString(), out clientId))
-            {
-                throw new HandledException(string.Format("Client id not set."));
+                Guid clientId = Guid.Empty;
+                if (!Guid.TryParse(((subKey.GetValue("ClientId")) ?? string.Empty).ToString(), out clientId))
+                {
+                    throw new HandledException(string.Format("Client id not set."));
+                }
+                return clientId;
             }
-            return clientId;
         }
     }
 }
