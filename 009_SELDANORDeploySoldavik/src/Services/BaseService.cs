@@ -11,9 +11,12 @@ namespace SELDANOR.Deploy.Soldavik.Services
 
         public Platform.Entities.Infrastructure.Agent GetAgentBySqlInstanceId(int sqlInstanceId)
         {
-            if (sqlServersAgents != null && (sqlServersAgents.ContainsKey(sqlInstanceId)))
+            lock (sqlServersAgents)
             {
-                return sqlServersAgents[sqlInstanceId];
+                if (sqlServersAgents != null && (sqlServersAgents.ContainsKey(sqlInstanceId)))
+                {
+                    return sqlServersAgents[sqlInstanceId];
+                }
             }
 
               string connectionString = Configuration.GetAdminConnectionString();
@@ -22,7 +25,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             var sqlInstance = new DatabaseRepository(connectionString).GetSqlInstance(sqlInstanceId);
             if (sqlInstance == null)
             {
-                throw new SELDANOR.Common.HandledException(string.Format("Unable to find SQL instance with id {0} with connectionstring: {1}", sqlInstanceId, connectionString));
+                throw new SELDANOR.Common.HandledException(string.Format("Unable to find SQL instance with id {0}", sqlInstanceId));
             }
 
             string userDatabase;
