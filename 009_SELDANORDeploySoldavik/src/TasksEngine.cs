@@ -9,6 +9,7 @@ using Microsoft.AspNet.SignalR.Client;
 using SELDANOR.Logger;
 using SELDANOR.Tasks;
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -28,6 +29,8 @@ namespace SELDANOR.Deploy.Soldavik
         /// cleared in ProcessCommand's finally.
         /// </summary>
         private string runningTask;
+        private readonly object runningLock = new object();
+        private readonly HashSet<string> runningTasks = new HashSet<string>();
 
         /// <summary>
         /// Read once from the app settings when the instance is created.
@@ -85,10 +88,13 @@ namespace SELDANOR.Deploy.Soldavik
 
             // Only a repeat of the same name is skipped; a command with a different name is
             // processed even while another task runs.
-            if (runningTask == taskName)
+            lock (runningLock)
             {
-                Log.Info("Task {0} already running.", taskName);
-                return;
+                if (!runningTasks.Add(taskName))
+                {
+                    Log.Info("Task {0} already running.", taskName);
+                    return;
+                }
             }
 
             try
@@ -124,7 +130,12 @@ namespace SELDANOR.Deploy.Soldavik
             {
                 // Runs on success and on failure, so a later command with the same name is
                 // accepted again.
-                runningTask = null;
+                lock (runningLock)
+                {
+                    runningTasks.Remove(taskName);
+                    if (runningTask == taskName)
+                        runningTask = null;
+                }
             }
         }
 
@@ -139,6 +150,7 @@ namespace SELDANOR.Deploy.Soldavik
         public void Stop()
         {
             isRunning = false;
+            connection?.Stop();
         }
     }
 }
