@@ -58,7 +58,7 @@ namespace SELDANOR.Deploy.Soldavik
 
         /// <summary>
         /// Checked only at the top of each pass of the loop in Start; Stop clears it, so a pass
-        /// already running, including its waits, finishes before the loop ends.
+        /// already running, including its waits, finishes before the loop ends. Start sets it again.
         /// </summary>
         private bool _running = true;
 
@@ -66,6 +66,7 @@ namespace SELDANOR.Deploy.Soldavik
         {
             try
             {
+                _running = true;
                 // The sync loop runs on its own task so Start returns at once; the surrounding try
                 // only sees errors raised while creating and starting that task.
                 new Task(() =>
@@ -73,6 +74,8 @@ namespace SELDANOR.Deploy.Soldavik
 
                 while (_running)
                 {
+                    try
+                    {
                     // The repository and environment list are read again at the start of every
                     // pass, so environments added or removed in the admin database are picked up
                     // on the next pass.
@@ -99,16 +102,19 @@ namespace SELDANOR.Deploy.Soldavik
                             if (!string.IsNullOrEmpty(videoPath))
                             {
                                 CheckForVideos(localVideos, videoPath, thumbPath, data);
-
-                                // The 24-hour wait sits inside the environment loop, so it follows
-                                // each environment that has a video path; with two such
-                                // environments a full pass takes about 48 hours plus sync time,
-                                // while environments without a path are passed over with no wait.
-                                Thread.CurrentThread.Join(_interval);
                             }
                     }
                     
                     
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error(ex);
+                    }
+
+                    // The 24-hour wait follows each full pass over all environments, so a pass
+                    // takes about 24 hours plus sync time however many environments exist.
+                    Thread.CurrentThread.Join(_interval);
                 }
                 }).Start();
             }
