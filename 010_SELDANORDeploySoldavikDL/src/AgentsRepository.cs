@@ -89,7 +89,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
                 existingServer = new Server
                                      {
                                          Name = name,IP = ip,
-                                         WindowsVersion = operatingSystem == null ? string.Empty : operatingSystem.Manufacturer + " " + operatingSystem.Name + " " + operatingSystem.Version 
+                                         WindowsVersion = operatingSystem == null ? string.Empty : operatingSystem.Manufacturer + " " + operatingSystem.Name + " v" + operatingSystem.Version 
                                      };
                 DataContext.Servers.Add(existingServer);
             }
