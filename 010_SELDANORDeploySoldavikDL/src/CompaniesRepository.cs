@@ -106,13 +106,17 @@ namespace SELDANOR.Deploy.Soldavik.DL
             if (String.IsNullOrWhiteSpace(companyName))
                 return Guid.Empty;
 
+            var domain = DataContext.Domains.Where(el => el.Id == domainId).FirstOrDefault();
+            if (domain == null)
+                return Guid.Empty;
+
             Guid companyId = Guid.NewGuid();
             DataContext.Companies.Add(new SELDANOR.Deploy.Soldavik.DL.Company
             {
                 Id = companyId,
                 Name = companyName,
                 DomainId = domainId,
-                UserId = DataContext.Domains.Where(el => el.Id == domainId).FirstOrDefault().UserId,
+                UserId = domain.UserId,
                 AutomaticUpdate = true,
                 IsDeleted = false,
                 Code = companyName,
