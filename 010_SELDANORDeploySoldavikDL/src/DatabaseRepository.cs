@@ -35,7 +35,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
         /// <param name="decodePassword">Specify whether the password should be decoded (Default=false)</param>
         public CompanyDatabase GetHRPAdminCompanyDatabase(bool decodePassword = false)
         {
-            var adminDatabaseName = DataContext.ProfileSettings.FirstOrDefault(el => el.Name == "SAASDatabaseName").Value;
+            var adminDatabaseName = DataContext.ProfileSettings.Where(el => el.Name == "SAASDatabaseName").Select(el => el.Value).FirstOrDefault();
             var modelCompanyId = Guid.Parse("606E4709-B4A1-485C-A05A-C176A306B191");
 
             var result = DataContext.CompanyDatabases.Where(el => el.DatabaseName == adminDatabaseName && el.CompanyApplication.CompanyId == modelCompanyId).Select(cd => new CompanyDatabase()
@@ -48,7 +48,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
                 CompanyId = modelCompanyId
             }).FirstOrDefault();
 
-            if (decodePassword)
+            if (decodePassword && result != null)
                 result.Password = Decode(result.Password);
 
             return result;
@@ -61,7 +61,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
 
             var crypto = new CryptoService(CryptoServiceProviderEnum.TripleDES)
             {
-                Key = DataContext.ProfileSettings.FirstOrDefault(el => el.Name == "password_encode_key").Value
+                Key = DataContext.ProfileSettings.Where(el => el.Name == "password_encode_key").Select(el => el.Value).FirstOrDefault()
             };
             if (string.IsNullOrEmpty(crypto.Key))
                 throw new HandledException("Password encode key not found!");
