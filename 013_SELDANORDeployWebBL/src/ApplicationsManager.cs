@@ -36,10 +36,12 @@ namespace SELDANOR.Deploy.Web.BL
 
         public List<Application> GetInstalledApplications()
         {
-            var applicationsRepository = new ApplicationsRepository(ConnectionString);
-            var applications = applicationsRepository.GetInstalledApplications();
+            using (var applicationsRepository = new ApplicationsRepository(ConnectionString))
+            {
+                var applications = applicationsRepository.GetInstalledApplications();
 
-            return applications;
+                return applications;
+            }
         }
 
         /// <summary>
@@ -55,9 +57,11 @@ namespace SELDANOR.Deploy.Web.BL
                 ApplicationId = application.Id
             };
 
-            var applicationsRepository = new ApplicationsRepository(ConnectionString);
-            var installedApplicationId = applicationsRepository.AddApplication(dbApplication);
-            return installedApplicationId;
+            using (var applicationsRepository = new ApplicationsRepository(ConnectionString))
+            {
+                var installedApplicationId = applicationsRepository.AddApplication(dbApplication);
+                return installedApplicationId;
+            }
         }
 
         /// <summary>
@@ -96,30 +100,34 @@ namespace SELDANOR.Deploy.Web.BL
                         }).ToList()
                 : null;
 
-            var applicationsRepository = new ApplicationsRepository(this.ConnectionString);
-            applicationsRepository.SaveInstallationFileToDatabase(installationFile.ApplicationId, installationFile.ApplicationName, installationFile.ApplicationVersion.Id,
-                installationFile.ApplicationVersion.Version, components, installationFile.PublicKey);
+            using (var applicationsRepository = new ApplicationsRepository(this.ConnectionString))
+            {
+                applicationsRepository.SaveInstallationFileToDatabase(installationFile.ApplicationId, installationFile.ApplicationName, installationFile.ApplicationVersion.Id,
+                    installationFile.ApplicationVersion.Version, components, installationFile.PublicKey);
+            }
         }
 
         public Application GetApplicationDetails(Guid applicationId)
         {
-            var applicationsRepository = new ApplicationsRepository(this.ConnectionString);
+            using (var applicationsRepository = new ApplicationsRepository(this.ConnectionString))
+            {
+                var application = applicationsRepository.GetApplicationDetails(applicationId);
 
-            var application = applicationsRepository.GetApplicationDetails(applicationId);
-
-            return application;
+                return application;
+            }
         }
 
         public void RemoveApplication(Guid installedApplicationId)
         {
-            var applicationsRepository = new ApplicationsRepository(this.ConnectionString);
-
-            applicationsRepository.RemoveApplication(installedApplicationId);
+            using (var applicationsRepository = new ApplicationsRepository(this.ConnectionString))
+            {
+                applicationsRepository.RemoveApplication(installedApplicationId);
+            }
         }
 
         public void SaveApplicationSourcePublicKey(Guid applicationId, byte[] sourcePublicKey)
         {
-            // Unlike the other methods, this one disposes its repository after the call.
+            // Like the other methods, this one disposes its repository after the call.
             using (var applicationsRepository = new ApplicationsRepository(this.ConnectionString))
             {
                 applicationsRepository.SaveApplicationSourcePublicKey(applicationId, sourcePublicKey);
