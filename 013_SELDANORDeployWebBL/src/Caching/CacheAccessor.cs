@@ -14,6 +14,7 @@ namespace SELDANOR.Deploy.Web.BL.Caching
 
         #region Staticdata
         static CacheAccessor instance = null;
+        static readonly object instanceLock = new object();
         /// <summary>
         /// The first read of Instance creates the accessor, and later reads return that same
         /// object.
@@ -22,9 +23,12 @@ namespace SELDANOR.Deploy.Web.BL.Caching
         {
             get
             {
-                if (instance == null)
-                    instance = new CacheAccessor();
-                return instance;
+                lock (instanceLock)
+                {
+                    if (instance == null)
+                        instance = new CacheAccessor();
+                    return instance;
+                }
             }
         }
         /// <summary>
@@ -98,9 +102,8 @@ namespace SELDANOR.Deploy.Web.BL.Caching
         #endregion 
         #region public methds
         /// <summary>
-        /// This empties the whole default cache, not just these two keys. The constructor does not
-        /// run again, so EnvironmentsConnections and ClientSettings then return null until they are
-        /// set again.
+        /// This empties the whole default cache, not just these two keys. EnvironmentsConnections and
+        /// ClientSettings then store and return new empty dictionaries on their next read.
         /// </summary>
         public void ClearCache()
         {
