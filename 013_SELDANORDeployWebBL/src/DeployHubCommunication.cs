@@ -17,6 +17,7 @@ namespace SELDANOR.Deploy.Web.BL
     public class ProfileSettingsHubCommunicator
     {
         private static ProfileSettingsHubCommunicator instance;
+        private static readonly object instanceLock = new object();
         private HubConnection messageHubConnection;
         private IHubProxy messageHub;
 
@@ -24,7 +25,7 @@ namespace SELDANOR.Deploy.Web.BL
         {
             // The instance is created on first access and then reused, so every caller shares one
             // connection.
-            get { return instance ?? (instance = new ProfileSettingsHubCommunicator()); }
+            get { lock (instanceLock) { return instance ?? (instance = new ProfileSettingsHubCommunicator()); } }
         }
 
         private ProfileSettingsHubCommunicator()
@@ -81,12 +82,13 @@ namespace SELDANOR.Deploy.Web.BL
     public class UpdaterHubCommunicator
     {
         private static UpdaterHubCommunicator instance;
+        private static readonly object instanceLock = new object();
         private HubConnection messageHubConnection;
         private IHubProxy messageHub;
 
         public static UpdaterHubCommunicator Instance
         {
-            get { return instance ?? (instance = new UpdaterHubCommunicator()); }
+            get { lock (instanceLock) { return instance ?? (instance = new UpdaterHubCommunicator()); } }
         }
 
         private UpdaterHubCommunicator()
