@@ -11,6 +11,9 @@ namespace SELDANOR.Deploy.Web.BL
 {
     public class EnvironmentConnectionsManager : BaseManager
     {
+        // Also taken by EnvironmentsManager, which fills and clears the same cached dictionary.
+        internal static readonly object SyncRoot = new object();
+
         public EnvironmentConnectionsManager(ConnectionData baseConnection) : base(baseConnection)
         {
         }
@@ -22,33 +25,36 @@ namespace SELDANOR.Deploy.Web.BL
         /// <returns>The environment connection data</returns>
         public ConnectionData GetEnvironmentConnection(Guid environmentId)
         {
-            if (CacheAccessor.Instance.EnvironmentsConnections == null || !CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
+            lock (SyncRoot)
             {
-                if(CacheAccessor.Instance.EnvironmentsConnections == null)
+                if (CacheAccessor.Instance.EnvironmentsConnections == null || !CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
                 {
-                    // The dictionary is created on demand, so the cache can start out empty.
-                    CacheAccessor.Instance.EnvironmentsConnections = new System.Collections.Generic.Dictionary<Guid, ConnectionData>();
-                }
-
-                var environments = new EnvironmentsRepository(ConnectionString).GetEnvironments();
-                foreach (var env in environments)
-                {
-                    // Environments already in the cache keep their entry, and those with no
-                    // AdminDatabase are skipped, so an id can stay absent even after a reload.
-                    if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(env.Id) && env.AdminDatabase != null)
+                    if(CacheAccessor.Instance.EnvironmentsConnections == null)
                     {
-                        CacheAccessor.Instance.EnvironmentsConnections.Add(env.Id, env.AdminDatabase);
+                        // The dictionary is created on demand, so the cache can start out empty.
+                        CacheAccessor.Instance.EnvironmentsConnections = new System.Collections.Generic.Dictionary<Guid, ConnectionData>();
+                    }
+
+                    var environments = new EnvironmentsRepository(ConnectionString).GetEnvironments();
+                    foreach (var env in environments)
+                    {
+                        // Environments already in the cache keep their entry, and those with no
+                        // AdminDatabase are skipped, so an id can stay absent even after a reload.
+                        if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(env.Id) && env.AdminDatabase != null)
+                        {
+                            CacheAccessor.Instance.EnvironmentsConnections.Add(env.Id, env.AdminDatabase);
+                        }
                     }
                 }
-            }
 
-            // Null covers ids the repository does not know and environments without an admin
-            // database. Each such request triggers a fresh reload.
-            if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
-            {
-                return null;
+                // Null covers ids the repository does not know and environments without an admin
+                // database. Each such request triggers a fresh reload.
+                if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
+                {
+                    return null;
+                }
+                return CacheAccessor.Instance.EnvironmentsConnections[environmentId];
             }
-            return CacheAccessor.Instance.EnvironmentsConnections[environmentId];
         }
     }
 }
