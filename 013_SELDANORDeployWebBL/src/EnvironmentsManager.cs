@@ -34,14 +34,15 @@ namespace SELDANOR.Deploy.Web.BL
             var environmentsRepository = new EnvironmentsRepository(ConnectionString);
             var environments = environmentsRepository.GetEnvironments();
 
-            foreach (var env in environments)
+            lock (EnvironmentConnectionsManager.SyncRoot)
             {
-                // Unlike EnvironmentConnectionsManager, this method does not create the cache
-                // dictionary, so EnvironmentsConnections must already be set. Entries already
-                // present are not updated.
-                if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(env.Id) && env.AdminDatabase != null)
+                foreach (var env in environments)
                 {
-                    CacheAccessor.Instance.EnvironmentsConnections.Add(env.Id, env.AdminDatabase);
+                    // Entries already present are not updated.
+                    if (!CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(env.Id) && env.AdminDatabase != null)
+                    {
+                        CacheAccessor.Instance.EnvironmentsConnections.Add(env.Id, env.AdminDatabase);
+                    }
                 }
             }
 
@@ -65,7 +66,8 @@ namespace SELDANOR.Deploy.Web.BL
 
             // Clearing the whole cache makes the next lookup reload every connection, including
             // this environment's changed admin database.
-            CacheAccessor.Instance.EnvironmentsConnections.Clear();
+            lock (EnvironmentConnectionsManager.SyncRoot)
+                CacheAccessor.Instance.EnvironmentsConnections.Clear();
             environmentsRepository.SaveEnvironmentDatabases(environment);
 
             return environment.Id;
@@ -79,9 +81,12 @@ namespace SELDANOR.Deploy.Web.BL
 
             // These checks let the method run when the cache was never filled or holds no entry
             // for the environment.
-            if (CacheAccessor.Instance.EnvironmentsConnections != null && CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
+            lock (EnvironmentConnectionsManager.SyncRoot)
             {
-                CacheAccessor.Instance.EnvironmentsConnections.Remove(environmentId);
+                if (CacheAccessor.Instance.EnvironmentsConnections != null && CacheAccessor.Instance.EnvironmentsConnections.ContainsKey(environmentId))
+                {
+                    CacheAccessor.Instance.EnvironmentsConnections.Remove(environmentId);
+                }
             }
         }
 
