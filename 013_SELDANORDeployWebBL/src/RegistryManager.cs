@@ -19,15 +19,23 @@ namespace SELDANOR.Deploy.Web.BL
             {
                 if (!machineSoftware.GetSubKeyNames().Any(el => el.Equals(OrganizationName)))
                 {
-                    machineSoftware.CreateSubKey(OrganizationName);
+                    machineSoftware.CreateSubKey(OrganizationName)?.Dispose();
                 }
 
                 var crypto = new CryptoService();
-                machineSoftware.OpenSubKey(OrganizationName, true).SetValue("ClientId", clientId, RegistryValueKind.String);
+                using (var organizationKey = machineSoftware.OpenSubKey(OrganizationName, true))
+                {
+                    organizationKey.SetValue("ClientId", clientId, RegistryValueKind.String);
+                }
             }
             catch (Exception ex)
             {
                 Log.Error(ex);
+            }
+            finally
+            {
+                machineSoftware?.Dispose();
+                localmachineKey.Dispose();
             }
         }
     }
