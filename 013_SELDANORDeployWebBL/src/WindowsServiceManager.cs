@@ -53,7 +53,14 @@ namespace SELDANOR.Deploy.Web.BL
                 if (sc.Status == ServiceControllerStatus.Stopped)
                 {
                     sc.Start();
-                    sc.WaitForStatus(ServiceControllerStatus.Running);
+                    sc.Refresh();
+                    while (sc.Status != ServiceControllerStatus.Running)
+                    {
+                        if (sc.Status == ServiceControllerStatus.Stopped)
+                            throw new InvalidOperationException(string.Format("Service '{0}' stopped during startup.", serviceName));
+                        System.Threading.Thread.Sleep(250);
+                        sc.Refresh();
+                    }
                 }
             }
         }
