@@ -112,7 +112,7 @@ namespace SELDANOR.Deploy.Web.DAL
                                 CurrentVersion = aic.InstallationComponent.Version,
                                 InstallationDate = aic.StartDate,
                                 Name = aic.InstallationComponent.Component.Name,
-                                Order = DataContext.Servers.FirstOrDefault(s => s.IP == aic.Agent.IP).Id,
+                                Order = (int?)DataContext.Servers.FirstOrDefault(s => s.IP == aic.Agent.IP).Id ?? 0,
                             }).ToList()
                         }).OrderByDescending(i => i.DateAdded).Take(1).ToList(),
                     ClientId = clientId
@@ -138,7 +138,7 @@ namespace SELDANOR.Deploy.Web.DAL
                                         CurrentVersion = agentComponent.Version,
                                         InstallationDate = inst.DateStarted,
                                         Name = agentComponent.Component.Name,
-                                        Order = DataContext.Servers.FirstOrDefault(s => s.IP == agentComponent.Agent.IP).Id,
+                                        Order = DataContext.Servers.Where(s => s.IP == agentComponent.Agent.IP).Select(s => s.Id).FirstOrDefault(),
                                     });
                                 }
                             }
