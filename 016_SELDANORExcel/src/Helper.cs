@@ -18,6 +18,9 @@ namespace SELDANOR.Excel
             sheetName = sheetName.Replace('?', '_');
             sheetName = sheetName.Replace(':', '_');
 
+            if (sheetName.Length > 31)
+                sheetName = sheetName.Substring(0, 31);
+
             return sheetName;
         }
     }
