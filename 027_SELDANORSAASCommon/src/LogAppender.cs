@@ -101,9 +101,10 @@ namespace SELDANOR.SAAS.Common
                     && HttpContext.Current.Handler != null && HttpContext.Current.Request != null 
                     && !string.IsNullOrWhiteSpace(HttpContext.Current.Request.QueryString["companyId"]))
                 {
-                    // Guid.Parse throws on a value that is not a GUID. The empty catch then skips
-                    // the remaining properties and BeforeLog for that entry.
-                    companyid = Guid.Parse(HttpContext.Current.Request.QueryString["companyId"]);
+                    // A value that is not a GUID leaves the id as it was.
+                    Guid parsedCompanyId;
+                    if (Guid.TryParse(HttpContext.Current.Request.QueryString["companyId"], out parsedCompanyId))
+                        companyid = parsedCompanyId;
                 }
 
                 SELDANOR.Logger.Log.SetProperty("companyid", companyid.ToString());
