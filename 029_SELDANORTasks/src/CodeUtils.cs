@@ -20,6 +20,7 @@ namespace SELDANOR.Tasks
                 // Ii iteram toate proprietatile declarate public.
                 foreach (var pi in obj.GetType().GetProperties())
                 {
+                    if (pi.GetIndexParameters().Length > 0) continue;
                     // Daca proprietatea curenta are valoarea nenula
                     var child = pi.GetValue(obj);
                     if (child != null)
