@@ -31,7 +31,8 @@ namespace SELDANOR.Tasks
                 connection.Open();
                 Log.Info("GetStoredProcedureParameters: connection opened");
 
-                DbCommand command = connection.CreateCommand();
+                using (DbCommand command = connection.CreateCommand())
+                {
 
                 //get provider
                 Entities.Providers provider = GetProvider(connectionString);
@@ -43,7 +44,7 @@ namespace SELDANOR.Tasks
                     if (provider == Entities.Providers.Microsoft)
                     {
                         #region get MSSQL parameters
-                        name = query.Content.Replace("[", string.Empty).Replace("]", string.Empty);
+                        name = query.Content.Replace("[", string.Empty).Replace("]", string.Empty).Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries).LastOrDefault();
                         command.CommandText = "select * from information_schema.parameters where specific_name = ?";
                         var nameParameter = command.CreateParameter();
                         nameParameter.Value = (object)name ?? DBNull.Value;
@@ -103,6 +104,7 @@ namespace SELDANOR.Tasks
                     }
                 }
                 Log.Info("Ended reading parameters");
+                }
             }
             return parameters;
         }
