@@ -14,7 +14,23 @@ namespace SELDANOR.Tasks.Export
 
         private Dictionary<string, double> aggregateValues = new Dictionary<string, double>();
 
-        public static readonly string[] NumericTypes = new[] { "decimal", "int", "float", "numeric", "bigint", "real", "shortint" };
+        public static readonly string[] NumericTypes = new[] { "decimal", "int", "float", "numeric", "bigint", "real", "shortint", "smallint", "tinyint", "money", "smallmoney" };
+
+        private static string GetSqlTypeName(Type type)
+        {
+            switch (Type.GetTypeCode(type))
+            {
+                case TypeCode.Boolean: return "bit";
+                case TypeCode.Byte: return "tinyint";
+                case TypeCode.Int16: return "smallint";
+                case TypeCode.Int32: return "int";
+                case TypeCode.Int64: return "bigint";
+                case TypeCode.Single: return "real";
+                case TypeCode.Double: return "float";
+                case TypeCode.Decimal: return "decimal";
+                default: return type.Name;
+            }
+        }
 
         public Dictionary<string, string> ProcessData(SqlDataReader reader, bool processValue = false, bool shouldAggregate = false, FormatSettings formatSettings = null)
         {
@@ -65,6 +81,7 @@ namespace SELDANOR.Tasks.Export
             foreach (DataColumn column in dataRow.Table.Columns)
             {
                 var columnType = column.DataType.Name;
+                var sqlType = GetSqlTypeName(column.DataType);
                 var columnName = column.ColumnName;
                 var value = dataRow[column] != null ? dataRow[column].ToString() : null;
 
@@ -72,13 +89,13 @@ namespace SELDANOR.Tasks.Export
                 {
                     value = value.Replace("'", @"\'");
 
-                    if (columnType.Equals("bit"))
+                    if (sqlType.Equals("bit"))
                     {
                         value = value.ToLower();
                     }
                 }
 
-                if (Array.IndexOf(NumericTypes, columnType) > -1)
+                if (Array.IndexOf(NumericTypes, sqlType) > -1)
                 {
                     if (shouldAggregate)
                     {
