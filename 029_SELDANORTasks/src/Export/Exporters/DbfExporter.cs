@@ -58,42 +58,42 @@ namespace SELDANOR.Tasks.Export.Exporters
             DataTable dt = new DataTable();
             dt.Load(reader);
 
+            if (!wroteHeader)
+            {
+                if (File.Exists(fileOutput.FilePath))
+                {
+                    File.Delete(fileOutput.FilePath);
+                }
+
+                if (fileOutput.Columns != null && fileOutput.Columns.Count > 0)
+                {
+                    CreateFile(fileOutput.Columns);
+                }
+                else
+                {
+                    List<OutputColumn> columns = new List<OutputColumn>();
+
+                    foreach (DataRow dataRow in schema.Rows)
+                    {
+                        OutputColumn column = new OutputColumn();
+                        column.Type = dataRow["DataTypeName"].ToString();
+                        column.Name = dataRow["ColumnName"].ToString();
+                        column.Length = column.Length = Convert.ToInt32(dataRow["NumericPrecision"]);
+                        column.Decimals = column.Decimals = Convert.ToInt32(dataRow["NumericScale"]);
+                        columns.Add(column);
+                    }
+
+                    CreateFile(columns);
+                }
+
+                wroteHeader = true;
+            }
+
             foreach (DataRow row in dt.Rows)
             {
                 using (var command = connection.CreateCommand())
                 {
                     string commandStart = null;
-
-                    if (!wroteHeader)
-                    {
-                        if (File.Exists(fileOutput.FilePath))
-                        {
-                            File.Delete(fileOutput.FilePath);
-                        }
-
-                        if (fileOutput.Columns != null && fileOutput.Columns.Count > 0)
-                        {
-                            CreateFile(fileOutput.Columns);
-                        }
-                        else
-                        {
-                            List<OutputColumn> columns = new List<OutputColumn>();
-
-                            foreach (DataRow dataRow in schema.Rows)
-                            {
-                                OutputColumn column = new OutputColumn();
-                                column.Type = dataRow["DataTypeName"].ToString();
-                                column.Name = dataRow["ColumnName"].ToString();
-                                column.Length = column.Length = Convert.ToInt32(dataRow["NumericPrecision"]);
-                                column.Decimals = column.Decimals = Convert.ToInt32(dataRow["NumericScale"]);
-                                columns.Add(column);
-                            }
-
-                            CreateFile(columns);
-                        }
-
-                        wroteHeader = true;
-                    }
 
                     commandStart = "Insert into Results values(";
 
@@ -258,6 +258,8 @@ namespace SELDANOR.Tasks.Export.Exporters
                 {
                     case "string":
                     case "xml":
+                    case "nchar":
+                    case "text":
                     case "ntext":
                     case "nvarchar":
                     case "varchar":
@@ -268,6 +270,7 @@ namespace SELDANOR.Tasks.Export.Exporters
                         break;
                     case "datetime2":
                     case "datetime":
+                    case "smalldatetime":
                     case "date":
                         returnVal += "'" + Convert.ToDateTime(value).ToString("d") + "'";
                         break;
@@ -294,6 +297,9 @@ namespace SELDANOR.Tasks.Export.Exporters
                 {
                     case "bigint":
                     case "smallint":
+                    case "tinyint":
+                    case "numeric":
+                    case "real":
                     case "smallmoney":
                     case "float":
                     case "money":
@@ -339,57 +345,59 @@ namespace SELDANOR.Tasks.Export.Exporters
                 length += column.Length;
             }
 
-            BinaryWriter w = new BinaryWriter(new FileStream(Path.Combine(Path.GetDirectoryName(fileOutput.FilePath), "Results.dbf"), FileMode.Create));
-            w.Write(Convert.ToByte(3));
-            w.Write(Convert.ToByte(DateTime.Now.Year % 100));
-            w.Write(Convert.ToByte(DateTime.Now.Month));
-            w.Write(Convert.ToByte(DateTime.Now.Day));
-            w.Write(new byte[4]);
-            w.Write(Convert.ToInt16((columns.Count + 1) * 32 + 1));
-            w.Write(Convert.ToInt16(length + 1));
-            w.Write(new byte[20]);
-
-            for (int i = 0; i < columns.Count; i++)
+            using (BinaryWriter w = new BinaryWriter(new FileStream(Path.Combine(Path.GetDirectoryName(fileOutput.FilePath), "Results.dbf"), FileMode.Create)))
             {
-                var column = columns[i];
-                string columnName = column.Name.Replace(" ", string.Empty);
-                byte[] buffer = new byte[11];
-                int pos = 0;
-                int count = columnName.Length < 10 ? columnName.Length : 9;
-                string nameStart = column.Name.Replace(" ", string.Empty).Substring(0, count);
-                if (count >= 9)
-                {
-                    if ((from el in columns where el.Name.StartsWith(nameStart) select el).Count() > 1)
-                    {
-                        if (!duplicateNames.Any(el => el.Key == nameStart))
-                        {
-                            duplicateNames.Add(nameStart, 1);
-                        }
-                        else
-                        {
-                            duplicateNames[nameStart]++;
-                        }
-                        nameStart += duplicateNames[nameStart];
-                    }
-                }
-                for (; pos < 10; pos++)
-                {
-                    if (nameStart.Length > pos)
-                    {
-                        buffer[pos] = Convert.ToByte(nameStart[pos]);
-                    }
-                }
-
-                w.Write(buffer);
-                w.Write(Convert.ToByte(column.DbfType));
+                w.Write(Convert.ToByte(3));
+                w.Write(Convert.ToByte(DateTime.Now.Year % 100));
+                w.Write(Convert.ToByte(DateTime.Now.Month));
+                w.Write(Convert.ToByte(DateTime.Now.Day));
                 w.Write(new byte[4]);
-                w.Write(Convert.ToByte(column.Length));
-                w.Write(Convert.ToByte(column.Decimals));
-                w.Write(new byte[14]);
+                w.Write(Convert.ToInt16((columns.Count + 1) * 32 + 1));
+                w.Write(Convert.ToInt16(length + 1));
+                w.Write(new byte[20]);
+
+                for (int i = 0; i < columns.Count; i++)
+                {
+                    var column = columns[i];
+                    string columnName = column.Name.Replace(" ", string.Empty);
+                    byte[] buffer = new byte[11];
+                    int pos = 0;
+                    int count = columnName.Length < 10 ? columnName.Length : 9;
+                    string nameStart = column.Name.Replace(" ", string.Empty).Substring(0, count);
+                    if (count >= 9)
+                    {
+                        if ((from el in columns where el.Name.StartsWith(nameStart) select el).Count() > 1)
+                        {
+                            if (!duplicateNames.Any(el => el.Key == nameStart))
+                            {
+                                duplicateNames.Add(nameStart, 1);
+                            }
+                            else
+                            {
+                                duplicateNames[nameStart]++;
+                            }
+                            nameStart += duplicateNames[nameStart];
+                        }
+                    }
+                    for (; pos < 10; pos++)
+                    {
+                        if (nameStart.Length > pos)
+                        {
+                            buffer[pos] = Convert.ToByte(nameStart[pos]);
+                        }
+                    }
+
+                    w.Write(buffer);
+                    w.Write(Convert.ToByte(column.DbfType));
+                    w.Write(new byte[4]);
+                    w.Write(Convert.ToByte(column.Length));
+                    w.Write(Convert.ToByte(column.Decimals));
+                    w.Write(new byte[14]);
+                }
+                w.Write(Convert.ToByte(13));
+                w.Write(Convert.ToByte(26));
+                w.Close();
             }
-            w.Write(Convert.ToByte(13));
-            w.Write(Convert.ToByte(26));
-            w.Close();
         }
 
         public override void Clear()
