@@ -109,13 +109,13 @@ namespace SELDANOR.Tasks.Export.Exporters
                         if (expression)
                         {
                             data = dt.Rows[i][dt.Columns[j]].ToString().Replace("'", "\\'");
-                            if (!string.IsNullOrWhiteSpace(data) && columnType.Equals("bit"))
+                            if (!string.IsNullOrWhiteSpace(data) && dt.Columns[j].DataType == typeof(bool))
                             {
                                 data = data.ToLower();
                             }
                             if (string.IsNullOrEmpty(data))
                             {
-                                if (columnType == "decimal" || columnType == "int" || columnType == "float")
+                                if (dt.Columns[j].DataType == typeof(decimal) || dt.Columns[j].DataType == typeof(int) || dt.Columns[j].DataType == typeof(double))
                                 {
                                     data = "0";
                                 }
@@ -169,9 +169,12 @@ namespace SELDANOR.Tasks.Export.Exporters
             }
 
             var bodyNodes = template.SelectSingleNode("//body");
-            foreach (XmlNode row in bodyNodes)
+            if (bodyNodes != null)
             {
-                WriteLine(row.InnerText);
+                foreach (XmlNode row in bodyNodes)
+                {
+                    WriteLine(row.InnerText);
+                }
             }
 
             var footerNode = template.SelectSingleNode("//footer");
