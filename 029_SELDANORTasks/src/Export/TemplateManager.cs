@@ -79,7 +79,7 @@ namespace SELDANOR.Tasks.Export
 
                             string formattedNumber = null;
                             //aggregate values
-                            if (Array.IndexOf(new[] { "decimal", "int", "float", "numeric", "bigint", "real" }, column.Type) > -1)
+                            if (Array.IndexOf(DataProcessor.NumericTypes, column.Type?.ToLower()) > -1)
                             {
                                 dataProcessor.SetAggregateValues(calculatedExpression, column.Name);
                             }
