@@ -97,6 +97,10 @@ namespace SELDANOR.Tasks.Ftp
 
                     foreach (var fl in directoryFiles)
                     {
+                        if (fl.IsDirectory)
+                        {
+                            continue;
+                        }
                         var localFileName = fl.FullName;
                         if (!fl.IsDirectory)
                         {
@@ -159,10 +163,10 @@ namespace SELDANOR.Tasks.Ftp
 
         private static bool FitsMask(string fileName, string fileMask)
         {
-            Regex mask=new Regex(fileMask
+            Regex mask=new Regex("^" + fileMask
                 .Replace(".","[.]")
                 .Replace("*",".*")
-                .Replace("?","."));
+                .Replace("?",".") + "$");
             return mask.IsMatch(fileName);
         }
 
