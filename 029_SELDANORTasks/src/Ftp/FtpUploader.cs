@@ -63,7 +63,12 @@ namespace SELDANOR.Tasks.Ftp
                     {
                         session.Open(sessionOptions);
                         WinSCP.TransferOperationResult transferResult;
-                        transferResult = session.PutFiles(filePath, ftpConnection.RelativePath + System.IO.Path.GetFileName(filePath), false, null);
+                        string remoteDir = ftpConnection.RelativePath;
+                        if (!string.IsNullOrEmpty(remoteDir) && !remoteDir.EndsWith("/"))
+                        {
+                            remoteDir += "/";
+                        }
+                        transferResult = session.PutFiles(filePath, remoteDir + System.IO.Path.GetFileName(filePath), false, null);
                         transferResult.Check();
                     };
                     break;
