@@ -82,7 +82,7 @@ namespace SELDANOR.Tasks.Import
                         {
                             throw new SELDANOR.Common.HandledException(Strings.NotDecimalValue);
                         }
-                        int precission = (int)Math.Floor(resultDecimal).ToString().Length;
+                        int precission = Math.Truncate(Math.Abs(resultDecimal)) == 0 ? 0 : Math.Truncate(Math.Abs(resultDecimal)).ToString().Length;
                         byte scale = BitConverter.GetBytes(decimal.GetBits(resultDecimal)[3])[2];
                         if (column.Precision != null)
                         {
