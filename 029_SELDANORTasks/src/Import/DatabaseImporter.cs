@@ -47,7 +47,8 @@ namespace SELDANOR.Tasks.Import
                 Log.InfoSerialized("Calling GetMappedParameters: {0}", import.Source);
                 List<OleDbParameter> additionalParameters = ParametersReader.GetMappedParameters(parameters, connectionString, import.Source.Query);
                 Log.Info("additionalParameters: " + (additionalParameters?.Count ?? 0));
-                DbCommand cmd = conn.CreateCommand();
+                using (DbCommand cmd = conn.CreateCommand())
+                {
                 cmd.CommandText = import.Source.Query.Content;
                 cmd.CommandType = import.Source.Query.Type;
 
@@ -112,6 +113,7 @@ namespace SELDANOR.Tasks.Import
                     item.OleDbParameters = additionalParameters;
                     do
                     {
+                        item = new ImportDataRequest { Columns = Configurations.GetColumns(null, import_xml, null, true), ConnectionString = item.ConnectionString, Query = item.Query, OleDbParameters = item.OleDbParameters };
                         parameterXmls = CreateParameterXml(reader, item, import.Settings);
 
 
@@ -120,6 +122,7 @@ namespace SELDANOR.Tasks.Import
                     } while (reader.NextResult());
                 }
                 return request;
+                }
             }
         }
 
@@ -144,6 +147,7 @@ namespace SELDANOR.Tasks.Import
                 int indxParameter = 1;
                 foreach (XmlParameter parameter in request.XmlParameters)
                 {
+                    DbCommand cmd = null;
                     try
                     {
                         Log.Info(Strings.StartingImportRecord + parameter.Content + ".", LogType.DEBUG);
@@ -156,7 +160,7 @@ namespace SELDANOR.Tasks.Import
                             throw new HandledException(string.Join(Environment.NewLine, parameter.Errors));
                         }
 
-                        DbCommand cmd = connection.CreateCommand();
+                        cmd = connection.CreateCommand();
                         cmd.CommandText = request.Query.Content;
                         cmd.CommandType = request.Query.Type;
 
@@ -238,6 +242,10 @@ namespace SELDANOR.Tasks.Import
                         }
                         Log.Error(ex);
                     }
+                    finally
+                    {
+                        cmd?.Dispose();
+                    }
                     indxParameter++;
                 }
 
@@ -281,7 +289,7 @@ namespace SELDANOR.Tasks.Import
                     {
                         if (IsFieldTypeDate(typeColumn))
                         {
-                            valueStr = DateTime.Parse(valueStr).ToString("o");
+                            valueStr = typeColumn == DbType.DateTimeOffset ? DateTimeOffset.Parse(valueStr).ToString("o") : DateTime.Parse(valueStr).ToString("o");
                         }
                         else if (IsFieldTypeNumber(typeColumn))
                         {
@@ -342,7 +350,7 @@ namespace SELDANOR.Tasks.Import
             if (type == DbType.Date
                 || type == DbType.DateTime
                 || type == DbType.DateTime2
-                || type == DbType.Date)
+                || type == DbType.DateTimeOffset)
             {
                 return true;
             }
