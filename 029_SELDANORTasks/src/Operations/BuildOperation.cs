@@ -64,7 +64,7 @@ namespace SELDANOR.Tasks.Operations
                 applicationResultString = string.Empty;
             }
 
-            if (useDatabase && testResult != null)
+            if (useDatabase && isApplicationBuild && testResult != null)
             {
                 var errorReceived = new BuildResultManager(connectionString).GetApplicationBuildError(sId);
                 testResult.Error = testResult.Error + "\n" + (errorReceived == null ? string.Empty : errorReceived);
