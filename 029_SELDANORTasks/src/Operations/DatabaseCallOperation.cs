@@ -119,7 +119,7 @@ namespace SELDANOR.Tasks.Operations
                 //If assertion was configure
                 if (Assert != null)
                 {
-                    ProcessAssert(resultXml);
+                    ProcessAssert(resultXml ?? String.Empty);
                 }
             }
             catch (Exception ex)
@@ -191,6 +191,8 @@ namespace SELDANOR.Tasks.Operations
             {
                 foreach (XmlNode node in parametersNode.ChildNodes)
                 {
+                    if (node.NodeType != XmlNodeType.Element)
+                        continue;
                     var parameterName = node.Attributes["Name"];
 
                     if (parameterName == null)
