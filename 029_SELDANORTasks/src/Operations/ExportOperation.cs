@@ -238,7 +238,7 @@ namespace SELDANOR.Tasks.Operations
                             // Password
                             Export.Target.ArchiveOption.UsePassword = (!string.IsNullOrWhiteSpace(archivePasswordNode?.InnerText));
                             // Output File
-                            XmlNode archiveOutputFileNode = archiveNode.SelectSingleNode("//OutputFile");
+                            XmlNode archiveOutputFileNode = archiveNode.SelectSingleNode(".//OutputFile");
 
                             if (archiveOutputFileNode != null && !string.IsNullOrWhiteSpace(archiveOutputFileNode.InnerText))
                             {
@@ -431,7 +431,7 @@ namespace SELDANOR.Tasks.Operations
 
                             Export.Target.FtpConnection.Password = passwordNode?.InnerText;
 
-                            var privateKeyNode = ftpTransfer.SelectSingleNode("//PrivateKeyPath");
+                            var privateKeyNode = ftpTransfer.SelectSingleNode(".//PrivateKeyPath");
 
                             Export.Target.FtpConnection.PrivateKeyPath = privateKeyNode?.InnerText;
 
@@ -540,7 +540,7 @@ namespace SELDANOR.Tasks.Operations
 
                 if (privateKeyNode == null)
                 {
-                    var privateKeyPathNode = encryptionNode.SelectSingleNode("//PrivateKeyPath");
+                    var privateKeyPathNode = encryptionNode.SelectSingleNode(".//PrivateKeyPath");
 
                     if (privateKeyPathNode == null)
                     {
