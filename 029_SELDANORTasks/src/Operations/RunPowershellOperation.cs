@@ -55,11 +55,11 @@ namespace SELDANOR.Tasks.Operations
                         if (Convert.ToString(result).Contains("error"))
                         {
                             space.Close();
-                            Log.Info(string.Format(result.ToString()));      
+                            Log.Info(result.ToString());      
                             throw new HandledException(result.ToString());
                         }
                         else
-                            Log.Info(string.Format(result.ToString()));                        
+                            Log.Info(result.ToString());                        
                     }                    
                     Log.Info($"The script {pSFile} has been succesfully run.");                    
                 }
@@ -69,6 +69,7 @@ namespace SELDANOR.Tasks.Operations
                     Result.Exception = ex;                                        
                 }
             }                
+            space.Dispose();
             return Result;
         }
         //This is where the FilePath and Arguments nodes are read
@@ -98,6 +99,8 @@ namespace SELDANOR.Tasks.Operations
             List<Args> listArgs =  new List<Args>();
             foreach (XmlNode xmlNode in nodeArg.ChildNodes)
             {
+                if (xmlNode.NodeType != XmlNodeType.Element)
+                    continue;
                 //object to hold the name and value of our arguments
                 Args args = new Args();
                 //reading our name argument attribute
