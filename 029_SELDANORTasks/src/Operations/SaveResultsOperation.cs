@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using SELDANOR.Common;
@@ -73,8 +74,8 @@ namespace SELDANOR.Tasks.Operations
                     continue;
                 queryContent += @"insert into [dbo].[ScheduledTaskResults] " +
                                 @"values (newid(), '"
-                                + job.Result.StartDate.ToString("MM/dd/yyyy HH:mm:ss") + @"', '"                                                          
-                                + job.Result.EndDate.ToString("MM/dd/yyyy HH:mm:ss") + @"', '"                                                             
+                                + job.Result.StartDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + @"', '"                                                          
+                                + job.Result.EndDate.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + @"', '"                                                             
                                 + EscapeSqlLiteral(job.Name) + @"', '"                                                             
                                 + EscapeSqlLiteral(job.Result.Instance) + @"', '"                                                          
                                 + EscapeSqlLiteral(job.Result.Database) + @"', '"                                                          
