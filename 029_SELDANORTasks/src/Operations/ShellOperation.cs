@@ -36,42 +36,61 @@ namespace SELDANOR.Tasks.Operations
             BaseOperationResult result = new BaseOperationResult() { StartDate = DateTime.Now };
             int returnCode = 0;
 
-            if (ignoreStandardError)
-                Shell.RaiseExceptionOnOutputError = false;
-
             bool runProcess = true;
 
             if (checkifAlreadyOpened)
             {
-                Process process = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(executablePath))
-                    .FirstOrDefault(p => p.MainModule.FileName.StartsWith(Path.GetDirectoryName(executablePath)));
-
-                if (process != null)
-                    runProcess = false;
+                Process[] processes = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(executablePath));
+                try
+                {
+                    foreach (Process process in processes)
+                    {
+                        try
+                        {
+                            if (process.MainModule.FileName.StartsWith(Path.GetDirectoryName(executablePath)))
+                                runProcess = false;
+                        }
+                        catch (System.ComponentModel.Win32Exception)
+                        {
+                        }
+                    }
+                }
+                finally
+                {
+                    foreach (Process process in processes)
+                        process.Dispose();
+                }
             }
 
             if (runProcess)
             {
-                returnCode = Shell.ExecuteShellCommand(executablePath, arguments, e =>
-                 {
-                     if (string.IsNullOrWhiteSpace(e.Message))
-                         return;
+                if (ignoreStandardError)
+                    Shell.RaiseExceptionOnOutputError = false;
 
-                     if (e.IsError)
+                try
+                {
+                    returnCode = Shell.ExecuteShellCommand(executablePath, arguments, e =>
                      {
-                         if (ignoreStandardError)
-                             Log.Info(e.Message);
+                         if (string.IsNullOrWhiteSpace(e.Message))
+                             return;
+
+                         if (e.IsError)
+                         {
+                             if (ignoreStandardError)
+                                 Log.Info(e.Message);
+                             else
+                                 throw new Exception(e.Message);
+                         }
                          else
-                             throw new Exception(e.Message);
-                     }
-                     else
-                     {
-                         Log.Info(e.Message);
-                     }
-                 }, waitForExit, executeShell, this.hideWindow);
-
-
-                Shell.RaiseExceptionOnOutputError = true;
+                         {
+                             Log.Info(e.Message);
+                         }
+                     }, waitForExit, executeShell, this.hideWindow);
+                }
+                finally
+                {
+                    Shell.RaiseExceptionOnOutputError = true;
+                }
 
                 if (!expectedReturnValues.Contains(returnCode))
                     throw new Exception(string.Format("Executable {0} returned: {1}", executablePath, returnCode));
