@@ -101,6 +101,8 @@ namespace SELDANOR.Tasks.Operations
             if (parametersNode != null)
                 foreach (XmlNode parameterNode in parametersNode.ChildNodes)
                 {
+                    if (parameterNode.NodeType != XmlNodeType.Element)
+                        continue;
                     var p = new Entities.PmApiViewParameter();
                     p.Key = Guid.Parse(parameterNode.Attributes["Key"].Value);
                     p.DataType = parameterNode.Attributes["DataType"].Value;
