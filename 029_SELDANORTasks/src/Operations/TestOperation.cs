@@ -37,8 +37,7 @@ namespace SELDANOR.Tasks.Operations
                 runResult = RunApplication.RunUnitTests(test.Path);
             }
 
-            if (runResult != null || 
-                (string.IsNullOrWhiteSpace(runResult.Output) && string.IsNullOrWhiteSpace(runResult.Error) && runResult.Exception == null))
+            if (runResult != null)
             {
                 var testResultId = SaveTestResult(runResult);
                 ProcessAssert(runResult, testResultId);
