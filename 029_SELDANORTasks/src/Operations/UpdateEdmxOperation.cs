@@ -49,9 +49,9 @@ namespace SELDANOR.Tasks.Operations
             options.NamesToReplace = NamesToReplace != null ? NamesToReplace.ToDictionary() : null;
             options.NamespacePrefix = NamespacePrefix;
             options.AddAllTables = AddAllTables;
-            options.MandatoryFunctions = MandatoryFunctions
+            options.MandatoryFunctions = MandatoryFunctions != null ? MandatoryFunctions
                 .Split(',')
-                .ToList();
+                .ToList() : options.MandatoryFunctions;
             var engine = new EdmxUpdateEngine(options);
             engine.Output = s =>
             {
