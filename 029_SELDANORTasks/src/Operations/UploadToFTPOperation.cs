@@ -130,7 +130,7 @@ namespace SELDANOR.Tasks.Operations
                     }
                 }
             }
-            else
+            else if (fileList != null)
             {
                 foreach (XmlNode file in fileList.ChildNodes)
                 {
