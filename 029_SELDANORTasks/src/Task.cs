@@ -161,6 +161,9 @@ namespace SELDANOR.Tasks
 
             if (provParams != null && provParams.Any())
             {
+                if (Parameters == null)
+                    Parameters = new Dictionary<string, SqlParameter>();
+
                 foreach (var param in provParams)
                 {
                     if (!Parameters.ContainsKey(param.Key))
