@@ -14,6 +14,8 @@ namespace SELDANOR.Deploy.Web.BL
 {
     public class ClientSettingsManager : BaseManager
     {
+        private static readonly object SyncRoot = new object();
+
         // Constructor
 
         public ClientSettingsManager(ConnectionData baseConnection) : base(baseConnection)
@@ -35,9 +37,12 @@ namespace SELDANOR.Deploy.Web.BL
 
             // A client that is already cached keeps its entry, and null settings are never cached.
             // That is why saving clears the cache before refilling it.
-            if (!CacheAccessor.Instance.ClientSettings.ContainsKey(clientRegistrationConfig.ClientId) && clientRegistrationConfig.ClientSettings != null)
+            lock (SyncRoot)
             {
-                CacheAccessor.Instance.ClientSettings.Add(clientRegistrationConfig.ClientId, clientRegistrationConfig.ClientSettings);
+                if (!CacheAccessor.Instance.ClientSettings.ContainsKey(clientRegistrationConfig.ClientId) && clientRegistrationConfig.ClientSettings != null)
+                {
+                    CacheAccessor.Instance.ClientSettings.Add(clientRegistrationConfig.ClientId, clientRegistrationConfig.ClientSettings);
+                }
             }
         }
 
@@ -57,9 +62,12 @@ namespace SELDANOR.Deploy.Web.BL
             sw.WriteLine(json);
             sw.Close();
 
-            CacheAccessor.Instance.ClientSettings.Clear();
-            // This reads the file again, so the cache holds exactly what was written.
-            this.AddSettingsToCache();
+            lock (SyncRoot)
+            {
+                CacheAccessor.Instance.ClientSettings.Clear();
+                // This reads the file again, so the cache holds exactly what was written.
+                this.AddSettingsToCache();
+            }
 
             return clientSettings;
         }

@@ -142,7 +142,7 @@ namespace SELDANOR.Tasks
                         // if value is date and :: then take today date and append time.
                         if (string.Equals(XmlHelper.GetAttributeValue(node, "Type", null), "datetime", StringComparison.OrdinalIgnoreCase))
                         {
-                            value = DateTime.Parse(value).ToString("yyyy-MM-dd HH:mm:ss");
+                            value = DateTime.Parse(value).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                         }
 
                         parameterToAdd.Value = value;

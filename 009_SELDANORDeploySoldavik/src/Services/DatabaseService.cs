@@ -32,7 +32,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             Guid taskId = Guid.Empty;
             string agentIP = GetAgentIPBySqlInstanceId(sqlInstanceId);
             if (Configuration.Data.HasPlatform)
-                sqlInstance = sqlServers[sqlInstanceId];
+                lock (sqlServers) sqlInstance = sqlServers[sqlInstanceId];
             else
             {    sqlInstance = new Instance();
                  sqlInstance.Name = SELDANOR.Deploy.Soldavik.Configuration.Data.ConnectionData.Instance;
@@ -66,7 +66,7 @@ namespace SELDANOR.Deploy.Soldavik.Services
             string agentIP = GetAgentIPBySqlInstanceId(sqlInstanceId);
             Instance sqlInstance = null;
             if (Configuration.Data.HasPlatform)
-                sqlInstance = sqlServers[sqlInstanceId];
+                lock (sqlServers) sqlInstance = sqlServers[sqlInstanceId];
             else
             {
                 sqlInstance = new Instance();
@@ -432,7 +432,7 @@ DBCC SHRINKDATABASE(N'" + escapedName + @"', TRUNCATEONLY)");
             string agentIP = GetAgentIPBySqlInstanceId(sqlInstanceId);
             if (Configuration.Data.HasPlatform)
             {
-                var sqlInstance = sqlServers[sqlInstanceId];
+                lock (sqlServers) { var sqlInstance = sqlServers[sqlInstanceId]; }
             }
             else
             {
@@ -453,7 +453,7 @@ DBCC SHRINKDATABASE(N'" + escapedName + @"', TRUNCATEONLY)");
             Instance sqlInstance = null;
             if (Configuration.Data.HasPlatform)
             {
-                sqlInstance = sqlServers[sqlInstanceId];
+                lock (sqlServers) sqlInstance = sqlServers[sqlInstanceId];
             }
             else
             {
