@@ -96,6 +96,37 @@ namespace SELDANOR.Common.Tests
         }
 
         [Fact]
+        public void AssemblyHelper_extracts_resource_into_the_callers_temp_folder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "SELDANOR.Common.Tests");
+            var name = "extract-" + Guid.NewGuid().ToString("N") + ".txt";
+            Assert.Equal(folder, AssemblyHelper.GetCurrentAssemblyTemporaryFolderPath());
+            // A mistyped resource name first: the right one must still be extracted afterwards.
+            AssemblyHelper.GetResourceTemporaryLocationFilePath("SELDANOR.Common.Tests.Content.missing.txt", name);
+            var path = AssemblyHelper.GetResourceTemporaryLocationFilePath("SELDANOR.Common.Tests.Content.sample.txt", name);
+            try
+            {
+                Assert.Equal(Path.Combine(folder, name), path);
+                Assert.Equal("Hello from an embedded resource", File.ReadAllText(path).Trim());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void YearHelper_counts_52_or_53_weeks_under_the_four_day_rule()
+        {
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.DateTimeFormat.CalendarWeekRule = CalendarWeekRule.FirstFourDayWeek;
+            culture.DateTimeFormat.FirstDayOfWeek = DayOfWeek.Monday;
+            // The years end on every day of the week; 2015, 2020 and 2026 (ending on a Thursday) have 53 weeks.
+            var years = new[] { 2015, 2018, 2019, 2020, 2021, 2022, 2023, 2024, 2025, 2026 };
+            Assert.Equal(new[] { 53, 52, 52, 53, 52, 52, 52, 52, 52, 53 }, years.Select(y => YearHelper.GetWeeksInYear(y, culture)));
+        }
+
+        [Fact]
         public void Time_helpers_give_week_month_quarter_and_year_bounds()
         {
             var culture = CultureInfo.GetCultureInfo("ro-RO");

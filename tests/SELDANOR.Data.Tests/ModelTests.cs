@@ -26,6 +26,34 @@ namespace SELDANOR.Data.Tests
         }
 
         [Fact]
+        public void AgentRegisteredAgainKeepsTheSameWindowsVersionText()
+        {
+            var ip = "10.1.0." + Unique();
+            var environmentId = Guid.NewGuid();
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+            {
+                var stage = new Deploy.Soldavik.DL.Stage { Id = Guid.NewGuid(), Name = "data", Branch = "main" };
+                db.Stages.Add(stage);
+                db.Environments.Add(new Deploy.Soldavik.DL.Environment { Id = environmentId, Name = "data", StageId = stage.Id });
+                db.SaveChanges();
+            }
+            var os = new Platform.Entities.Hardware.OperatingSystem { Manufacturer = "Microsoft Corporation", Name = "Windows Server 2016", Version = "10.0.14393" };
+            Func<string> stored = () => { using (var db = new Deploy.Soldavik.DL.AdminEntities()) return db.Servers.Single(s => s.IP == ip).WindowsVersion; };
+
+            new Deploy.Soldavik.DL.AgentsRepository("name=AdminEntities").AddEditServerAndAgent(environmentId, "srv", ip, "1.0", os);
+            var created = stored();
+            new Deploy.Soldavik.DL.AgentsRepository("name=AdminEntities").AddEditServerAndAgent(environmentId, "srv", ip, "1.0", os);
+
+            Assert.Equal(created, stored());
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+            {
+                // The deploy master's tests send commands to every active agent of this database.
+                db.Agents.Single(a => a.IP == ip).IsActive = false;
+                db.SaveChanges();
+            }
+        }
+
+        [Fact]
         public void DeployWebListsAddedApplicationWithoutInstallation()
         {
             var repository = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities");

@@ -127,6 +127,30 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
         }
 
         [Fact]
+        public void CreatesAnOfflineInstallPackageOfAVersionWithADatabase()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("offlinedb");
+            var versions = new[] { "1.0.0", "2.0.0" }.Select(el => fixture.Publish(applicationId, new Component { Id = component.Id, Name = component.Name, Type = component.Type, SourceRelativePath = component.SourceRelativePath }, el, new Dictionary<string, string> { { "o.txt", el } })).ToList();
+            // The newer version also brings a database component with a script version.
+            versions[1].Components.Add(new Component { Id = Guid.NewGuid(), Name = "offlinedb-db", Type = ComponentTypes.Database, Versions = new List<ComponentVersion> { new ComponentVersion("2.0.0") } });
+            fixture.SaveCatalogue();
+            var request = Path.Combine(fixture.Folder, "request-db.json");
+            File.WriteAllText(request, Newtonsoft.Json.JsonConvert.SerializeObject(new ClientPackage { ClientId = fixture.ClientId, ApplicationId = applicationId, StageId = fixture.StageId, ApplicationVersionId = versions[0].Id }));
+
+            // The only newer version is taken without asking.
+            var program = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "SELDANOR.Deploy.Soldavik.exe -C -I " + request)
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true
+            });
+            var output = program.StandardOutput.ReadToEnd();
+            Assert.True(program.WaitForExit(120000), output);
+
+            Assert.Contains("Package created: ", output);
+            Assert.Contains(versions[1].Id + ".ipackage", output);
+        }
+
+        [Fact]
         public void ReappliesTheConfigurationOfTheInstalledComponents()
         {
             var applicationId = Guid.NewGuid();
@@ -165,6 +189,33 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             var next = Guid.NewGuid();
             Prepare(next, WebService("next"), Path.Combine(fixture.Folder, "server4"), new Dictionary<string, string> { { "d.txt", "d" } });
             Assert.True(fixture.WaitForResult(Queue(next)).IsSuccess, fixture.Output);
+        }
+
+        [Fact]
+        public void AnInstallWaitsForTheServerItSentTheComponentTo()
+        {
+            var applicationId = Guid.NewGuid();
+            var component = WebService("pair");
+            var installRoot = Path.Combine(fixture.Folder, "server5");
+            Prepare(applicationId, component, installRoot, new Dictionary<string, string> { { "p.txt", "p" } });
+            // A second server of the component, after the first by IP, already holds 1.0.0 and is skipped.
+            var upToDate = Guid.NewGuid();
+            MasterFixture.Sql("INSERT INTO Agents (Id, Name, IP, DateCreated, IsActive, CalraliaVersion) VALUES (@p0, 'e2e-server5', '127.0.0.2', NOW(), 1, '1.0')", upToDate);
+            MasterFixture.Sql("INSERT INTO AgentComponents (Id, AgentId, ComponentId, Version, DeployRelativePath, IsActive, DeployRootPath) VALUES (@p0, @p1, @p2, '1.0.0', 'pair', 1, @p3)", Guid.NewGuid(), upToDate, component.Id, installRoot);
+            try
+            {
+                var installationId = Queue(applicationId);
+                Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
+
+                // The result comes only after the first server has reported its install back.
+                var logs = MasterFixture.Query("SELECT Message FROM InstallationLogs WHERE InstallationId = @p0", installationId).Select(el => (string)el[0]).ToList();
+                Assert.Contains("Component pair version 1.0.0 installed on server e2e-server", logs);
+            }
+            finally
+            {
+                MasterFixture.Sql("UPDATE AgentComponents SET IsActive = 0 WHERE AgentId = @p0", upToDate);
+                MasterFixture.Sql("UPDATE Agents SET IsActive = 0 WHERE Id = @p0", upToDate);
+            }
         }
 
         private static void RecordInstalled(Guid applicationId, Guid installationId, Guid componentId)

@@ -26,7 +26,7 @@ namespace SELDANOR.Deploy.Hubs.Tests
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "hubs-" + Guid.NewGuid().ToString("N"));
         public readonly string BinDir = AppDomain.CurrentDomain.BaseDirectory;
         public readonly Guid ClientId = Guid.NewGuid(), ApplicationId = Guid.NewGuid(), VideoId = Guid.NewGuid();
-        /// <summary>Sorts first: VideoEngine takes the environments in key order and waits 24 h after the first one with a video folder.</summary>
+        /// <summary>Sorts first: VideoEngine takes the environments in key order, and an environment that fails ends that pass (the next is 24 h later).</summary>
         public readonly Guid EnvironmentId = Guid.Parse("00000000" + Guid.NewGuid().ToString().Substring(8));
         public readonly string MasterServiceUrl;
         public readonly HubServer Hubs;

@@ -131,5 +131,15 @@ namespace SELDANOR.Excel.Tests
             Assert.All(rows, r => Assert.Equal(42, r.Duration));
             Assert.All(rows, r => Assert.Null(r.Status));
         }
+
+        [Fact]
+        public void MakeValidExcelSheetName_GivesANameASheetCanBeCreatedWith()
+        {
+            var name = Helper.MakeValidExcelSheetName("Installation logs: HR/Payroll 2024-05-01 [failed]");
+
+            using (var wb = new XSSFWorkbook())
+                Assert.Equal(name, wb.CreateSheet(name).SheetName);
+            Assert.StartsWith("Installation logs_ HR_Payroll", name);
+        }
     }
 }

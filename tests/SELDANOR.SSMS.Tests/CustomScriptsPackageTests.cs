@@ -157,6 +157,17 @@ namespace SELDANOR.SSMS.Tests
         }
 
         [Fact]
+        public void RenameThatCannotWriteKeepsTheOldScript()
+        {
+            // A folder already holds the new name, so the new file cannot be written.
+            Directory.CreateDirectory(Path.Combine(scripts, "Taken.sql"));
+            var saved = true;
+            Assert.NotNull(AnswerModal(() => saved = new FileManager(scripts).SaveContenToFileAs("Who.sql", "Taken.sql", "select 2", true, true), form => form.Close()));
+            Assert.False(saved);
+            Assert.Equal("select user_name()", File.ReadAllText(Path.Combine(scripts, "Who.sql")));
+        }
+
+        [Fact]
         public void FolderIsKeptInTheRegistryAndResetToTheDefault()
         {
             Assert.Equal(scripts, RegistryManager.GetScripsFolderPath(package));

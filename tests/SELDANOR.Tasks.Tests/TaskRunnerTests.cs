@@ -209,6 +209,26 @@ namespace SELDANOR.Tasks.Tests
             Assert.Equal("error: db01 is not reachable", task.Operations[1].Result.Exception.Message);
         }
 
+        [Fact]
+        public void RunPowerShellOutputWithBracesIsNotAFailure()
+        {
+            var script = Path.Combine(dir, "json.ps1");
+            File.WriteAllText(script, "Write-Output '{\"status\":\"ok\"}'\n");
+
+            var task = Run("<Operation Name=\"json\" Type=\"RunPowerShell\"><FilePath>" + script + "</FilePath></Operation>");
+
+            Assert.Null(task.Operations[0].Result.Exception);
+        }
+
+        [Fact]
+        public void ShellWithIgnoreStdErrorThatFailsToStartRestoresTheSharedErrorFlag()
+        {
+            var task = Run("<Operation Name=\"missing\" Type=\"Shell\"><Executable>seldanor-no-such-tool</Executable><IgnoreStdError>true</IgnoreStdError></Operation>");
+
+            Assert.NotNull(task.Operations[0].Result.Exception);
+            Assert.True(SELDANOR.Common.Shell.RaiseExceptionOnOutputError);
+        }
+
         internal static int FreePort()
         {
             var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
