@@ -293,12 +293,12 @@ namespace SELDANOR.Deploy.Soldavik
                         }
                     }
 
-                    if (installedComponent.Type == 4 &&
+                    if (installedComponent.Type == (int)ComponentTypes.Database &&
                         !Configuration.UseOldDatabaseDeploy &&
                         !componentsToInstall.Any(el => el.ComponentId == installedComponent.ComponentId))
                         componentsToInstall.Add(installedComponent);
 
-                    else if (installedComponent.Type != 4 || Configuration.UseOldDatabaseDeploy)
+                    else if (installedComponent.Type != (int)ComponentTypes.Database || Configuration.UseOldDatabaseDeploy)
                         componentsToInstall.Add(installedComponent);
                 }
 
@@ -686,7 +686,7 @@ namespace SELDANOR.Deploy.Soldavik
                 applicationInstallRequest.HasCriticalError = true;
 
             var repository = new InstallationsRepository(this.connectionString);
-            repository.FinishInstallation(applicationInstallRequest, componentsToInstall != null && !componentsToInstall.Any(el => el.Type != 4));
+            repository.FinishInstallation(applicationInstallRequest, componentsToInstall != null && !componentsToInstall.Any(el => el.Type != (int)ComponentTypes.Database));
 
             //To synchronize always to get any wrong data
             if (Configuration.Data.Sync && !this.applicationInstallRequest.IsOffline)

@@ -38,7 +38,7 @@ namespace SELDANOR.Deploy.Soldavik.DL
                 Log.Debug(agentComponent.Component.Name);
                 var setting = DataContext.ComponentSettings.FirstOrDefault(el => el.ComponentId == agentComponent.ComponentId && el.Name == "IgnoreClearCache")?.Value;
                 var ignoreClearCache = DataConverter.ToBoolean(setting, false);
-                if (agentComponent.Component.Type == 2 || agentComponent.Component.Type == 1 || agentComponent.Component.Type == 3)
+                if (agentComponent.Component.Type == (int)Platform.Entities.Deployment.ComponentTypes.WebService || agentComponent.Component.Type == (int)Platform.Entities.Deployment.ComponentTypes.WebApplication || agentComponent.Component.Type == (int)Platform.Entities.Deployment.ComponentTypes.WindowsService)
                 {
                     if (!ignoreClearCache)
                     {

@@ -138,7 +138,7 @@ namespace SELDANOR.Deploy.Web.DAL
         public List<DomainModel.Component> GetActiveDatabaseComponents()
         {
             var components =
-                DataContext.AgentComponents.Include(t => t.Component).Where(el => el.Component.Type == 4 && el.IsActive)
+                DataContext.AgentComponents.Include(t => t.Component).Where(el => el.Component.Type == (int)ComponentTypes.Database && el.IsActive)
                     .Select(
                         el =>
                             new DomainModel.Component

@@ -14,7 +14,7 @@ namespace SELDANOR.Tasks.Ftp
         {
             SftpClient sftp = null;
 
-            var port = 22;
+            var port = Constants.Defaults.SFTP_PORT;
             if (ftpConnection.Host.Contains(":")) // port is define
             {
                 var hostParts = ftpConnection.Host.Split(':');
