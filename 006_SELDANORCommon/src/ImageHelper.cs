@@ -198,11 +198,6 @@ namespace SELDANOR.Common
             // and the caller must dispose it; otherwise this bitmap is disposed and only the new
             // thumbnail is returned.
             var bmpOut = new Bitmap(ms);
-            ImageFormat format = bmpOut.RawFormat;
-
-            int ohei;
-            int owid;
-
             decimal lnRatio;
 
             // Both sides must be strictly smaller, so an image exactly lnWidth wide is still
@@ -245,15 +240,13 @@ namespace SELDANOR.Common
                 newWidth = (int)lnTemp;
             }
 
-            owid = newWidth;
-            ohei = newHeight;
             Bitmap thumbnail = new Bitmap(newWidth, newHeight);
 
             Graphics g = Graphics.FromImage(thumbnail);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             // The white fill comes first, so transparent parts of the source come out white.
             g.FillRectangle(Brushes.White, 0, 0, newWidth, newHeight);
-            g.DrawImage(bmpOut, 0, 0, owid, ohei);
+            g.DrawImage(bmpOut, 0, 0, newWidth, newHeight);
 
             //Free up resources
             g.Dispose();

@@ -180,13 +180,13 @@ namespace SELDANOR.Deploy.Soldavik
                     {
                         // Id lists let the deletion step test membership by id alone, unlike the
                         // full-field comparison used below for downloads.
-                        List<Guid> temp1 = localVideos.Select(o => o.Id).ToList();
-                        List<Guid> temp2 = globalVideos.Select(o => o.Id).ToList();
+                        List<Guid> localVideoIds = localVideos.Select(o => o.Id).ToList();
+                        List<Guid> globalVideoIds = globalVideos.Select(o => o.Id).ToList();
                         
                         //Remove deleted videos
-                        foreach (Guid id in temp1)
+                        foreach (Guid id in localVideoIds)
                         {
-                            if (!temp2.Contains(id))
+                            if (!globalVideoIds.Contains(id))
                             {
                                 localVideoRepository.DeleteVideo(id);
                                 // The id came from localVideos, so FirstOrDefault finds the record

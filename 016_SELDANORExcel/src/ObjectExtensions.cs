@@ -8,18 +8,18 @@ namespace SELDANOR.Excel
     {
         public static Dictionary<int, string> GetCustomAttributes<T>(this System.Type type)
         {
-            PropertyInfo[] xxx = type.GetProperties();
+            PropertyInfo[] properties = type.GetProperties();
             Dictionary<int, string> attributeIndexs = new Dictionary<int, string>();
 
-            if (xxx == null) return attributeIndexs;
+            if (properties == null) return attributeIndexs;
 
-            foreach (PropertyInfo property in xxx)
+            foreach (PropertyInfo property in properties)
             {
                 string propertyname = property.Name;
-                T test = property.GetCustomAttributes(typeof(T), true).Cast<T>().FirstOrDefault();
+                T attribute = property.GetCustomAttributes(typeof(T), true).Cast<T>().FirstOrDefault();
 
-                if (test != null)
-                    attributeIndexs.Add((int)test.GetPropertyValue("ColumnIndex"), propertyname);
+                if (attribute != null)
+                    attributeIndexs.Add((int)attribute.GetPropertyValue("ColumnIndex"), propertyname);
             }
 
             return attributeIndexs;

@@ -97,8 +97,6 @@ namespace SELDANOR.Common
 			if (!Directory.Exists(assemblyTempDirectoryPath))
 				Directory.CreateDirectory(assemblyTempDirectoryPath);
 
-			var foundNames = assembly.GetManifestResourceNames();
-
 			var filePath = Path.Combine(assemblyTempDirectoryPath, fileName);
 
 			// An existing file is reused and not refreshed, so a changed resource is not written
