@@ -223,7 +223,7 @@ namespace SELDANOR.Caching.Caches
 		}
 
 		private void SetDictionaryInHashKey(string key, object value) {
-			dynamic val = (dynamic)value;
+			dynamic val = value;
 			var hashFields = new List<HashEntry>();
 			foreach (var dynKey in val.Keys) {
 				var jsonValue = JsonConvert.SerializeObject(val[dynKey], new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Serialize, PreserveReferencesHandling = PreserveReferencesHandling.Objects, TypeNameHandling = TypeNameHandling.All, TypeNameAssemblyFormatHandling = TypeNameAssemblyFormatHandling.Full });

@@ -137,37 +137,37 @@ namespace SELDANOR.Tasks.Export
                 if (!string.IsNullOrWhiteSpace(PublicKey))
                 {
                     writer.WriteStartElement("PublicKey");
-                    writer.WriteString(this.PublicKey.ToString());
+                    writer.WriteString(this.PublicKey);
                     writer.WriteEndElement();
                 }
                 if (!string.IsNullOrWhiteSpace(PrivateKey))
                 {
                     writer.WriteStartElement("PrivateKey");
-                    writer.WriteString(this.PrivateKey.ToString());
+                    writer.WriteString(this.PrivateKey);
                     writer.WriteEndElement();
                 }
                 if (!string.IsNullOrWhiteSpace(PublicKeyPath))
                 {
                     writer.WriteStartElement("PublicKeyPath");
-                    writer.WriteString(this.PublicKeyPath.ToString());
+                    writer.WriteString(this.PublicKeyPath);
                     writer.WriteEndElement();
                 }
                 if (!string.IsNullOrWhiteSpace(PrivateKeyPath))
                 {
                     writer.WriteStartElement("PrivateKeyPath");
-                    writer.WriteString(this.PrivateKeyPath.ToString());
+                    writer.WriteString(this.PrivateKeyPath);
                     writer.WriteEndElement();
                 }
                 if (!string.IsNullOrWhiteSpace(PrivateKeyId))
                 {
                     writer.WriteStartElement("PrivateKeyId");
-                    writer.WriteString(this.PrivateKeyId.ToString());
+                    writer.WriteString(this.PrivateKeyId);
                     writer.WriteEndElement();
                 }
                 if (!string.IsNullOrWhiteSpace(PrivateKeyPassword))
                 {
                     writer.WriteStartElement("PrivateKeyPassword");
-                    writer.WriteString(this.PrivateKeyPassword.ToString());
+                    writer.WriteString(this.PrivateKeyPassword);
                     writer.WriteEndElement();
                 }
 

@@ -182,7 +182,7 @@ namespace SELDANOR.Common
             {
                 return result;
             }
-            return (float)nullValue;
+            return nullValue;
         }
 
         public static Guid ToGuid(this object data, Guid nullValue)

@@ -216,7 +216,7 @@ namespace SELDANOR.FTP
                     readCount = ftpStream.Read(buffer, 0, BufferSize);
                     if (progress != null)
                     {
-                        double percent = 100d * (double)readTotalCount / (double)totalBytes;
+                        double percent = 100d * readTotalCount / totalBytes;
                         progress(percent);
                     }
                 }
@@ -268,7 +268,7 @@ namespace SELDANOR.FTP
                     fileStream.Write(bytes, 0, readCount);
                     readTotalCount += readCount;
                     readCount = srcFileStream.Read(bytes, 0, BufferSize);
-                    progress?.Invoke(100d * (double)readTotalCount / (double)srcFileStream.Length);
+                    progress?.Invoke(100d * readTotalCount / srcFileStream.Length);
                 }
             }
         }

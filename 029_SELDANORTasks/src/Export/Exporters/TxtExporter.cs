@@ -150,7 +150,7 @@ namespace SELDANOR.Tasks.Export.Exporters
                     }
                     writer.WriteRow(fileLine, true);
                     SendPercentage(rowPercentage);
-                    GetRowPercentage((int)dt.Rows.Count);
+                    GetRowPercentage(dt.Rows.Count);
                 }
             }
         }
