@@ -69,7 +69,7 @@ namespace SELDANOR.Deploy.Soldavik
                 using (var connection = new System.Data.Entity.Core.EntityClient.EntityConnection(Configuration.GetConnectionString(connectionData)))
                 {
                     var sqlConnection = connection.StoreConnection as System.Data.SqlClient.SqlConnection;
-                    // A store other than SQL Server (MariaDB standing in, readme-parts/db.md) has no SQL Server version to check.
+                    // A store other than SQL Server (MariaDB standing in) has no SQL Server version to check.
                     if (sqlConnection == null) return true;
                     sqlConnection.Open();
                     version = sqlConnection.ServerVersion;
