@@ -24,12 +24,11 @@ namespace SELDANOR.Deploy.Soldavik
         private bool isRunning;
         private IHubProxy proxy;
         private HubConnection connection;
-        /// <summary>
-        /// Name of the task currently executing, used to ignore a repeat command for the same task;
-        /// cleared in ProcessCommand's finally.
-        /// </summary>
-        private string runningTask;
         private readonly object runningLock = new object();
+        /// <summary>
+        /// Names of the tasks currently executing, used to ignore a repeat command for the same task;
+        /// each is removed in ProcessCommand's finally.
+        /// </summary>
         private readonly HashSet<string> runningTasks = new HashSet<string>();
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace SELDANOR.Deploy.Soldavik
         {
             if (string.IsNullOrWhiteSpace(taskName))
             {
-                // Thrown before the try, so it is not logged here and leaves runningTask
+                // Thrown before the try, so it is not logged here and leaves runningTasks
                 // untouched.
                 throw new ArgumentNullException("taskName");
             }
@@ -99,7 +98,6 @@ namespace SELDANOR.Deploy.Soldavik
 
             try
             {
-                runningTask = taskName;
                 string appLocation = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 string tasksLocation = Path.GetFullPath(Path.Combine(appLocation, "Content\\tasks"));
                 string taskConfigLocation = Path.GetFullPath(Path.Combine(tasksLocation, taskName + ".xml"));
@@ -133,8 +131,6 @@ namespace SELDANOR.Deploy.Soldavik
                 lock (runningLock)
                 {
                     runningTasks.Remove(taskName);
-                    if (runningTask == taskName)
-                        runningTask = null;
                 }
             }
         }

@@ -82,7 +82,8 @@ namespace SELDANOR.Tasks.Import
                         {
                             throw new SELDANOR.Common.HandledException(Strings.NotDecimalValue);
                         }
-                        int precission = Math.Truncate(Math.Abs(resultDecimal)) == 0 ? 0 : Math.Truncate(Math.Abs(resultDecimal)).ToString().Length;
+                        decimal integerPart = Math.Truncate(Math.Abs(resultDecimal));
+                        int precission = integerPart == 0 ? 0 : integerPart.ToString().Length;
                         byte scale = BitConverter.GetBytes(decimal.GetBits(resultDecimal)[3])[2];
                         if (column.Precision != null)
                         {
