@@ -103,7 +103,7 @@ namespace SELDANOR.Tasks.Export
 
             FtpUploader.Message += CallSendMessageFromAnotherHandler;
 
-            if (export.Encryption != null && export.Encryption.Type == EncryptionType.Pgp)
+            if (export != null && export.Encryption != null && export.Encryption.Type == EncryptionType.Pgp)
             {
                 var fileFullPath = Path.Combine(export.Target.FilePath, export.Target.FileName);
                 string publicKeyPath = null, privateKeyPath = null;
@@ -122,10 +122,14 @@ namespace SELDANOR.Tasks.Export
                 var privateKeyId = long.Parse(export.Encryption.PrivateKeyId, System.Globalization.NumberStyles.HexNumber);
                 new PGP().SignAndEncryptFile(fileFullPath, privateKeyPath, privateKeyId, export.Encryption.PrivateKeyPassword, publicKeyPath, fileFullPath);
             }
+            if (archiveOption != null && archiveOption.ShouldArchive)
+            {
+                Archiver.CreateArchive(RequestStoredProcedure.Output.FolderPath, archiveOption.ArchiveOutputFile, null, '*' + RequestStoredProcedure.Output.FileName, archiveOption.UsePassword, archiveOption.Password);
+            }
 
             if (RequestStoredProcedure.Ftp != null && RequestStoredProcedure.Ftp.Upload)
             {
-                if(archiveOption.ShouldArchive)
+                if(archiveOption != null && archiveOption.ShouldArchive)
                 {
                     FtpUploader.UploadToFtp(RequestStoredProcedure.Ftp, archiveOption.ArchiveOutputFile, verbose);
                 }
@@ -533,7 +537,7 @@ namespace SELDANOR.Tasks.Export
                     exporter.ReadRow(reader);
                 }
 
-                if (archiveOption.ShouldArchive)
+                if (archiveOption != null && archiveOption.ShouldArchive)
                 {
                     var archiveOutputFile = Path.Combine(RequestStoredProcedure.Output.FolderPath, archiveOption.ArchiveOutputFile);
                     Archiver.CreateArchive(RequestStoredProcedure.Output.FolderPath, archiveOutputFile, null, '*' + RequestStoredProcedure.Output.FileName, archiveOption.UsePassword, archiveOption.Password);

@@ -108,8 +108,7 @@ namespace SELDANOR.Tasks.Export
                             {
                                 Dictionary<string, string> tempDictionary = new Dictionary<string, string>(elements);
                                 tempDictionary.Add("INDEX", index.ToString());
-                                string recordExpression = recordNode.InnerText.SolveExpression(tempDictionary, true);
-                                string[] recordColumns = recordExpression.Split(',');
+                                string[] recordColumns = Array.ConvertAll(recordNode.InnerText.Split(','), recordColumn => recordColumn.SolveExpression(tempDictionary, true));
                                 List<XmlNode> recordsContent = CreateRecordNodes(resultTemplate, reader, elements, recordColumns);
                                 foreach (XmlNode item in recordsContent)
                                 {
