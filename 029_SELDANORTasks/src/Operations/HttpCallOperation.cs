@@ -72,7 +72,7 @@ namespace SELDANOR.Tasks.Operations
                 }
                 else  //If calling Web Service using Json
                 {
-                    PostToService(uri).Wait();
+                    operationResult.Result = PostToService(uri).Result;
                 }
             }
 
@@ -129,9 +129,9 @@ namespace SELDANOR.Tasks.Operations
                 {
                     throw new Exception("Post to service failed: "+response.ReasonPhrase);
                 }
-            }
 
-            return string.Empty;
+                return await response.Content.ReadAsStringAsync();
+            }
         }
 
         public override void ReadConfiguration()
