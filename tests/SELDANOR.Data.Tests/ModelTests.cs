@@ -54,6 +54,18 @@ namespace SELDANOR.Data.Tests
         }
 
         [Fact]
+        public void InstallationWithCriticalAndNonCriticalErrorsIsStoredAsFailed()
+        {
+            var repository = new Deploy.Soldavik.DL.InstallationsRepository("name=AdminEntities");
+            var id = repository.EnqueueInstallation(Guid.NewGuid(), 1, "1.0");
+
+            repository.FinishInstallation(new Platform.Entities.Deployment.Requests.InstallRequest { InstallationId = id, HasCriticalError = true, HasNonCriticalError = true }, true);
+
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+                Assert.Equal((int)Platform.Entities.Deployment.InstallationStatus.Failed, db.Installations.Single(i => i.Id == id).Status);
+        }
+
+        [Fact]
         public void DeployWebListsAddedApplicationWithoutInstallation()
         {
             var repository = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities");
