@@ -97,7 +97,7 @@ namespace SELDANOR.Deploy.Web.BL.Verification
                     Password = connection.Password,
                     Username = connection.Username
                 },
-                Type = (ProfileSettingType)setting.Type,
+                Type = (ProfileSettingType)setting.Type.GetValueOrDefault(),
             };
             var messages = new List<VerificationMessage>();
             UsingServiceClient.Do<DeployMasterServiceClient>(new DeployMasterServiceClient(), client =>
