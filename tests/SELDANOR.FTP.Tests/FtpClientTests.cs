@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using SELDANOR.FTP;
 using Xunit;
 
@@ -44,6 +45,36 @@ public class FtpClientTests
 
         client.DeleteFiles(dir, "txt", new[] { "keep.txt" }.ToList());
         Assert.Equal(new[] { "keep.txt" }, client.Listfiles(dir).Select(f => f.Name));
+    }
+
+    [Fact]
+    public void FtpExactNameDownloadsThatFileNotALongerOne()
+    {
+        var client = new FTPClient(Ftp, "seldanorftp", "seldanor");
+        var dir = "rt/" + Guid.NewGuid().ToString("N");
+        client.CreateDirectory(dir);
+        client.UploadFile(LocalFile("data.csv", "exact"), dir);
+        client.UploadFile(LocalFile("data.csv.old", "other"), dir);
+
+        var downloaded = client.DownloadFile(dir + "/data.csv", Path.GetDirectoryName(LocalFile("x", "")));
+        Assert.Equal("exact", File.ReadAllText(downloaded));
+    }
+
+    [Fact]
+    public void FtpWithoutCertificateCheckLeavesOtherConnectionsValidated()
+    {
+        new FTPClient(new FtpConnectionInfo(Ftp, "seldanorftp", "seldanor", enableSSL: true) { ValidateCertificate = false });
+        try
+        {
+            var check = ServicePointManager.ServerCertificateValidationCallback;
+            Assert.True(check(WebRequest.Create(Ftp + "/any.txt"), null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.True(check("127.0.0.1", null, null, SslPolicyErrors.RemoteCertificateChainErrors)); // Mono passes the host name
+            Assert.False(check(WebRequest.Create("https://other.example/"), null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+        }
+        finally
+        {
+            ServicePointManager.ServerCertificateValidationCallback = null;
+        }
     }
 
     [Fact]

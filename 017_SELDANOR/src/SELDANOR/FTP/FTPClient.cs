@@ -33,6 +33,7 @@ namespace SELDANOR.FTP
         private FtpConnectionInfo connectionInfo;
 
         private DateTime Now = DateTime.Now;
+        private static readonly HashSet<string> hostsWithoutCertificateCheck = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public FtpConnectionInfo ConnectionInfo
         {
@@ -43,10 +44,16 @@ namespace SELDANOR.FTP
                 networkCredentials = new NetworkCredential(connectionInfo.Username, connectionInfo.Password);
                 if (connectionInfo.ValidateCertificate == false)
                 {
+                    // only FTP connections to such hosts skip the check (.NET Framework passes the FtpWebRequest, Mono the host name); other connections are validated as usual
+                    lock (hostsWithoutCertificateCheck) hostsWithoutCertificateCheck.Add(new Uri(connectionInfo.Host).Host);
                     ServicePointManager
                     .ServerCertificateValidationCallback =
                     new RemoteCertificateValidationCallback(
-                        delegate { return true; }
+                        delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+                        {
+                            lock (hostsWithoutCertificateCheck)
+                                return errors == SslPolicyErrors.None || hostsWithoutCertificateCheck.Contains((sender as FtpWebRequest)?.RequestUri.Host ?? sender as string);
+                        }
                     );
                 }
             }
@@ -174,7 +181,7 @@ namespace SELDANOR.FTP
             }
 
 
-            Regex regex = new Regex("^" + fileName.ToLower().Replace("*", ".*"));
+            Regex regex = new Regex("^" + Regex.Escape(fileName.ToLower()).Replace(@"\*", ".*") + "$");
             List<string> matchingFiles = new List<string>();
             foreach (string fileItem in fileList)
             {
