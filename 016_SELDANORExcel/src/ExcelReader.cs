@@ -69,8 +69,9 @@ namespace SELDANOR.Excel
                         {
                             rows.Add(JsonConvert.DeserializeObject<T>(jsonObject.ToString()));
                         }
-                        catch (Exception)
+                        catch (Exception) when (Array.TrueForAll(rowItems, item => item == null || item.EndsWith(": null")))
                         {
+                            // Only a blank row is skipped; a row whose values do not fit T throws.
                         }
                     }
                 }

@@ -133,6 +133,21 @@ namespace SELDANOR.Excel.Tests
         }
 
         [Fact]
+        public void ReadFile_ThrowsOnARowThatDoesNotFitTheType()
+        {
+            var path = TempFile(".xlsx");
+            using (var wb = new XSSFWorkbook())
+            {
+                var row = wb.CreateSheet("A").CreateRow(1);
+                row.CreateCell(0).SetCellValue("Service");
+                row.CreateCell(1).SetCellValue("12 s");
+                using (var fs = File.Create(path)) wb.Write(fs);
+            }
+
+            Assert.ThrowsAny<Newtonsoft.Json.JsonException>(() => new ExcelReader(new MemoryStream()).ReadFile<LogRow>(path, 1).ToList());
+        }
+
+        [Fact]
         public void MakeValidExcelSheetName_GivesANameASheetCanBeCreatedWith()
         {
             var name = Helper.MakeValidExcelSheetName("Installation logs: HR/Payroll 2024-05-01 [failed]");
