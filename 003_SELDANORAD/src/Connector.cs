@@ -302,7 +302,7 @@ namespace SELDANOR.AD
 
             using (DirectorySearcher ds = new DirectorySearcher(domain))
             {
-                ds.Filter = "(&(objectClass=user))";
+                ds.Filter = "(&(objectClass=user)(!(objectClass=computer)))";
 
                 if (propertiesToLoad != null && propertiesToLoad.Any())
                 {
@@ -359,7 +359,7 @@ namespace SELDANOR.AD
                     switch (objectClass)
                     {
                         case ObjectClass.User:
-                            objSearcher.Filter = "(&(objectClass=user)(|(cn=" + escapedName + ")(sAMAccountName=" + escapedName + ")))";
+                            objSearcher.Filter = "(&(objectClass=user)(!(objectClass=computer))(|(cn=" + escapedName + ")(sAMAccountName=" + escapedName + ")))";
                             break;
                         case ObjectClass.Group:
                             objSearcher.Filter = "(&(objectClass=group)(|(cn=" + escapedName + ")(distinguishedName=" + escapedName + ")))";

@@ -21,6 +21,13 @@ public class ConnectorTests
     }
 
     [Fact]
+    public void LeavesOutComputerAccounts()
+    {
+        Assert.DoesNotContain(Admin().GetUsers(), u => u.SamAccountName == "ws01$");
+        Assert.Null(Admin().GetUserEntry("ws01"));
+    }
+
+    [Fact]
     public void UnknownUserThrowsKeyNotFoundWithTheResourceText()
     {
         var ex = Assert.Throws<KeyNotFoundException>(() => Admin().GetUserAttributes("nobody", new List<string> { "mail" }));
