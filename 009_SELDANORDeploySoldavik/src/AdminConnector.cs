@@ -61,7 +61,7 @@ namespace SELDANOR.Deploy.Soldavik
                 databaseList = new List<CompanyDatabase>();
             }
 
-            foreach (var db in databases)
+            foreach (var db in databases ?? new List<CompanyDatabase>())
             {
                 if (!databaseList.Any(el => el.Instance == db.Instance && el.Database == db.Database))
                 {
@@ -103,7 +103,7 @@ namespace SELDANOR.Deploy.Soldavik
                 databaseList = new List<CompanyDatabase>();
             }
 
-            foreach (var db in databases)
+            foreach (var db in databases ?? new List<CompanyDatabase>())
             {
                 if (!databaseList.Any(el => el.Instance == db.Instance && el.Database == db.Database))
                 {
