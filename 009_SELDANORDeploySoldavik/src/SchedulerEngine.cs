@@ -76,7 +76,16 @@ namespace SELDANOR.Deploy.Soldavik
                     // Runs at once on start and then after each wait; the Join on the current
                     // thread that follows can never see that thread end, so it simply blocks for
                     // the full discovery interval.
-                    DiscoverScheduledTasks();
+                    try
+                    {
+                        DiscoverScheduledTasks();
+                    }
+                    catch (Exception ex)
+                    {
+                        // A pass that fails before its per-environment try (e.g. the admin database
+                        // briefly unreachable) is logged; the next pass runs after the wait.
+                        Log.Error(ex);
+                    }
 
                     //wait until next discover time
                     Thread.CurrentThread.Join(this.discoverWaitMinutes);
@@ -101,11 +110,11 @@ namespace SELDANOR.Deploy.Soldavik
                             //get scheduled date for corresponding request
                             var scheduledInstallation = installRequests[installRequest];
 
-                            // A request is due when the current time lies within 10 seconds either
-                            // side of its scheduled date, a 20-second window that the 10-second
-                            // polling normally hits once; e.g. scheduled for 14:00:00 and checked
-                            // at 13:59:55 gives 5 seconds, so it starts.
-                            if (Math.Abs(DateTime.Now.Subtract(scheduledInstallation.ScheduledDate).TotalSeconds) <= 10)
+                            // A request is due from 10 seconds before its scheduled date on; e.g.
+                            // scheduled for 14:00:00 and checked at 13:59:55 gives -5 seconds, so it
+                            // starts. A poll that comes later than 10 seconds after the date (slow
+                            // scan holding the lock) still starts it instead of leaving it behind.
+                            if (DateTime.Now.Subtract(scheduledInstallation.ScheduledDate).TotalSeconds >= -10)
                             {
                                 //start the installation updates at certain time
                                 this.StartInstallation(installRequest, scheduledInstallation);
@@ -148,8 +157,10 @@ namespace SELDANOR.Deploy.Soldavik
                 //set installation expired
                 InstallationsRepository repo = new InstallationsRepository(Configuration.GetConnectionString(installRequest.ConnectionData));
                 // The catch opens its own repository because the one in the try may never have
-                // been created.
-                repo.SetScheduledInstallationExpired(scheduledInstallation.Id);
+                // been created. If the environment database cannot be reached either, the error is
+                // logged, so the loop that starts due installations goes on.
+                try { repo.SetScheduledInstallationExpired(scheduledInstallation.Id); }
+                catch (Exception expiredEx) { Log.Error(expiredEx); }
             }
         }
 
