@@ -1295,13 +1295,16 @@ namespace SELDANOR.Deploy.Soldavik
                 // If a step after enqueueing throws, the id already assigned is still returned, so
                 // the caller can look up the installation's status.
                 Log.Error(ex);
-                currentInstallRequest = null;
-                if (packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
+                // Only an update this call registered is undone: a call refused (or failed) before that leaves the
+                // running install and the other update's entry alone.
+                var registered = TMUpdates.TryGetValue(databaseUpdateKey, out var registeredId) && registeredId == installRequestId;
+                if (registered) { currentInstallRequest = null; }
+                if (registered && packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
 
                 // Delete created company
                 new CompaniesRepository(connectionString).DeleteCompany(connectionData, createdCompanyId);
 
-                TMUpdates.Remove(databaseUpdateKey);
+                if (registered) { TMUpdates.Remove(databaseUpdateKey); }
             }
 
             // Returns the id of the enqueued installation, or Guid.Empty if the update was not

@@ -218,6 +218,30 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             }
         }
 
+        [Fact]
+        public void ARefusedTMUpdateLeavesTheRunningInstallAlone()
+        {
+            // An install of the platform application: while it runs, a TM update of its environment is refused.
+            var applicationId = SELDANOR.Deploy.Soldavik.Constants.HRPPlatformApplicationId;
+            Prepare(applicationId, WebService("platform"), Path.Combine(fixture.Folder, "server6"), new Dictionary<string, string> { { "h.txt", "h" } });
+            var installationId = Queue(applicationId);
+            try
+            {
+                for (var i = 0; i < 300 && !MasterFixture.Query("SELECT Id FROM InstallationLogs WHERE InstallationId = @p0", installationId).Any(); i++)
+                    Thread.Sleep(100);
+                var refused = new WebClient().DownloadString("http://127.0.0.1:" + (MasterFixture.PortBase + 3) + "/services/SELDANOR.Deploy.Soldavik.Services.DeployMasterRestService/StartTMUpdate?environmentId="
+                    + fixture.EnvironmentId + "&databaseName=tm&instanceId=" + Guid.Empty);
+
+                Assert.Contains(Guid.Empty.ToString(), refused);
+                Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
+            }
+            finally
+            {
+                // Later database jobs read the platform's last installation: this one leaves the platform's history.
+                MasterFixture.Sql("UPDATE Installations SET ApplicationId = @p0 WHERE Id = @p1", Guid.NewGuid(), installationId);
+            }
+        }
+
         private static void RecordInstalled(Guid applicationId, Guid installationId, Guid componentId)
         {
             // The application as the environment records it once installed.
