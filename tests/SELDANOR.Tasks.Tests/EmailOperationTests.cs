@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using SELDANOR.Data;
@@ -76,36 +75,6 @@ namespace SELDANOR.Tasks.Tests
             Assert.Matches(@"smoke\s+- Failed\s+http://127\.0\.0\.1/TestResults/[0-9a-f-]{36}", body);
             Assert.Contains("build", body);
             Assert.Contains("Succesfully built solution.", body);
-        }
-
-        [Fact]
-        public void EmailReportsTheReplyOfAJsonServiceCall()
-        {
-            var httpPort = TaskRunnerTests.FreePort();
-            using (var listener = new HttpListener())
-            {
-                listener.Prefixes.Add("http://127.0.0.1:" + httpPort + "/");
-                listener.Start();
-                var server = new Thread(() =>
-                {
-                    var context = listener.GetContext();
-                    var body = System.Text.Encoding.UTF8.GetBytes("service reply " + context.Request.HttpMethod);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                });
-                server.Start();
-                var xml = "<Task><Parameters/><Operations>" +
-                    "<Operation Name=\"call\" Type=\"HttpCall\"><HttpCall Method=\"Post\"><Url>http://127.0.0.1:" + httpPort + "/orders</Url>" +
-                    "<IsServiceCall>true</IsServiceCall><Parameters><Parameter Name=\"id\">42</Parameter></Parameters></HttpCall></Operation>" +
-                    "<Operation Name=\"mail\" Type=\"Email\"><Sources><Source>call</Source></Sources><Settings><SendEmail>true</SendEmail>" +
-                    "<From>tasks@seldanor.test</From><To>ops@seldanor.test</To><Host>127.0.0.1</Host><Port>" + port + "</Port>" +
-                    "<Subject>Orders</Subject><Username>tasks</Username><Password>secret</Password></Settings></Operation>" +
-                    "</Operations></Task>";
-
-                var mail = RunAndReceive(xml);
-                server.Join(5000);
-                Assert.Contains("service reply POST", mail);
-            }
         }
 
         private string RunAndReceive(string xml)

@@ -143,14 +143,7 @@ namespace SELDANOR.Tasks.Tests
             {
                 listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 listener.Start();
-                var server = new Thread(() =>
-                {
-                    var context = listener.GetContext();
-                    var body = System.Text.Encoding.UTF8.GetBytes("pong " + context.Request.QueryString["name"]);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                });
-                server.Start();
+                var server = AnswerOnce(listener, request => "pong " + request.QueryString["name"]);
 
                 var task = Run("<Operation Name=\"call\" Type=\"HttpCall\"><HttpCall Method=\"Get\"><Url>http://127.0.0.1:" + port + "/ping</Url>" +
                     "<Parameters><Parameter Name=\"name\">[Who]</Parameter></Parameters></HttpCall>" +
@@ -162,6 +155,37 @@ namespace SELDANOR.Tasks.Tests
                 Assert.Equal("pong tasks", operation.Result.Report.Content);
                 Assert.Equal(RunOperation.Status.SUCCEEDED, operation.Assert.Status);
             }
+        }
+
+        [Fact]
+        public void HttpCallToAJsonServiceByPostKeepsTheReply()
+        {
+            var port = FreePort();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                var server = AnswerOnce(listener, request => "service reply " + request.HttpMethod);
+
+                var task = Run("<Operation Name=\"call\" Type=\"HttpCall\"><HttpCall Method=\"Post\"><Url>http://127.0.0.1:" + port + "/orders</Url>" +
+                    "<IsServiceCall>true</IsServiceCall><Parameters><Parameter Name=\"id\">42</Parameter></Parameters></HttpCall></Operation>");
+                server.Join(5000);
+
+                Assert.Equal("service reply POST", task.Operations[0].Result.Report.Content);
+            }
+        }
+
+        private static Thread AnswerOnce(HttpListener listener, Func<HttpListenerRequest, string> reply)
+        {
+            var server = new Thread(() =>
+            {
+                var context = listener.GetContext();
+                var body = System.Text.Encoding.UTF8.GetBytes(reply(context.Request));
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            server.Start();
+            return server;
         }
 
         [Fact]
