@@ -1298,8 +1298,11 @@ namespace SELDANOR.Deploy.Soldavik
                 // Only an update this call registered is undone: a call refused (or failed) before that leaves the
                 // running install and the other update's entry alone.
                 var registered = TMUpdates.TryGetValue(databaseUpdateKey, out var registeredId) && registeredId == installRequestId;
-                if (registered) { currentInstallRequest = null; }
-                if (registered && packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
+                if (registered)
+                {
+                    currentInstallRequest = null;
+                    if (packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
+                }
 
                 // Delete created company
                 new CompaniesRepository(connectionString).DeleteCompany(connectionData, createdCompanyId);
