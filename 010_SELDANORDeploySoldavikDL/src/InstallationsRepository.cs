@@ -188,7 +188,10 @@ namespace SELDANOR.Deploy.Soldavik.DL
             InstallationComponent installationComponent = agentComponentInstallation.InstallationComponent;
             AgentComponent agentComponent = DataContext.AgentComponents.FirstOrDefault(el => el.AgentId == agentComponentInstallation.AgentId && el.ComponentId == installationComponent.ComponentId);
 
-            agentComponent.Version = success ? installationComponent.Version : null;
+            if (agentComponent != null)
+            {
+                agentComponent.Version = success ? installationComponent.Version : null;
+            }
             DataContext.SaveChanges();
         }
         /// <summary>

@@ -35,7 +35,7 @@ namespace SELDANOR.Deploy.Web.DAL
         public Guid AddApplication(InstalledApplication application)
         {
             InstalledApplication app = null;
-            if (application.Id != Guid.Empty)
+            if (application.ApplicationId != Guid.Empty)
             {
                 app = DataContext.InstalledApplications.FirstOrDefault(el => el.ApplicationId == application.ApplicationId);
             }

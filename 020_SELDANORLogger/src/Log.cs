@@ -794,9 +794,9 @@ namespace SELDANOR.Logger
                             break;
                         case SerializationTypes.Xml:
                             {
-                                // Keys must be valid XML names, or XElement throws.
+                                // Keys that are no valid XML names are encoded (a space becomes _x0020_).
                                 serializedData = new XElement(DataRootElementName.IsNullOrWhiteSpace() ? dataPropertyName : DataRootElementName,
-                                    Data.Select(x => new XElement(x.Key, x.Value))).ToString();
+                                    Data.Select(x => new XElement(System.Xml.XmlConvert.EncodeLocalName(x.Key), x.Value))).ToString();
                             }
                             break;
                     }

@@ -79,6 +79,22 @@ namespace SELDANOR.Common.Tests
         }
 
         [Fact]
+        public void Log_data_property_takes_a_key_that_is_no_xml_name()
+        {
+            Log.InitializeDataProperty("data");
+            try
+            {
+                Log.SetDataProperty("build number", "7");
+                Assert.Contains("<build_x0020_number>7</build_x0020_number>", (string)log4net.LogicalThreadContext.Properties["data"]);
+            }
+            finally
+            {
+                Log.ClearDataProperties();
+                Log.InitializeDataProperty(null);
+            }
+        }
+
+        [Fact]
         public void Log_type_aliases_keep_original_names()
         {
             // Names cross WCF/SignalR and PackageDownloader maps them to InstallLogTypes by name.

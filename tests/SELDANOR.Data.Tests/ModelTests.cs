@@ -66,6 +66,32 @@ namespace SELDANOR.Data.Tests
         }
 
         [Fact]
+        public void AgentComponentInstallationFinishesOnAnAgentWithoutTheComponent()
+        {
+            var repository = new Deploy.Soldavik.DL.InstallationsRepository("name=AdminEntities");
+            var installationId = repository.EnqueueInstallation(Guid.NewGuid(), 1, "1.0");
+            var agentId = Guid.NewGuid();
+            var componentId = Guid.NewGuid();
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+            {
+                db.Components.Add(new Deploy.Soldavik.DL.Component { Id = componentId, Name = "c" + Unique(), IsActive = true });
+                db.Agents.Add(new Deploy.Soldavik.DL.Agent { Id = agentId, DateCreated = DateTime.Now });
+                db.InstallationComponents.Add(new Deploy.Soldavik.DL.InstallationComponent { Id = Guid.NewGuid(), InstallationId = installationId, ComponentId = componentId, Version = "1.0" });
+                db.SaveChanges();
+            }
+            var id = repository.StartAgentComponentInstallation(installationId, agentId, componentId, "1.0");
+
+            new Deploy.Soldavik.DL.InstallationsRepository("name=AdminEntities").FinishAgentComponentInstallation(id, true);
+
+            using (var db = new Deploy.Soldavik.DL.AdminEntities())
+            {
+                var finished = db.AgentInstallationComponents.Single(a => a.Id == id);
+                Assert.True(finished.Success);
+                Assert.NotNull(finished.EndDate);
+            }
+        }
+
+        [Fact]
         public void DeployWebListsAddedApplicationWithoutInstallation()
         {
             var repository = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities");
@@ -75,6 +101,10 @@ namespace SELDANOR.Data.Tests
             var listed = new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities").GetInstalledApplications().Single(a => a.InstalledApplicationId == id);
             Assert.Equal(applicationId, listed.Id);
             Assert.Null(listed.VersionName);
+
+            // Added again under its application id: the row is renamed, not repeated.
+            Assert.Equal(id, repository.AddApplication(new Deploy.Web.DAL.InstalledApplication { ApplicationId = applicationId, Name = "renamed" }));
+            Assert.Equal("renamed", new Deploy.Web.DAL.ApplicationsRepository("name=WebAdminEntities").GetInstalledApplications().Single(a => a.Id == applicationId).Name);
         }
 
         [Fact]

@@ -115,7 +115,7 @@ namespace SELDANOR.FTP
                 SetWorkingDirectory();
 
                 string fileName = (new FileInfo(filePath)).Name;
-                string filePathPlusName = Path.Combine(relativePath ?? string.Empty, fileName);
+                string filePathPlusName = Path.Combine(relativePath ?? string.Empty, fileName).Replace('\\', '/');
 
                 using (StreamReader reader = new StreamReader(filePath))
                 {
@@ -261,7 +261,7 @@ namespace SELDANOR.FTP
             try
             {
                 this.Connect();
-                var filePath = Path.Combine(relativePath.IsNullOrWhiteSpace() ? string.Empty : relativePath, path);
+                var filePath = Path.Combine(relativePath.IsNullOrWhiteSpace() ? string.Empty : relativePath, path).Replace('\\', '/');
                 return this.client.Exists(filePath);
             }
             catch (Exception)
