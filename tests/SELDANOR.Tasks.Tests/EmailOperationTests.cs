@@ -77,7 +77,35 @@ namespace SELDANOR.Tasks.Tests
             Assert.Contains("Succesfully built solution.", body);
         }
 
-        private string RunAndReceive(string xml)
+        [Fact]
+        public void EmailsOnFailureGoToTheirOwnErrorRecipients()
+        {
+            var script = Path.Combine(dir, "fail.sh");
+            File.WriteAllText(script, "#!/bin/sh\nexit 3\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            var settings = "<From>tasks@seldanor.test</From><Host>127.0.0.1</Host><Port>" + port + "</Port><Username>tasks</Username><Password>secret</Password>";
+            var xml = "<Task><Parameters/><Operations>" +
+                "<Operation Name=\"smoke\" Type=\"Shell\"><Executable>" + script + "</Executable></Operation>" +
+                "<Operation Name=\"lint\" Type=\"Shell\"><Executable>" + script + "</Executable></Operation>" +
+                "<Operation Name=\"mailSmoke\" Type=\"Email\"><Sources><Source>smoke</Source></Sources><Settings><SendEmail>true</SendEmail>" + settings +
+                "<ToSuccess>ok@seldanor.test</ToSuccess><ToError>err@seldanor.test</ToError><WhenErrors>lead@seldanor.test</WhenErrors><Subject>Smoke run</Subject></Settings></Operation>" +
+                "<Operation Name=\"mailLint\" Type=\"Email\"><Sources><Source>lint</Source></Sources><Settings><SendEmail>true</SendEmail>" + settings +
+                "<WhenErrors>oncall@seldanor.test</WhenErrors><Subject>Lint run</Subject></Settings></Operation>" +
+                "</Operations></Task>";
+
+            var mails = RunAndReceive(xml, 2).Split('\0');
+            var smoke = mails.Single(m => m.Contains("Subject: Smoke run"));
+            var lint = mails.Single(m => m.Contains("Subject: Lint run"));
+            Assert.Contains("To: err@seldanor.test, lead@seldanor.test", smoke);
+            Assert.DoesNotContain("ok@seldanor.test", smoke);
+            Assert.Contains("Operatia smoke", smoke);
+            Assert.DoesNotContain("Operatia lint", smoke);
+            Assert.Contains("To: oncall@seldanor.test", lint);
+            Assert.Contains("Operatia lint", lint);
+            Assert.DoesNotContain("Operatia smoke", lint);
+        }
+
+        private string RunAndReceive(string xml, int count = 1)
         {
             var runner = new TaskRunner();
             var task = runner.Run(runner.GetTask(xml, new ConnectionData()));
@@ -85,12 +113,13 @@ namespace SELDANOR.Tasks.Tests
             Assert.Null(task.Operations.Last().Result.Exception);
             var newMail = Path.Combine(dir, "mail", "new");
             string[] mails = new string[0];
-            for (int i = 0; i < 50 && mails.Length == 0; i++)
+            for (int i = 0; i < 50 && mails.Length < count; i++)
             {
                 if (Directory.Exists(newMail)) mails = Directory.GetFiles(newMail);
-                if (mails.Length == 0) Thread.Sleep(100);
+                if (mails.Length < count) Thread.Sleep(100);
             }
-            return File.ReadAllText(mails.Single());
+            Assert.Equal(count, mails.Length);
+            return string.Join("\0", mails.Select(File.ReadAllText));
         }
     }
 }

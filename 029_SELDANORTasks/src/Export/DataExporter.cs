@@ -228,7 +228,7 @@ namespace SELDANOR.Tasks.Export
 
                 if(token == null)
                 {
-                    SendMessage("Nu s-a putut genera consumerToken-ul pentru apelul PM.API", LogType.Error);
+                    throw new HandledException("Nu s-a putut genera consumerToken-ul pentru apelul PM.API");
                 }
 
                 FillPmApiViewParameters(parameters);
@@ -247,7 +247,7 @@ namespace SELDANOR.Tasks.Export
             {
                 if (!string.IsNullOrEmpty(viewParam.Name))
                 {
-                    foreach (var param in parameters)
+                    foreach (var param in parameters ?? new Dictionary<string, SqlParameter>())
                     {
                         if (param.Key == viewParam.Name)
                         {

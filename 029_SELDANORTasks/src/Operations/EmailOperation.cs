@@ -45,6 +45,11 @@ namespace SELDANOR.Tasks.Operations
         private string ToError;
 
         /// <summary>
+        /// Determines whether the To address was taken from ToSuccess (swapped for ToError on failure).
+        /// </summary>
+        private bool ToFromSuccess;
+
+        /// <summary>
         /// Determines whether to send all the emails.
         /// </summary>
         private bool SendAll = true;
@@ -183,9 +188,9 @@ namespace SELDANOR.Tasks.Operations
                                     {
                                         foreach (string email in this.Email.WhenErrors)
                                         {
-                                            if (!String.IsNullOrWhiteSpace(email) && !this.Email.Smtp.To.Contains(email))
+                                            if (!String.IsNullOrWhiteSpace(email) && !(this.Email.Smtp.To ?? string.Empty).Contains(email))
                                             {
-                                                this.Email.Smtp.To += "," + email;
+                                                this.Email.Smtp.To = string.IsNullOrWhiteSpace(this.Email.Smtp.To) ? email : this.Email.Smtp.To + "," + email;
                                             }
                                         }
                                     }
@@ -289,6 +294,8 @@ namespace SELDANOR.Tasks.Operations
                     if (!string.IsNullOrWhiteSpace(emailContent) && this.Assert == null)
                     {
                         bool isFailed = emailContent.ToLower().Contains("failed");
+                        if (isFailed && this.ToFromSuccess && !string.IsNullOrWhiteSpace(this.ToError))
+                            this.Email.Smtp.To = this.ToError + this.Email.Smtp.To.Substring(this.ToSucess.Length);
 
                         if (isFailed && !string.IsNullOrWhiteSpace(this.ToError) || (!isFailed && !string.IsNullOrWhiteSpace(this.ToSucess)) || (this.SendAll == true))
                         {
@@ -318,6 +325,8 @@ namespace SELDANOR.Tasks.Operations
                         string content = template(operations);
 
                         bool isFailed = operations.Any(el => el.Result.Exception != null || (el.Result.Report != null && el.Result.Report.IsError));
+                        if (isFailed && this.ToFromSuccess && !string.IsNullOrWhiteSpace(this.ToError))
+                            this.Email.Smtp.To = this.ToError + this.Email.Smtp.To.Substring(this.ToSucess.Length);
 
                         if (isFailed && !string.IsNullOrWhiteSpace(this.ToError) || (!isFailed && !string.IsNullOrWhiteSpace(this.ToSucess)) || (this.SendAll == true))
                         {
@@ -695,6 +704,7 @@ namespace SELDANOR.Tasks.Operations
             if (xmlToSuccess != null)
             {
                 this.ToSucess = xmlToSuccess.InnerText;
+                this.ToFromSuccess = String.IsNullOrWhiteSpace(this.Email.Smtp.To) && !String.IsNullOrWhiteSpace(this.ToSucess);
                 if(String.IsNullOrWhiteSpace(this.Email.Smtp.To))
                     this.Email.Smtp.To = this.ToSucess;
                 this.SendAll = false;
