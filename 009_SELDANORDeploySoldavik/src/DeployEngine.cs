@@ -91,9 +91,10 @@ namespace SELDANOR.Deploy.Soldavik
         /// </summary>
         private ApplyConfigurationRequest currentConfigurationInstallRequest;
         /// <summary>
-        /// Number of InstallConfig calls sent to agents and not yet confirmed. ReapplyConfiguration
-        /// increments it and FinishReapplyConfiguration decrements it, and reaching zero ends the
-        /// reapply.
+        /// Number of InstallConfig calls sent to agents and not yet confirmed, plus one that the
+        /// reapply's loop holds while it contacts agents. ReapplyConfiguration increments it and
+        /// FinishReapplyConfiguration decrements it, both through Interlocked, and reaching zero
+        /// ends the reapply.
         /// </summary>
         private int nrOfRemainingComponents;
 
@@ -580,6 +581,9 @@ namespace SELDANOR.Deploy.Soldavik
                     // Set at the start of the work item, so the queue methods refuse new installs
                     // while agents are being contacted.
                     currentConfigurationInstallRequest = configurationInstallRequest;
+                    // The loop's own count, so no agent's report can end the reapply while agents
+                    // are still being contacted.
+                    Interlocked.Increment(ref this.nrOfRemainingComponents);
 
                     // Database components are excluded, because configuration is applied only to
                     // components that run on agent servers.
@@ -605,6 +609,10 @@ namespace SELDANOR.Deploy.Soldavik
                                 var agentInstallationComponent = agentComponent.Agent.AgentInstallationComponents.OrderByDescending(el => el.StartDate).Where(el => el.InstallationComponent.ComponentId == agentComponent.ComponentId).FirstOrDefault();
                                 if (agentInstallationComponent.Success)
                                 {
+                                    // Counted before the call, because the agent may report back
+                                    // before the call returns. Each count expects one later
+                                    // FinishReapplyConfiguration call.
+                                    Interlocked.Increment(ref this.nrOfRemainingComponents);
                                     // Each qualifying agent is called over WCF at its IP with a
                                     // synchronous InstallConfig, so the agents are contacted one
                                     // after another.
@@ -619,17 +627,13 @@ namespace SELDANOR.Deploy.Soldavik
                                             AgentComponentInstallationId = agentInstallationComponent.Id
                                         });
                                     });
-                                    // Counted after the call returns. Each count expects one later
-                                    // FinishReapplyConfiguration call. For example, three agents
-                                    // contacted give a count of 3, and the third callback ends the
-                                    // reapply.
-                                    this.nrOfRemainingComponents++;
                                 }
                             }
                         }
                     }
-                    // No agent had a configuration to apply, so no callback will end the reapply.
-                    if (this.nrOfRemainingComponents == 0) { currentConfigurationInstallRequest = null; }
+                    // Releases the loop's own count. This ends the reapply when every contacted
+                    // agent has already reported, or when no agent had a configuration to apply.
+                    FinishReapplyConfiguration();
                 }
                 catch (Exception ex)
                 {
@@ -644,14 +648,13 @@ namespace SELDANOR.Deploy.Soldavik
         }
 
         /// <summary>
-        /// Agents call this once per finished configuration. When the counter reaches zero the
-        /// reapply is marked done and the realtime hub is told, with the value 1 passed next to the
-        /// message.
+        /// Agents call this once per finished configuration, and the reapply's loop once when it
+        /// has contacted every agent. When the counter reaches zero the reapply is marked done and
+        /// the realtime hub is told, with the value 1 passed next to the message.
         /// </summary>
         public void FinishReapplyConfiguration()
         {
-            nrOfRemainingComponents--;
-            if (nrOfRemainingComponents == 0)
+            if (Interlocked.Decrement(ref nrOfRemainingComponents) == 0)
             {
                 currentConfigurationInstallRequest = null;
                 Realtime.ComponentInstallationItemHub.Instance.SendReapplyConfigMessage("Finished configuration!", 1);
@@ -824,7 +827,9 @@ namespace SELDANOR.Deploy.Soldavik
             lock (installRequests)
             {
                 // Dequeued under the same lock the queue methods use, so a request cannot be
-                // checked and removed at the same time.
+                // checked and removed at the same time. A TM update sets currentInstallRequest
+                // under this lock too, so it is checked again here before it is replaced.
+                if (currentInstallRequest != null) { return; }
                 currentInstallRequest = installRequests.Dequeue();
             }
 
@@ -1097,7 +1102,7 @@ namespace SELDANOR.Deploy.Soldavik
                             installationsRepository.AddComponentInstallationItem(InstallationStatus.InProgress,
                                                                                     databaseUpdateRequest.DatabasesToRun[j].CompanyDatabaseId.ToString(),
                                                                                     databaseUpdateRequest.DatabasesToRun[j].VersionToStart,
-                                                                                    databaseUpdateRequest.ComponentsToInstall[i].Id,
+                                                                                    dbComponentsToInstall[i].Id,
                                                                                     lastCompletedInstallation);
                     }
                 }
@@ -1184,9 +1189,10 @@ namespace SELDANOR.Deploy.Soldavik
                             throw new HandledException("There is already an install request queued for this application on the given environment.");
                         }
 
-                        if (currentInstallRequest != null && currentInstallRequest is ApplicationInstallRequest && ((ApplicationInstallRequest)currentInstallRequest).ApplicationId == Constants.HRPPlatformApplicationId && currentInstallRequest.EnvironmentId == environmentId)
+                        // The update does not queue, so an install of any application refuses it.
+                        if (currentInstallRequest != null)
                         {
-                            throw new HandledException("There is already an install in progress for this application on the given environment.");
+                            throw new HandledException("There is already an install in progress.");
                         }
                     }
 
@@ -1260,28 +1266,49 @@ namespace SELDANOR.Deploy.Soldavik
 
                     SetupDatabaseUpdate(applicationInstallRequest, applicationInstallRequest.InstallationId.Value, installationsRepository);
 
-                    // Registered before the install starts, so a second call for the same key is
-                    // refused from this point.
-                    TMUpdates.Add(databaseUpdateKey, installRequestId);
-                    // Set directly because this update skips the queue. The polling loop then
-                    // dequeues nothing until the callback clears it, and the queue methods count
-                    // it as a running install.
-                    currentInstallRequest = applicationInstallRequest;
+                    lock (installRequests)
+                    {
+                        // Checked again, since the polling loop may have started an install after the
+                        // check above. This comes before the update is registered, so the catch below
+                        // leaves the running install alone.
+                        if (currentInstallRequest != null) { throw new HandledException("There is already an install in progress."); }
+
+                        // Registered before the install starts, so a second call for the same key is
+                        // refused from this point.
+                        TMUpdates.Add(databaseUpdateKey, installRequestId);
+                        // Set directly because this update skips the queue. The polling loop then
+                        // dequeues nothing until the callback clears it, and the queue methods count
+                        // it as a running install.
+                        currentInstallRequest = applicationInstallRequest;
+                    }
 
                     // The install runs on a new task in databases-only mode, so the caller gets
                     // the installation id at once and polls GetTMUpdateStatus.
                     new Task(() => {
-                        InstallApplication(applicationInstallRequest, (InstallResult result) =>
+                        try
                         {
-                            //Delete created company
-                            companiesRepository.DeleteCompany(connectionData, createdCompanyId);
+                            InstallApplication(applicationInstallRequest, (InstallResult result) =>
+                            {
+                                //Delete created company
+                                companiesRepository.DeleteCompany(connectionData, createdCompanyId);
 
-                            TMUpdates.Remove(databaseUpdateKey);
+                                TMUpdates.Remove(databaseUpdateKey);
 
-                            currentInstallRequest = null;
-                            if (packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
+                                currentInstallRequest = null;
+                                if (packageInstaller != null) { packageInstaller.Dispose(); packageInstaller = null; }
 
-                        }, true);
+                            }, true);
+                        }
+                        catch (Exception ex)
+                        {
+                            // Reached only when InstallApplication throws before returning. As in
+                            // HandleNextInstallRequest, the installer closes the installation as
+                            // failed, and its FinishInstallation runs the callback above, which
+                            // releases the update. Without an installer it is released here.
+                            Log.Error(ex);
+                            if (packageInstaller != null) { packageInstaller.FinishInstallation(false, ex.Message); }
+                            else { TMUpdates.Remove(databaseUpdateKey); currentInstallRequest = null; companiesRepository.DeleteCompany(connectionData, createdCompanyId); }
+                        }
                     }).Start();
                 }
                 else

@@ -242,6 +242,41 @@ namespace SELDANOR.Deploy.EndToEnd.Tests
             }
         }
 
+        [Fact]
+        public void ADatabaseUpdateRecordsItsDatabasesOnTheDatabaseComponent()
+        {
+            // The update is pinned to the platform's last completed installation.
+            var applicationId = SELDANOR.Deploy.Soldavik.Constants.HRPPlatformApplicationId;
+            var web = WebService("platformweb");
+            Prepare(applicationId, web, Path.Combine(fixture.Folder, "server7"), new Dictionary<string, string> { { "w.txt", "w" } });
+            var installationId = Queue(applicationId);
+            var updateId = installationId;
+            try
+            {
+                Assert.True(fixture.WaitForResult(installationId).IsSuccess, fixture.Output);
+                // The request lists a web component before the database one and names the database to update.
+                var database = new Component { Id = Guid.NewGuid(), Name = "platformdb", Type = ComponentTypes.Database };
+                MasterFixture.Sql("INSERT INTO Components (Id, Name, Type, DeployName, IsActive) VALUES (@p0, @p1, @p2, @p1, 0)", database.Id, database.Name, (short)database.Type);
+                var companyDatabaseId = Guid.NewGuid();
+                using (var client = fixture.Master())
+                    client.QueueDatabaseUpdate(new ApplicationInstallRequest(MasterFixture.Admin, 0, fixture.EnvironmentId, applicationId)
+                    {
+                        ClientId = fixture.ClientId, UserName = "e2e", ComponentsToInstall = new List<Component> { web, database },
+                        DatabasesToRun = new List<DatabasesToRun> { new DatabasesToRun { CompanyDatabaseId = companyDatabaseId, VersionToStart = "1.0.0" } }
+                    });
+
+                var item = MasterFixture.Query("SELECT c.ComponentId, c.InstallationId FROM InstallationComponentItems i JOIN InstallationComponents c ON c.Id = i.InstallationComponentId WHERE i.Identifier = @p0", companyDatabaseId).Single();
+                updateId = Guid.Parse(item[1].ToString());
+                Assert.Equal(database.Id, Guid.Parse(item[0].ToString()));
+                fixture.WaitForResult(updateId);
+            }
+            finally
+            {
+                // Both leave the platform's history, as in ARefusedTMUpdateLeavesTheRunningInstallAlone.
+                MasterFixture.Sql("UPDATE Installations SET ApplicationId = @p0 WHERE Id IN (@p1, @p2)", Guid.NewGuid(), installationId, updateId);
+            }
+        }
+
         private static void RecordInstalled(Guid applicationId, Guid installationId, Guid componentId)
         {
             // The application as the environment records it once installed.
